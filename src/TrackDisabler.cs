@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// Each physics step, raycasts 50 units straight down and retires any Track-tagged segment it hits.
+/// </summary>
+public class TrackDisabler : MonoBehaviour
+{
+
+	[HideInInspector]
+	public Transform mTransform;
+
+	RaycastHit hit;
+	
+	void Start()
+	{
+		mTransform = transform;
+	}
+
+	void FixedUpdate()
+	{
+		if(Physics.Raycast(mTransform.position, Vector3.down, out hit, 50))
+		{
+			if(hit.transform.CompareTag("Track"))
+			{
+				Track script = null ;
+				script = hit.transform.GetComponent<Track>();
+				if(script != null)
+				{
+					GameManager.SharedInstance().levelManager.DisableTrack(script);
+				}
+			}
+		}
+	}
+}
