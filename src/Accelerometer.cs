@@ -93,9 +93,9 @@ public class Accelerometer : MonoBehaviour {
             return;
         }
 
-        // In the tutorial, tilt is ignored during the SUPPLEMENTAL phase or the TURN_AT_A_T
+        // In the tutorial, tilt is ignored during the SWITCH12 phase or the TURN_AT_A_T
         // action.
-        if (!GameManager.SharedInstance().isTutorialActive || (GameManager.SharedInstance().isTutorialActive && GameManager.SharedInstance().tutorialManager.currentTutorialPhase != TutorialManager.tutorialPhase.SUPPLEMENTAL && GameManager.SharedInstance().tutorialManager.currentAction != TutorialManager.action.TURN_AT_A_T))
+        if (!GameManager.SharedInstance().isTutorialActive || (GameManager.SharedInstance().isTutorialActive && GameManager.SharedInstance().tutorialManager.currentTutorialPhase != TutorialManager.phase.SWITCH12 && GameManager.SharedInstance().tutorialManager.currentAction != TutorialManager.action.TURN_AT_A_T))
         {
 			dir = Input.acceleration;
 			dir = LowPassFilter(dir, ref refe, 0.1f, false);

@@ -56,7 +56,7 @@ public class Hook : MonoBehaviour
 
         if (AudioManager.Instance != null)
         {
-            AudioManager.Instance.PlayClip(AudioManager.Instance.hookGrab);
+            AudioManager.Instance.PlayClip(AudioManager.Instance.hookGrab, false, AudioManager.soundType.SFX, true);
         }
     }
 

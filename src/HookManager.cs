@@ -172,7 +172,7 @@ public class HookManager : MonoBehaviour
         {
             AudioManager.Instance.StopClip(AudioManager.Instance.menuMusic[AudioManager.Instance.menuMusicIndex], AudioManager.soundType.MUSIC);
             AudioManager.Instance.StopClip(AudioManager.Instance.mainMusic[AudioManager.Instance.mainMusicIndex], AudioManager.soundType.MUSIC);
-            AudioManager.Instance.PlayClip(AudioManager.Instance.hookMusic, true);
+            AudioManager.Instance.PlayClip(AudioManager.Instance.hookMusic, true, AudioManager.soundType.MUSIC, true);
         }
 
 		UIManager.ShowHook ();
@@ -192,7 +192,7 @@ public class HookManager : MonoBehaviour
         if (AudioManager.Instance)
         {
             AudioManager.Instance.StopClip(AudioManager.Instance.hookMusic, AudioManager.soundType.MUSIC);
-            AudioManager.Instance.PlayClip(AudioManager.Instance.menuMusic[AudioManager.Instance.menuMusicIndex], true);
+            AudioManager.Instance.PlayClip(AudioManager.Instance.menuMusic[AudioManager.Instance.menuMusicIndex], true, AudioManager.soundType.MUSIC, true);
         }
 
 		GameManager.SharedInstance().currentGameState = GameManager.gameState.MENU;
@@ -292,7 +292,7 @@ public class HookManager : MonoBehaviour
 	public void PrizeWon(HookPrize prize)
 	{
         if (AudioManager.Instance)
-            AudioManager.Instance.PlayClip(AudioManager.Instance.hookPrize, false, AudioManager.soundType.SFX);
+            AudioManager.Instance.PlayClip(AudioManager.Instance.hookPrize, false, AudioManager.soundType.SFX, true);
 		controller.isActive = false;
 		prizesWon.Add(prize);
 		prize.gameObject.SetActive(false);
@@ -317,7 +317,7 @@ public class HookManager : MonoBehaviour
 			GameManager.SharedInstance ().cosmeticHookPrizesEver++;
 			// Saves the current token count together with the new cosmetic total.
 			SettingsManager.SaveSingleGameStat ("totalHookCoins", GameManager.SharedInstance ().TotalHookCoins, false);
-			SettingsManager.SaveSingleGameStat ("cosmeticHookPrizesEver", GameManager.SharedInstance ().cosmeticHookPrizesEver);
+			SettingsManager.SaveSingleGameStat ("cosmeticHookPrizesEver", GameManager.SharedInstance ().cosmeticHookPrizesEver, false);
 			Debug.Log ("Cosmetic won. Total: " + GameManager.SharedInstance ().cosmeticHookPrizesEver);
 		}
 

@@ -129,7 +129,7 @@ public class MG01AnimController : MonoBehaviour
 
         // Run and Death act only in MINIGAME_01. Boost, Bomb, BombDeath and Reset do not check the
         // minigame.
-        if (GameManager.SharedInstance().currentMinigameType != GameManager.minigameType.MINIGAME_01)
+        if (GameManager.SharedInstance().currentMinigameType != GameManager.minigameType.MINIGAME01)
         {
             return;
         }
@@ -184,7 +184,7 @@ public class MG01AnimController : MonoBehaviour
 
     public static void Death(PlayerController.character character, string deathType, int layer = 0, float time = 0f)
     {
-        if (GameManager.SharedInstance().currentMinigameType != GameManager.minigameType.MINIGAME_01)
+        if (GameManager.SharedInstance().currentMinigameType != GameManager.minigameType.MINIGAME01)
         {
             return;
         }

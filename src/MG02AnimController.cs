@@ -493,7 +493,7 @@ public class MG02AnimController : MonoBehaviour
 		GameManager.SharedInstance().minigame02Manager.deathObstacle.hammockEffect.SetActive(false);
 		player.SendMessage("SetRenderer", true, SendMessageOptions.DontRequireReceiver);
 		Death("DEATH_HAMACA");
-		AudioManager.Instance.PlayClip(AudioManager.Instance.obsCollisionShotLong, false, AudioManager.soundType.SFX);
+		AudioManager.Instance.PlayClip(AudioManager.Instance.obsCollisionShotLong, false, AudioManager.soundType.SFX, true);
 
 		yield return new WaitForSeconds(1.5f);
 

@@ -52,7 +52,7 @@ public class Magnet : MonoBehaviour {
 			if (ps) {
 				ps.Play ();
 			}
-			AudioManager.Instance.PlayClip (AudioManager.Instance.powerupPickup, false,  AudioManager.soundType.SFX);
+			AudioManager.Instance.PlayClip (AudioManager.Instance.powerupPickup, false,  AudioManager.soundType.SFX, true);
 		}
 	}
 	

@@ -794,7 +794,7 @@ public class Minigame01Manager : MinigameManager
             StartCoroutine(player.Move(player.mTransform.localPosition, new Vector3(x, y, player.mTransform.localPosition.z), time, null, null, false));
 
         player.audioPlayer.ChangeLane();
-        AudioManager.Instance.PlayClip(AudioManager.Instance.MG1ChangeLane);
+        AudioManager.Instance.PlayClip(AudioManager.Instance.MG1ChangeLane, false, AudioManager.soundType.SFX, true);
 
         if (GameManager.SharedInstance().currentGameState == GameManager.gameState.PLAYING)
         {

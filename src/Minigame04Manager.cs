@@ -80,7 +80,7 @@ public class Minigame04Manager : MinigameManager {
 
 		MG04AnimController.Reset(true);
 		MG04AnimController.Instance.buzoAnimator.SetParameter("SWIM", true);
-		MG04AnimController.PlayAnimation("SWIM");
+		MG04AnimController.PlayAnimation("SWIM", 0, 0f);
 
 		players[0].RevivePlayer();
 		players[0].tide.SetTideActive(false);

@@ -152,7 +152,7 @@ public class PlayerController : MonoBehaviour
             {
                 GameManager.SharedInstance().TotalDiamonds++;
                 GameManager.SharedInstance().collectableManager.AddValue(CollectableManager.statType.DIAMONDS_PICKED, 1);
-                AudioManager.Instance.PlayClip(AudioManager.Instance.diamondPickup);
+                AudioManager.Instance.PlayClip(AudioManager.Instance.diamondPickup, false, AudioManager.soundType.SFX, true);
                 UIManager.ShowFeedback(UIManager.PositiveFeedbackType.pickDiamond);
             }
             else if (GameManager.SharedInstance().IsBoostActive)
@@ -170,11 +170,11 @@ public class PlayerController : MonoBehaviour
             // -10 plays the pig power-up sound; every other item plays the generic one.
             if (coinType == -10)
             {
-                AudioManager.Instance.PlayClip(AudioManager.Instance.powerupPig);
+                AudioManager.Instance.PlayClip(AudioManager.Instance.powerupPig, false, AudioManager.soundType.SFX, true);
             }
             else
             {
-                AudioManager.Instance.PlayClip(AudioManager.Instance.powerupPickup);
+                AudioManager.Instance.PlayClip(AudioManager.Instance.powerupPickup, false, AudioManager.soundType.SFX, true);
             }
         }
     }
@@ -245,7 +245,7 @@ public class PlayerController : MonoBehaviour
                     }
                     else
                     {
-                        MG02AnimController.Jump();
+                        MG02AnimController.Jump(false);
                     }
                     break;
                 case GameManager.minigameType.MINIGAME04:
@@ -411,7 +411,7 @@ public class PlayerController : MonoBehaviour
                 }
                 else
                 {
-                    MG02AnimController.Crouch();
+                    MG02AnimController.Crouch(false);
                 }
 
                 isCrouching = true;
@@ -1720,7 +1720,7 @@ public class PlayerController : MonoBehaviour
                                                     GameManager.SharedInstance().minigame04Manager.inBoost = false;
 
                                                 }
-                                                MG04AnimController.PlayAnimation("JUMP_RECUP");
+                                                MG04AnimController.PlayAnimation("JUMP_RECUP", 0, 0f);
 
                                                 MG04AnimController.Instance.buzoAnimator.SetParameter("SWIM", true);
 

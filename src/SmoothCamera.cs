@@ -415,7 +415,7 @@ public class SmoothCamera : MonoBehaviour {
 		// Pitch follows the speed ratio but is held between 1 and 2.5, e.g. twice the initial
 		// speed gives pitch 2.
 		AudioManager.Instance.SetPitch(AudioManager.Instance.minigameSwitch, AudioManager.soundType.SFX, Mathf.Clamp(pitchModifier, 1f, 2.5f));
-		AudioManager.Instance.PlayClip(AudioManager.Instance.minigameSwitch, false, AudioManager.soundType.SFX);
+		AudioManager.Instance.PlayClip(AudioManager.Instance.minigameSwitch, false, AudioManager.soundType.SFX, true);
 	}
 
 	private void Awake()

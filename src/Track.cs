@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AssemblyCSharp;
 
 /// <summary>
 /// A pooled track segment: Awake measures it and gathers its coins once, Show fills it with random
@@ -662,7 +661,7 @@ public class Track : MonoBehaviour
 				for (int i = 0 ; i < powerupHolder.childCount ; i++)
 				{
 					Powerup.powerupType type = GameManager.SharedInstance().GetRandomPowerupType();
-					if(type != Powerup.powerupType.NULL)
+					if(type != Powerup.powerupType.NONE)
 					{
 						Powerup pTemp = GameManager.SharedInstance().poolManagerItems.GetPowerup(type);
 						if(type == Powerup.powerupType.BOOSTMG2)

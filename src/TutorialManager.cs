@@ -84,7 +84,7 @@ public class TutorialManager : MonoBehaviour {
 			MG02AnimController.SetAnimSpeed (1);
 			// The accelerometer is turned back on only while running or jumping, so another
 			// animation state keeps tilt input off.
-			if(MG02AnimController.Instance.currentState == MG02AnimController.animState.RUN || MG02AnimController.Instance.currentState == MG02AnimController.animState.JUMP){
+			if(MG02AnimController.Instance.currentState == MG02AnimController.animState.IDLE || MG02AnimController.Instance.currentState == MG02AnimController.animState.JUMP){
 				GameManager.SharedInstance().minigame02Manager.players[0].Accelerometer.ToggleAccelerometer(true);
 			}
 			break;

@@ -65,7 +65,7 @@ public partial class UIManager : MonoBehaviour {
         }
         instance.fbspotDistance.text = I2.Loc.ScriptLocalization.Get("UI/T_OVERTAKE");
         instance.fbspotGroup.GetComponent<Animator>().SetTrigger("Confetti");
-        AudioManager.Instance.PlayClip(AudioManager.Instance.UITrumpet);
+        AudioManager.Instance.PlayClip(AudioManager.Instance.UITrumpet, false, AudioManager.soundType.SFX, true);
 
         if (instance.lastFriendIsFake)
             GameManager.SharedInstance().collectableManager.AddValue(CollectableManager.statType.OVERTAKE_FAKE_SCORE, 1);

@@ -334,10 +334,8 @@ public partial class UIManager : MonoBehaviour {
 	}
 
 	public void ShowLangOptions(){
-		// HideOptions sets currentUI back to main, so the language state set just above is
-		// overwritten. Swapping these two lines changes which screen currentUI reports.
-		currentUI = UIGroup.language;
 		HideOptions ();
+		currentUI = UIGroup.language;
 		groupLanguage.SetActive (true);
 	}
 

@@ -244,7 +244,7 @@ public partial class UIManager : MonoBehaviour {
 			cloudSpeed *= -1f;
 		}
 
-		AudioManager.Instance.PlayClip(AudioManager.Instance.UITransition);
+		AudioManager.Instance.PlayClip(AudioManager.Instance.UITransition, false, AudioManager.soundType.SFX, true);
 		StartCoroutine(IncrementCloudSpeed( cloudSpeed, seconds ));
 
 		// The panel is placed at its origin before the loop, so a panel left elsewhere still

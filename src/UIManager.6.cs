@@ -61,7 +61,7 @@ public partial class UIManager : MonoBehaviour
 		// The coroutine is started by name, so that StopCoroutine("HideFeedback") in
 		// HidePositiveFeedback can cancel a pending hide. A new feedback therefore always gets its
 		// full 2 seconds.
-		instance.StartCoroutine ("HideFeedback", 2);
+		instance.StartCoroutine ("HideFeedback", 2f);
 		
 	}
 	

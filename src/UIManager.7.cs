@@ -20,32 +20,4 @@ public partial class UIManager : MonoBehaviour
 		bikeSkid
 	}
 	
-	/// <summary>
-	/// Each screen or panel group the UI can switch between.
-	/// </summary>
-	public enum UIGroup
-	{
-		main,
-		inGame,
-		dead,
-		pause,
-		endLevel,
-		options,
-		language,
-		practice,
-		shopMain,
-		shopSingleUse,
-		shopPowerups,
-		shopHats,
-		shopSuperpowers,
-		shopCoins,
-		noCoins,
-		noDiamonds,
-		hook,
-		credits,
-		missions,
-		leaderboards,
-		appRater
-	}
-	
 }

@@ -209,7 +209,7 @@ public partial class UIManager : MonoBehaviour {
 	/// <summary>
 	/// Static, so the lane stays across scene reloads until something resets it.
 	/// </summary>
-	public static PlayerController.lane lastLane = PlayerController.lane.none;
+	public static PlayerController.lane lastLane = PlayerController.lane.NONE;
 	
 	#endregion
 	#region BestScoreScreen
@@ -478,7 +478,7 @@ public partial class UIManager : MonoBehaviour {
 	/// </summary>
 	private List<ShopManager.cosmetic> shopHatsCosmeticReferences = new List<ShopManager.cosmetic>();
 	private List<int> shopHatsCosmeticReferencesNotOwned = new List<int>();
-	private PlayerController.character shopHatsCurrentCharacter = PlayerController.character.runner;
+	private PlayerController.character shopHatsCurrentCharacter = PlayerController.character.PIERNAS;
 	private int shopHatsLastCosmetic;
 	private ShopManager.cosmetic shopHatsCurrentCosmetic;
 	/// <summary>
@@ -815,6 +815,49 @@ public partial class UIManager : MonoBehaviour {
 			UpdateCloudMovement();
 		}
 
+		// The run's texts follow the game while the in-game screen shows.
+		if(currentUI == UIGroup.inGame)
+		{
+			UpdateInGame();
+		}
+
+	}
+
+	public bool IsShopShowing() {
+		return groupShopCommon.activeSelf;
+	}
+
+	/// <summary>
+	/// A shop panel sliding in pushes the clouds by speed, easing back to the base speed over the
+	/// slide.
+	/// </summary>
+	IEnumerator IncrementCloudSpeed(float speed, float seconds) {
+		float startTime = Time.time;
+		while (Time.time < startTime + seconds) {
+			cloudCurrentSpeed = Mathf.Lerp(cloudBaseSpeed + speed, cloudBaseSpeed, (Time.time - startTime) / seconds);
+			yield return null;
+		}
+		cloudCurrentSpeed = cloudBaseSpeed;
+	}
+
+	/// <summary>
+	/// Counts what the player can buy now: per shop section, on the main-menu badge and on the end
+	/// screen.
+	/// </summary>
+	public void UpdateBuyableThings() {
+		SetInventoryBadge(shopMainInventoryImageSingleUse, shopMainInventoryTextSingleUse, ShopManager.instance.GetBuyableItemCountConsumable());
+		SetInventoryBadge(shopMainInventoryImagePowerups, shopMainInventoryTextPowerups, ShopManager.instance.GetBuyableItemCountPowerups());
+		SetInventoryBadge(shopMainInventoryImageHats, shopMainInventoryTextHats, ShopManager.instance.GetBuyableItemCountCosmetics());
+		SetInventoryBadge(shopMainInventoryImageSuperpowers, shopMainInventoryTextSuperpowers, ShopManager.instance.GetBuyableItemCountSuperpowers());
+
+		int total = ShopManager.instance.GetBuyableItemCount();
+		SetNewItemsToBuy(total);
+		endLevelTextShopInventory.text = total.ToString();
+	}
+
+	void SetInventoryBadge(GameObject image, TextMeshProUGUI text, int count) {
+		image.SetActive(count > 0);
+		text.text = count.ToString();
 	}
 
 	/// <summary>
@@ -844,6 +887,346 @@ public partial class UIManager : MonoBehaviour {
 			return EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId);
          }
 		return false;
+	}
+
+	/// 
+	/// In Game
+	/// 
+
+	/// <summary>
+	/// With no score yet a run is starting: its head starts are offered for a few seconds and the
+	/// last run's powerup statuses are cleared. Resumes and revives keep both.
+	/// </summary>
+	public void ShowInGame() {
+		currentUI = UIGroup.inGame;
+		groupInGame.SetActive(true);
+
+		float maxScore = GameManager.SharedInstance().MaxScore;
+		if (GameManager.SharedInstance().practiceMode) {
+			switch (GameManager.SharedInstance().currentMinigameType) {
+				case GameManager.minigameType.MINIGAME01:	maxScore = GameManager.SharedInstance().MaxScoreMG1;	break;
+				case GameManager.minigameType.MINIGAME02:	maxScore = GameManager.SharedInstance().MaxScoreMG2;	break;
+				case GameManager.minigameType.MINIGAME04:	maxScore = GameManager.SharedInstance().MaxScoreMG4;	break;
+			}
+		}
+		UpdateMaxScore(maxScore);
+		inGamePracticeGuy.gameObject.SetActive(GameManager.SharedInstance().practiceMode);
+
+		if (GameManager.SharedInstance().singleScore <= 0) {
+			HidePowerupStatus();
+			if (!GameManager.SharedInstance().isTutorialActive)
+				ShowSingleUse(true, 5);
+		}
+		else {
+			groupSingleUse.SetActive(singleUseMenuTimeLeft > 0);
+		}
+
+		UpdateInGame();
+	}
+
+	public void HideInGame() {
+		groupInGame.SetActive(false);
+	}
+
+	void UpdateInGame() {
+		inGameTextScore.text = Util.FormatScore(GameManager.SharedInstance().singleScore, true);
+		inGameTextCoins.text = Util.FormatLocalizedNumber(GameManager.SharedInstance().TotalCoins);
+		inGameTextMultiplier.text = "x" + GameManager.SharedInstance().scoreMultiplier;
+		inGameOverlayBomb.SetActive(GameManager.SharedInstance().isBombBoostActive);
+		inGameSwitchMultiplier.SetActive(isMultiplierShowing);
+
+		// The head starts stay on offer for singleUseMenuTimeLeft seconds of play.
+		if (singleUseMenuTimeLeft > 0 && GameManager.SharedInstance().currentGameState == GameManager.gameState.PLAYING) {
+			singleUseMenuTimeLeft -= Time.deltaTime;
+			if (singleUseMenuTimeLeft <= 0)
+				StartCoroutine("HideSingleUse", 0f);
+		}
+	}
+
+	public static void UpdateMaxScore(float maxScore) {
+		instance.inGameTextRecord.text = I2.Loc.ScriptLocalization.Get("UI/T_RECORD") + Util.FormatScore(maxScore, true);
+	}
+
+	public static void ShowSwitchMultiplier() {
+		instance.isMultiplierShowing = true;
+		instance.inGameTextMultiplier.text = "x" + GameManager.SharedInstance().scoreMultiplier;
+		// Off and on again, so its animation starts over. SwitchMultiplier.UpdateScore ends it.
+		instance.inGameSwitchMultiplier.SetActive(false);
+		instance.inGameSwitchMultiplier.SetActive(true);
+	}
+
+	/// <summary>
+	/// Fills the bar with the items in stock: the head starts and double coins at the start of a
+	/// run, the heart and the bomb on the dead screen. With seconds above 0 the bar leaves by
+	/// itself after that much play.
+	/// </summary>
+	public static void ShowSingleUse(bool startOfRun, int seconds) {
+		instance.HideSingleUseImmediate(false);
+		instance.groupSingleUse.SetActive(true);
+		instance.inGameSingleUseIntro.SetActive(startOfRun);
+		instance.singleUseMenuTimeLeft = seconds;
+
+		int slot = 0;
+		if (startOfRun) {
+			slot = AddSingleUse(slot, Powerup.singleUseType.BOOST, ShopManager.instance.BoostCount);
+			slot = AddSingleUse(slot, Powerup.singleUseType.SUPERBOOST, ShopManager.instance.SuperBoostCount);
+			slot = AddSingleUse(slot, Powerup.singleUseType.DOUBLE_COINS, ShopManager.instance.DoubleCoinsCount);
+		}
+		else {
+			if (GameManager.SharedInstance().currentRevivesLeft > 0)
+				slot = AddSingleUse(slot, Powerup.singleUseType.REVIVE, ShopManager.instance.ReviveCount);
+			slot = AddSingleUse(slot, Powerup.singleUseType.BOMB, ShopManager.instance.BombCount);
+		}
+	}
+
+	static int AddSingleUse(int slot, Powerup.singleUseType type, int inventory) {
+		if (inventory <= 0 || slot >= instance.inGameSingleUseItems.Length)
+			return slot;
+		instance.inGameSingleUseItems[slot].Show(type, inventory);
+		return slot + 1;
+	}
+
+	/// <summary>
+	/// Takes the bar down at once. The group stays up when another ShowSingleUse follows.
+	/// </summary>
+	public void HideSingleUseImmediate(bool hideGroup) {
+		StopCoroutine("HideSingleUse");
+		singleUseMenuTimeLeft = 0;
+		for (int i = 0; i < inGameSingleUseItems.Length; i++) {
+			inGameSingleUseItems[i].gameObject.SetActive(false);
+		}
+		if (hideGroup) {
+			groupSingleUse.SetActive(false);
+			inGameSingleUseIntro.SetActive(false);
+		}
+	}
+
+	/// <summary>
+	/// Started by name, so HideSingleUseImmediate can stop it. The items slide away, then the bar
+	/// closes.
+	/// </summary>
+	IEnumerator HideSingleUse(float delay) {
+		yield return new WaitForSeconds(delay);
+		SingleUseGoAway(true, Powerup.singleUseType.BOOST, Powerup.singleUseType.BOOST);
+		yield return new WaitForSeconds(0.4f);
+		HideSingleUseImmediate(true);
+	}
+
+	static void SingleUseGoAway(bool all, Powerup.singleUseType type1, Powerup.singleUseType type2) {
+		for (int i = 0; i < instance.inGameSingleUseItems.Length; i++) {
+			SingleUseItem item = instance.inGameSingleUseItems[i];
+			if (item.gameObject.activeSelf && !item.used && (all || item.singleUseType == type1 || item.singleUseType == type2))
+				item.GoAway();
+		}
+	}
+
+	/// <summary>
+	/// One head start used: the other one leaves too. Double coins stays on offer.
+	/// </summary>
+	public static void HideSingleUseBoost() {
+		SingleUseGoAway(false, Powerup.singleUseType.BOOST, Powerup.singleUseType.SUPERBOOST);
+		instance.inGameSingleUseIntro.SetActive(false);
+	}
+
+	/// <summary>
+	/// The heart or the bomb brought the run back: the dead screen's timers stop and the bar closes,
+	/// as in Revive, and the in-game screen returns.
+	/// </summary>
+	public static void HideSingleUseReviveBomb() {
+		instance.StopAllCoroutines();
+
+		if (IsFacebookSpotActive())
+			instance.StartCoroutine("UpdateDistance", instance.lastFriendScore);
+
+		instance.deadLoadingBlackBar.GetComponent<RectTransform>().anchoredPosition = instance.loadingBarAnchoredPosition;
+		instance.HideSingleUseImmediate(true);
+		instance.ShowInGame();
+	}
+
+	/// <summary>
+	/// Shows the picked powerup in a free status slot, or restarts the slot already showing it.
+	/// Coin colour has no status.
+	/// </summary>
+	public static void PowerupPicked(Powerup.powerupType type) {
+		GameManager gm = GameManager.SharedInstance();
+		Sprite sprite;
+		float duration;
+		switch (type) {
+			case Powerup.powerupType.MAGNET:
+				sprite = instance.spritePowerupMagnet;
+				duration = gm.magnetDuration + (gm.MagnetLevel - 1) * gm.secondsForPowerupLevel;
+				break;
+			case Powerup.powerupType.SHIELD:
+				sprite = instance.spritePowerupShield;
+				duration = gm.shieldDuration + (gm.ShieldLevel - 1) * gm.secondsForPowerupLevel;
+				break;
+			case Powerup.powerupType.COINSX2:
+				sprite = instance.spritePowerupDoubleCoins;
+				duration = gm.coinsx2Duration + (gm.Coinsx2Level - 1) * gm.secondsForPowerupLevel;
+				break;
+			case Powerup.powerupType.BOOSTMG1:
+			case Powerup.powerupType.BOOSTMG2:
+			case Powerup.powerupType.BOOSTMG4:
+				sprite = instance.spritePowerupBoost;
+				duration = gm.boostDuration + (gm.BoostLevel - 1) * gm.secondsForPowerupLevel;
+				break;
+			default:
+				return;
+		}
+
+		PowerupStatus free = null;
+		for (int i = 0; i < instance.inGamePowerupStatuses.Length; i++) {
+			PowerupStatus status = instance.inGamePowerupStatuses[i];
+			if (status.isActive && status.type == type) {
+				free = status;
+				break;
+			}
+			if (!status.isActive && free == null)
+				free = status;
+		}
+		if (free != null)
+			free.Activate(type, sprite, duration);
+	}
+
+	/// <summary>
+	/// NONE hides every status, as when the world changes.
+	/// </summary>
+	public static void HidePowerupStatus(Powerup.powerupType type = Powerup.powerupType.NONE) {
+		for (int i = 0; i < instance.inGamePowerupStatuses.Length; i++) {
+			if (instance.inGamePowerupStatuses[i].isActive && (type == Powerup.powerupType.NONE || instance.inGamePowerupStatuses[i].type == type))
+				instance.inGamePowerupStatuses[i].Deactivate();
+		}
+	}
+
+	/// 
+	/// In Game - Tutorial hints
+	/// 
+
+	static GameObject TutorialShadowLane(PlayerController.lane lane) {
+		switch (lane) {
+			case PlayerController.lane.LEFT:	return instance.tutorialShadowLaneLeft;
+			case PlayerController.lane.RIGHT:	return instance.tutorialShadowLaneRight;
+			default:							return instance.tutorialShadowLaneCenter;
+		}
+	}
+
+	/// <summary>
+	/// Shades the lane to leave and points the arrow numArrows lanes to the left or right, from the
+	/// lane posArrow (0 left, 1 centre, 2 right).
+	/// </summary>
+	public static void ShowTutorialArrow(PlayerController.lane lane, int numArrows, bool left, int posArrow) {
+		lastLane = lane;
+		TutorialShadowLane(lane).SetActive(true);
+
+		Transform arrow = instance.tutorialImageArrow1.transform;
+		arrow.gameObject.SetActive(true);
+		arrow.position = new Vector3(TutorialShadowLane((PlayerController.lane)posArrow).transform.position.x, arrow.position.y, arrow.position.z);
+		float width = Mathf.Max(numArrows, 1);
+		arrow.localScale = new Vector3(left ? -width : width, 1f, 1f);
+	}
+
+	public static void HideTutorialArrow(PlayerController.lane lane) {
+		TutorialShadowLane(lane).SetActive(false);
+		if (lane == lastLane) {
+			instance.tutorialImageArrow1.SetActive(false);
+			instance.tutorialHandForbidden.SetActive(false);
+			instance.tutorialHandForbidden2.SetActive(false);
+			lastLane = PlayerController.lane.NONE;
+		}
+	}
+
+	/// <summary>
+	/// The swipe went the right way on a runner that was not asked to move: the forbidden hand on
+	/// that side says so, until the arrow's lane is done.
+	/// </summary>
+	public static void ShowCorrectLane(bool left) {
+		instance.tutorialHandForbidden.SetActive(left);
+		instance.tutorialHandForbidden2.SetActive(!left);
+	}
+
+	/// <summary>
+	/// One hand shows every gesture; its animator state names the gesture.
+	/// </summary>
+	static void ShowTutorialHand(string gesture, bool mirror) {
+		instance.tutorialHandWrapper.SetActive(true);
+		instance.tutorialHandWrapper.transform.localScale = new Vector3(mirror ? -1f : 1f, 1f, 1f);
+		instance.tutorialHand.GetComponent<Animator>().Play(gesture, 0, 0f);
+	}
+
+	static void HideTutorialHand() {
+		instance.tutorialHandWrapper.SetActive(false);
+	}
+
+	public static void ShowTutorialTurn(bool left) {
+		ShowTutorialHand("TURN", left);
+	}
+
+	public static void ShowTutorialJump() {
+		ShowTutorialHand("JUMP", false);
+	}
+
+	public static void ShowTutorialCrouch() {
+		ShowTutorialHand("CROUCH", false);
+	}
+
+	public static void ShowTutorialWallO() {
+		ShowTutorialHand("WALL_O", false);
+	}
+
+	public static void ShowTutorialWallZ() {
+		ShowTutorialHand("WALL_Z", false);
+	}
+
+	public static void ShowTutorialTrampoline() {
+		ShowTutorialHand("TRAMPOLINE", false);
+	}
+
+	public static void HideTutorialTurn() {
+		HideTutorialHand();
+	}
+
+	public static void HideTutorialJump() {
+		HideTutorialHand();
+	}
+
+	public static void HideTutorialCrouch() {
+		HideTutorialHand();
+	}
+
+	public static void HideTutorialWallO() {
+		HideTutorialHand();
+	}
+
+	public static void HideTutorialWallZ() {
+		HideTutorialHand();
+	}
+
+	public static void HideTutorialTrampoline() {
+		HideTutorialHand();
+	}
+
+	public static void ShowTutorialAccelerometer() {
+		instance.tutorialImageAccelerometer.SetActive(true);
+		instance.tutorialImageAccelerometer.transform.localScale = Vector3.one;
+	}
+
+	public static void ShowTutorialAccelerometerBig() {
+		instance.tutorialImageAccelerometer.SetActive(true);
+		instance.tutorialImageAccelerometer.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
+	}
+
+	public static void HideTutorialAccelerometer() {
+		instance.tutorialImageAccelerometer.SetActive(false);
+	}
+
+	public static void ShowTextFreeRide() {
+		instance.tutorialTextFreeRide.SetActive(true);
+		instance.StartCoroutine(instance.HideAfter(instance.tutorialTextFreeRide, 3f));
+	}
+
+	IEnumerator HideAfter(GameObject go, float seconds) {
+		yield return new WaitForSeconds(seconds);
+		go.SetActive(false);
 	}
 	
 	/// 
@@ -895,5 +1278,29 @@ public partial class UIManager : MonoBehaviour {
 			optionsImageFx.sprite = pauseImageFxOff;
 			optionsImageFx.GetComponent<RectTransform>().sizeDelta = new Vector2(pauseImageFxOff.rect.width, pauseImageFxOff.rect.height);
 		}
+	}
+
+	/// 
+	/// Social status
+	/// 
+
+	public static void UpdateFacebookConnected() {
+		instance.SetFacebookStatus(true);
+	}
+
+	public static void UpdateFacebookDisconnected() {
+		instance.SetFacebookStatus(false);
+	}
+
+	void SetFacebookStatus(bool connected) {
+		endLevelFBConnect.SetActive(!connected);
+		endLevelFBConnected.SetActive(connected);
+		leaderboardsFBConnect.SetActive(!connected);
+		leaderboardsFBConnected.SetActive(connected);
+		optionsTextFacebook.text = I2.Loc.ScriptLocalization.Get(connected ? "UI/T_LOGOUT" : "UI/T_CONNECT");
+	}
+
+	public static void UpdateGooglePlusStatus() {
+		instance.optionsTextGooglePlus.text = I2.Loc.ScriptLocalization.Get(GameSocialManager.IsLogged() ? "UI/T_LOGOUT" : "UI/T_CONNECT");
 	}
 }

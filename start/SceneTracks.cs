@@ -1,0 +1,196 @@
+// The scene's pools: coin, diamond and powerup prefabs in the items pool, and blank placeholder
+// tracks for every list the tracks pool and the level manager draw from.
+using System.Collections.Generic;
+using UnityEngine;
+using GM = GameManager.minigameType;
+
+internal static partial class Scene
+{
+	// Placeholder track length; a track's own length comes from its end (Track.Awake).
+	const float TrackLength = 60f;
+	static PoolManager tracksPool, itemsPool;
+	static readonly GM[] minigames = { GM.MINIGAME01, GM.MINIGAME02, GM.MINIGAME04 };
+
+	static Coin CoinPrefab(string name, Coin.coinType type)
+	{
+		GameObject go = Prefab(name);
+		go.tag = "Coin";
+		Box(go, new Vector3(0, 0.5f, 0), new Vector3(1, 1, 1), true);
+		Coin c = Add<Coin>(go);
+		c.type = type;
+		c.coinMesh = Add<MeshFilter>(go);
+		c.coinRenderer = Add<MeshRenderer>(go);
+		c.glow = Make(name + "Glow", go.transform).transform;
+		return c;
+	}
+
+	static Powerup PowerupPrefab(string name, Powerup.powerupType type, Transform parent)
+	{
+		GameObject go = parent ? Make(name, parent, 0, 1, 0) : Prefab(name);
+		Box(go, Vector3.zero, new Vector3(1.5f, 2, 1.5f), true);
+		Powerup p = Add<Powerup>(go);
+		p.currentPowerupType = type;
+		p.itemGlow = Add<ParticleSystem>(Make("ItemGlow", go.transform));
+		p.smokeParticles = Add<ParticleSystem>(Make("Smoke", go.transform));
+		p.changeMinigameParticles = Add<ParticleSystem>(Make("ChangeMinigame", go.transform));
+		if (type == Powerup.powerupType.BOOSTMG2) {
+			p.alaDeltaHolder = States(Make("AlaDeltaHolder", go.transform), "IDLE:1");
+			GameObject wing = Make("AlaDelta", p.alaDeltaHolder.transform);
+			p.alaDelta = Add<SkinnedMeshRenderer>(wing);
+			States(wing, "IDLE:1");
+		}
+		if (type == Powerup.powerupType.BOOSTMG4) {
+			GameObject holder = Make("RoflCopterHolder", go.transform);
+			States(holder, "IDLE:1");
+			p.roflCopter = States(Make("RoflCopter", holder.transform), "IDLE:1", "BOOST_LEFT:0.5", "BOOST_RIGHT:0.5");
+		}
+		return p;
+	}
+
+	static void BuildItems()
+	{
+		GameObject go = Make("PoolManagerItems", null);
+		itemsPool = Add<PoolManager>(go);
+		itemsPool.coinPrefab = CoinPrefab("Coin", Coin.coinType.COIN);
+		itemsPool.diamondPrefab = CoinPrefab("Diamond", Coin.coinType.DIAMOND);
+		itemsPool.magnetPrefab = PowerupPrefab("PowerupMagnet", Powerup.powerupType.MAGNET, null);
+		itemsPool.boostMG1Prefab = PowerupPrefab("PowerupBoostMG1", Powerup.powerupType.BOOSTMG1, null);
+		itemsPool.boostMG2Prefab = PowerupPrefab("PowerupBoostMG2", Powerup.powerupType.BOOSTMG2, null);
+		itemsPool.boostMG4Prefab = PowerupPrefab("PowerupBoostMG4", Powerup.powerupType.BOOSTMG4, null);
+		itemsPool.tempShieldPrefab = PowerupPrefab("PowerupShield", Powerup.powerupType.SHIELD, null);
+		itemsPool.coinsx2Prefab = PowerupPrefab("PowerupCoinsx2", Powerup.powerupType.COINSX2, null);
+		// GetPowerup spawns powerupInstances of each type when none is free, so it needs at least one.
+		itemsPool.powerupInstances = 2;
+		itemsPool.diamondInstances = 5;
+	}
+
+	/// <summary>A blank track: ground, end, coins, powerup and diamond spots.</summary>
+	static Track MakeTrack(string name, Track.trackSpecial special, Track.trackDifficulty diff, Track.trackContent content, GM minigame, List<Track> list)
+	{
+		GameObject go = Make(name, tracksPool.transform);
+		go.tag = "Track";
+		go.layer = TrackLayer;
+		Box(go, new Vector3(0, -0.5f, TrackLength / 2), new Vector3(30, 1, TrackLength), false);
+		Track t = Add<Track>(go);
+		t.special = special;
+		t.difficulty = diff;
+		t.content = content;
+		t.minigame = minigame;
+		t.trackLoops = Track.loops.L3;
+		t.movingObstacles = new List<MovingObstacle>();
+		if (special == Track.trackSpecial.T) {
+			t.trackLoops = Track.loops.T;
+			t.ends.Add(Make("EndLeft", go.transform, -10, 0, 10).transform);
+			t.ends.Add(Make("EndRight", go.transform, 10, 0, 10).transform);
+			t.ends[0].localEulerAngles = new Vector3(0, -90, 0);
+			t.ends[1].localEulerAngles = new Vector3(0, 90, 0);
+			t.leftEnd = t.ends[0];
+			t.rightEnd = t.ends[1];
+			t.rotatingPivot = Make("RotatingPivot", go.transform, 0, 0, 10).transform;
+		}
+		else {
+			t.ends.Add(Make("End", go.transform, 0, 0, TrackLength).transform);
+		}
+		if (content != Track.trackContent.CANNON && special != Track.trackSpecial.SWITCH) {
+			Transform coins = Make("Coins", go.transform).transform;
+			for (int i = 0; i < 5; i++) {
+				Coin c = (Coin)Object.Instantiate(itemsPool.coinPrefab);
+				c.name = "Coin";
+				c.transform.parent = coins;
+				c.transform.localPosition = new Vector3(0, 1, 10 + i * 5);
+			}
+			t.hasPowerups = true;
+			Make("Spot", Make("PowerupSpots", go.transform).transform, 0, 0, TrackLength / 2);
+			t.hasDiamonds = true;
+			Make("Spot", Make("DiamondSpots", go.transform).transform, 0, 1, TrackLength * 0.75f);
+		}
+		go.SetActive(false);
+		if (list != null) {
+			list.Add(t);
+		}
+		return t;
+	}
+
+	static GameObject Deco(string name, List<GameObject> list)
+	{
+		GameObject go = Make(name, tracksPool.transform);
+		Add<Decoration>(go);
+		go.SetActive(false);
+		list.Add(go);
+		return go;
+	}
+
+	static void BuildTracks()
+	{
+		GameObject go = Make("PoolManager", null);
+		// Tagged so that its Spawn leaves coins and powerups to the items pool.
+		go.tag = "PoolManager";
+		tracksPool = Add<PoolManager>(go);
+		tracksPool.trackHolder = go.transform;
+		PoolManager p = tracksPool;
+		Track.trackSpecial S = Track.trackSpecial.STRAIGHT;
+		Track.trackDifficulty E = Track.trackDifficulty.EASY, H = Track.trackDifficulty.HARD, TU = Track.trackDifficulty.TUTORIAL;
+		for (int i = 0; i < 4; i++) {
+			MakeTrack("ObstacleEasy" + i, S, E, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.easyObstacleTracks);
+			MakeTrack("ObstacleHard" + i, S, H, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.hardObstacleTracks);
+			MakeTrack("HoleEasy" + i, S, E, Track.trackContent.HOLE, GM.MINIGAME02, p.easyHoleTracks);
+			MakeTrack("HoleHard" + i, S, H, Track.trackContent.HOLE, GM.MINIGAME02, p.hardHoleTracks);
+			MakeTrack("WaterEasy" + i, S, E, Track.trackContent.WATER, GM.MINIGAME04, p.easyWaterTracks);
+			MakeTrack("WaterHard" + i, S, H, Track.trackContent.WATER, GM.MINIGAME04, p.hardWaterTracks);
+		}
+		for (int i = 0; i < 3; i++) {
+			MakeTrack("Respawn01_" + i, Track.trackSpecial.RESPAWN, E, Track.trackContent.PLAIN, GM.MINIGAME01, p.respawnTracks01);
+			MakeTrack("Respawn02_" + i, Track.trackSpecial.RESPAWN, E, Track.trackContent.PLAIN, GM.MINIGAME02, p.respawnTracks02);
+			MakeTrack("Respawn04_" + i, Track.trackSpecial.RESPAWN, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.respawnTracks04);
+			MakeTrack("Empty04_" + i, Track.trackSpecial.RESPAWN, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.emptyTracks04);
+		}
+		for (int i = 0; i < 2; i++) {
+			MakeTrack("T" + i, Track.trackSpecial.T, E, Track.trackContent.HOLE, GM.MINIGAME02, p.TTracks);
+			MakeTrack("TrampolineDock" + i, S, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.trampolineDockTracks);
+			MakeTrack("TrampolineBoat" + i, S, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.trampolineBoatTracks);
+			MakeTrack("Tutorial01_" + i, S, TU, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.tutorialTracksM01);
+			MakeTrack("Tutorial02_" + i, S, TU, Track.trackContent.HOLE, GM.MINIGAME02, p.tutorialTracksM02);
+			MakeTrack("Tutorial04_" + i, S, TU, Track.trackContent.WATER, GM.MINIGAME04, p.tutorialTracksM04);
+		}
+		p.tutorialRespawnM01 = MakeTrack("TutorialRespawn01", Track.trackSpecial.RESPAWN, TU, Track.trackContent.PLAIN, GM.MINIGAME01, null);
+		p.tutorialRespawnM02 = MakeTrack("TutorialRespawn02", Track.trackSpecial.RESPAWN, TU, Track.trackContent.PLAIN, GM.MINIGAME02, null);
+		p.tutorialRespawnM04 = MakeTrack("TutorialRespawn04", Track.trackSpecial.RESPAWN, TU, Track.trackContent.PLAIN, GM.MINIGAME04, null);
+		p.cannonTrackM01 = MakeTrack("Cannon01", S, E, Track.trackContent.CANNON, GM.MINIGAME01, null);
+		p.cannonTrackM02 = MakeTrack("Cannon02", S, E, Track.trackContent.CANNON, GM.MINIGAME02, null);
+		p.cannonTrackM04 = MakeTrack("Cannon04", S, E, Track.trackContent.CANNON, GM.MINIGAME04, null);
+		// A switch track for every ordered pair of minigames, with the triggers a switch holds.
+		foreach (GM from in minigames) {
+			foreach (GM to in minigames) {
+				if (from == to) {
+					continue;
+				}
+				for (int i = 0; i < 2; i++) {
+					Track t = MakeTrack("Switch" + (int)from + (int)to + "_" + i, Track.trackSpecial.SWITCH, E, Track.trackContent.PLAIN, from, p.switchTracks);
+					t.switchFrom = from;
+					t.switchTo = to;
+					MinigameSwitch.type[] kinds = { MinigameSwitch.type.BLOCK_CONTROL, MinigameSwitch.type.CAMERA_TRIGGER, MinigameSwitch.type.SOUND_TRIGGER, MinigameSwitch.type.MULTIPLIER_TRIGGER, MinigameSwitch.type.MINIGAME_CHANGER };
+					for (int k = 0; k < kinds.Length; k++) {
+						GameObject trig = Make(kinds[k].ToString(), t.transform, 0, 1, 10 + k * 10);
+						Box(trig, Vector3.zero, new Vector3(30, 6, 1), true);
+						Add<MinigameSwitch>(trig).currentType = kinds[k];
+						if (kinds[k] == MinigameSwitch.type.MINIGAME_CHANGER) {
+							t.minigameSwitchTrigger = trig.transform;
+						}
+					}
+				}
+			}
+		}
+		// Scenery: a few blank pieces for each minigame's track loop lengths and warmups.
+		for (int i = 0; i < 6; i++) {
+			Deco("DecoMG1_" + i, p.decorationMG1_3);
+			Deco("DecoMG2_" + i, p.decorationMG2_3);
+			Deco("DecoMG4_" + i, p.decorationMG4_3);
+		}
+		for (int i = 0; i < 2; i++) {
+			Deco("DecoMG2_T" + i, p.decorationMG2_T);
+		}
+		Deco("WarmupMG1", p.warmupDecorationMG1);
+		Deco("WarmupMG2", p.warmupDecorationMG2);
+		Deco("WarmupMG4", p.warmupDecorationMG4);
+	}
+}

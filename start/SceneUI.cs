@@ -1,0 +1,88 @@
+// The scene's UI: the canvas with UIManager, a group object for each screen it switches, and, in
+// each group, the objects, texts and images its fields name, built from the fields themselves.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+internal static partial class Scene
+{
+	internal static UIManager ui;
+	internal static Canvas canvas;
+
+	// Which screen group a UIManager field belongs to, by the start of its name.
+	static readonly string[][] groupOfPrefix = {
+		new[] { "shopSingleUse", "groupShopSingleUse" }, new[] { "shopPowerups", "groupShopPowerups" },
+		new[] { "shopHats", "groupShopHats" }, new[] { "shopSuperpowers", "groupShopSuperpowers" },
+		new[] { "shopCoins", "groupShopCoins" }, new[] { "shopMain", "groupShopMain" }, new[] { "shop", "groupShopCommon" },
+		new[] { "main", "groupMain" }, new[] { "inGame", "groupInGame" }, new[] { "ingame", "groupInGame" },
+		new[] { "powerupStatus", "groupInGame" }, new[] { "fbspot", "groupInGame" }, new[] { "dead", "groupDead" },
+		new[] { "pause", "groupPause" }, new[] { "countdown", "groupCountdown" }, new[] { "endLevel", "groupEndLevel" },
+		new[] { "endlevel", "groupEndLevel" }, new[] { "debug", "groupDebug" }, new[] { "textCurrentTrack", "groupDebug" },
+		new[] { "textLastTrack", "groupDebug" }, new[] { "options", "groupOptions" }, new[] { "practice", "groupPractice" },
+		new[] { "hook", "groupHook" }, new[] { "credits", "groupCredits" }, new[] { "missionsOverlay", "groupMissions" },
+		new[] { "missions", "groupMissions" }, new[] { "leaderboards", "groupLeaderboards" }, new[] { "dailyGift", "groupDailyGift" },
+		new[] { "appRater", "groupAppRater" }, new[] { "tutorialShop", "groupTutorial" }, new[] { "tutorialMask", "groupTutorial" },
+		new[] { "tutorialFrame", "groupTutorial" }, new[] { "tutorialButtonCopy", "groupTutorial" }, new[] { "tutorialHookRotate", "groupHook" },
+		new[] { "tutorial", "groupInGame" },
+	};
+
+	static void BuildUI()
+	{
+		GameObject cv = Make("Canvas", null);
+		cv.AddComponent<RectTransform>();
+		canvas = Add<Canvas>(cv);
+		// A portrait 16:9 screen, the layout the UI code is tuned for.
+		cv.GetComponent<RectTransform>().sizeDelta = new Vector2(720, 1280);
+		Add<EventSystem>(Make("EventSystem", null));
+		ui = Add<UIManager>(cv);
+		ui.canvasUI = canvas;
+		// The screen groups first, each with the components the code reaches through it.
+		FieldInfo[] fields = typeof(UIManager).GetFields(BindingFlags.Instance | BindingFlags.Public);
+		foreach (FieldInfo f in fields.Where(f => f.Name.StartsWith("group") && f.FieldType == typeof(GameObject))) {
+			GameObject g = Make(f.Name, cv.transform);
+			f.SetValue(ui, g);
+			g.SetActive(f.Name == "groupMain");
+		}
+		Add<ShopSingleUse>(ui.groupShopSingleUse);
+		Add<ShopPowerup>(ui.groupShopPowerups);
+		Add<ShopSuperpowers>(ui.groupShopSuperpowers);
+		// Then the plain objects, shortest names first, so that "inGamePositiveFeedbackText" lands in
+		// "inGamePositiveFeedback".
+		Dictionary<string, Transform> holders = new Dictionary<string, Transform>();
+		foreach (FieldInfo f in fields.Where(f => f.FieldType == typeof(GameObject) && f.GetValue(ui) == null).OrderBy(f => f.Name.Length)) {
+			GameObject g = Make(f.Name, UIParent(f.Name, holders, cv.transform));
+			f.SetValue(ui, g);
+			holders[f.Name] = g.transform;
+		}
+		foreach (string n in new[] { "endLevelGroupOffer", "endLevelGroupNoOffer", "endLevelGroupWorld" }) {
+			Parts(Add<ShopOffer>(holders[n].gameObject), holders[n]);
+		}
+		Parts(ui, cv.transform, n => UIParent(n, holders, cv.transform));
+		// Shop rows hold a level toggle, which the shop code finds in their children.
+		foreach (RectTransform item in ui.shopSingleUseItems.Concat(ui.shopPowerupsItems)) {
+			Add<Toggle>(Make(item.name + "Toggle", item));
+		}
+		foreach (Component c in new Component[] { ui.groupShopSingleUse.GetComponent<ShopSingleUse>(), ui.groupShopPowerups.GetComponent<ShopPowerup>(), ui.groupShopSuperpowers.GetComponent<ShopSuperpowers>() }) {
+			Parts(c, c.transform);
+		}
+	}
+
+	static Transform UIParent(string field, Dictionary<string, Transform> holders, Transform root)
+	{
+		string best = holders.Keys.Where(k => field.Length > k.Length && field.StartsWith(k)).OrderByDescending(k => k.Length).FirstOrDefault();
+		if (best != null) {
+			return holders[best];
+		}
+		foreach (string[] pg in groupOfPrefix) {
+			if (field.StartsWith(pg[0])) {
+				return ((GameObject)typeof(UIManager).GetField(pg[1]).GetValue(ui)).transform;
+			}
+		}
+		return root;
+	}
+}
