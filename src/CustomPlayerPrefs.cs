@@ -17,7 +17,7 @@ public static class CustomPlayerPrefs {
 
 	const string fileName = "savegame.txt";
 	const string encryptedHeader = "#encrypted";
-	const string secret = "RidiculousTriathlon";
+	const string secret = "triathlon-save";
 
 	static Hashtable hashtable;
 	static bool useEncryption = false;

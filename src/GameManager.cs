@@ -533,7 +533,9 @@ public class GameManager : MonoBehaviour {
 	}
 
 	IEnumerator CountdownAndStart(){
-		yield return StartCoroutine(Countdown());
+		IEnumerator countdown = Countdown();
+		while (countdown.MoveNext())
+			yield return countdown.Current;
 		StartGame(true);
 	}
 
@@ -838,6 +840,11 @@ public class GameManager : MonoBehaviour {
 		controlBlocked = false;
 		IsGravityActive = true;
 
+		// Playing first: the revived players start blinking only while playing.
+		isPaused = false;
+		Time.timeScale = 1f;
+		currentGameState = gameState.PLAYING;
+
 		currentMinigameManager.ReviveGame();
 		if (currentMinigameType == minigameType.MINIGAME04)
 			minigame04Manager.isIntroPlaying = false;
@@ -846,10 +853,6 @@ public class GameManager : MonoBehaviour {
 		SmoothCamera.lookAt = false;
 		SmoothCamera.stop = false;
 		SmoothCamera.SetMode((SmoothCamera.mode)currentMinigameType);
-
-		isPaused = false;
-		Time.timeScale = 1f;
-		currentGameState = gameState.PLAYING;
 
 		AudioManager.Instance.PlayClip(AudioManager.Instance.revive, false, AudioManager.soundType.SFX, true);
 		AudioManager.Instance.PlayMainMusicQueued();
@@ -879,7 +882,9 @@ public class GameManager : MonoBehaviour {
 	}
 
 	IEnumerator BombBoost(){
-		yield return StartCoroutine(Fly(bombBoostDuration, false));
+		IEnumerator fly = Fly(bombBoostDuration, false);
+		while (fly.MoveNext())
+			yield return fly.Current;
 
 		isBombBoostActive = false;
 		if (!ForcedInvincibility)
@@ -1231,7 +1236,9 @@ public class GameManager : MonoBehaviour {
 			duration = initialBoostDistance / (BaseGameSpeed + boostSpeed);
 
 		PlayBoostSound();
-		yield return StartCoroutine(Fly(duration, withCoins));
+		IEnumerator fly = Fly(duration, withCoins);
+		while (fly.MoveNext())
+			yield return fly.Current;
 
 		EndBoost();
 	}
@@ -1598,7 +1605,9 @@ public class GameManager : MonoBehaviour {
 		UIManager.instance.ShowInGame();
 		UIManager.instance.groupCountdown.SetActive(true);
 
-		yield return StartCoroutine(Countdown());
+		IEnumerator countdown = Countdown();
+		while (countdown.MoveNext())
+			yield return countdown.Current;
 		isChangingWorld = false;
 		Run();
 		PlayRun();

@@ -62,7 +62,21 @@ internal static partial class Scene
 		foreach (string n in new[] { "endLevelGroupOffer", "endLevelGroupNoOffer", "endLevelGroupWorld" }) {
 			Parts(Add<ShopOffer>(holders[n].gameObject), holders[n]);
 		}
+		// What the UI code finds on its objects.
+		Parts(Add<FacebookFriendUI>(ui.endLevelWrapperFriend), ui.endLevelWrapperFriend.transform);
+		Parts(Add<FacebookFriendUI>(ui.endLevelWrapperConnecting), ui.endLevelWrapperConnecting.transform);
+		States(ui.missionAccomplishedGroup, "MissionAccomplishedIdle:1", "Show:3");
 		Parts(ui, cv.transform, n => UIParent(n, holders, cv.transform));
+		Add<Button>(ui.shopBackgroundCoins.gameObject);
+		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
+		States(ui.tutorialHand, "IDLE:1");
+		// Popups, banners, hints and row templates start hidden; the UI code shows them.
+		foreach (FieldInfo f in fields.Where(f => !f.Name.StartsWith("group") && hiddenAtStart.IsMatch(f.Name))) {
+			object v = f.GetValue(ui);
+			foreach (object o in v is Array ? (IEnumerable<object>)(Array)v : new[] { v }) {
+				(o as GameObject ?? (o as Component)?.gameObject)?.SetActive(false);
+			}
+		}
 		// Shop rows hold a level toggle, which the shop code finds in their children.
 		foreach (RectTransform item in ui.shopSingleUseItems.Concat(ui.shopPowerupsItems)) {
 			Add<Toggle>(Make(item.name + "Toggle", item));
@@ -72,9 +86,14 @@ internal static partial class Scene
 		}
 	}
 
+	static readonly System.Text.RegularExpressions.Regex hiddenAtStart = new System.Text.RegularExpressions.Regex(
+		"Popup|Group|Wrapper|Overlay|^tutorial(Shadow|Image|Hand|Text)|PositiveFeedback$|MultiplierCoins$|SwitchMultiplier$|SingleUseIntro$|MedallionUsed$|SingleUseItems$");
+
 	static Transform UIParent(string field, Dictionary<string, Transform> holders, Transform root)
 	{
-		string best = holders.Keys.Where(k => field.Length > k.Length && field.StartsWith(k)).OrderByDescending(k => k.Length).FirstOrDefault();
+		// "inGamePositiveFeedbackText" goes in "inGamePositiveFeedback", "fbspotRecord" in "fbspotGroup".
+		string best = holders.Keys.Where(k => field.Length > k.Length && (field.StartsWith(k) || k.EndsWith("Group") && field.StartsWith(k.Substring(0, k.Length - 5))) && !k.StartsWith("group"))
+			.OrderByDescending(k => k.Length).FirstOrDefault();
 		if (best != null) {
 			return holders[best];
 		}

@@ -136,6 +136,7 @@ namespace UnityEngine
 		// SendMessage: every MonoBehaviour on the object with a matching method, disabled ones too.
 		internal static bool Send(GameObject g, string name, object value){
 			bool any = false;
+			if (!g.activeInHierarchy) return false; // messages are not sent to inactive objects
 			foreach (Component c in g.components.ToArray()){
 				MonoBehaviour b = c as MonoBehaviour;
 				if (b == null) continue;
