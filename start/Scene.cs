@@ -26,6 +26,7 @@ internal static partial class Scene
 		prefabs.Clear();
 		EngineHost.Reset();
 		Application.persistentDataPath = saveFolder;
+		CustomPlayerPrefs.Reset();
 		LayerMask.names[PlayerLayer] = "Player";
 		LayerMask.names[TrackLayer] = "Track";
 		LayerMask.names[ObstacleLayer] = "Obstacle";
