@@ -18,6 +18,15 @@ internal class Play
 		EngineHost.Run(1f);
 	}
 
+	/// <summary>A save folder made by hand: lines of "key type value" (type i, l, f, b or s), as the game's save file holds them.</summary>
+	public static string SaveWith(params string[] lines)
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "triathlon-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		File.WriteAllLines(Path.Combine(folder, "savegame.txt"), Array.ConvertAll(lines, l => string.Join("\t", l.Split(new[] { ' ' }, 3))));
+		return folder;
+	}
+
 	/// <summary>Runs the commands and returns what they printed.</summary>
 	public string Run(params string[] lines)
 	{
