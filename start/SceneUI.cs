@@ -84,10 +84,17 @@ internal static partial class Scene
 		foreach (Component c in new Component[] { ui.groupShopSingleUse.GetComponent<ShopSingleUse>(), ui.groupShopPowerups.GetComponent<ShopPowerup>(), ui.groupShopSuperpowers.GetComponent<ShopSuperpowers>() }) {
 			Parts(c, c.transform);
 		}
+		// A shop row's price sits in its price group and its label on its buy button; the check starts hidden.
+		foreach (ShopItemInfo r in cv.GetComponentsInChildren<ShopItemInfo>(true)) {
+			r.priceCurrency.transform.parent = r.priceGroup.transform;
+			r.priceValue.transform.parent = r.priceGroup.transform;
+			r.buyText.transform.parent = r.buyButton.transform;
+			r.check.SetActive(false);
+		}
 	}
 
 	static readonly System.Text.RegularExpressions.Regex hiddenAtStart = new System.Text.RegularExpressions.Regex(
-		"Popup|Group|Wrapper|Overlay|^tutorial(Shadow|Image|Hand|Text)|PositiveFeedback$|MultiplierCoins$|SwitchMultiplier$|SingleUseIntro$|MedallionUsed$|SingleUseItems$");
+		"Popup|Group|Wrapper|Overlay|^tutorial(Shadow|Image|Hand|Text)|PositiveFeedback$|MultiplierCoins$|SwitchMultiplier$|SingleUseIntro$|MedallionUsed$|inGameSingleUseItems$");
 
 	static Transform UIParent(string field, Dictionary<string, Transform> holders, Transform root)
 	{
