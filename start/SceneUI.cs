@@ -91,6 +91,10 @@ internal static partial class Scene
 			r.buyText.transform.parent = r.buyButton.transform;
 			r.check.SetActive(false);
 		}
+		ui.shopHatsTextButtonBuy.transform.parent = ui.shopHatsButtonBuy.transform;
+		ui.shopCoinsCoinsVideoAmount.transform.parent = ui.shopCoinsWrapperVideo.transform;
+		ui.shopCoinsCoinsFBAmount.transform.parent = ui.shopCoinsWrapperFB.transform;
+		ui.shopCoinsCoinsTWAmount.transform.parent = ui.shopCoinsWrapperTW.transform;
 	}
 
 	static readonly System.Text.RegularExpressions.Regex hiddenAtStart = new System.Text.RegularExpressions.Regex(
@@ -99,7 +103,7 @@ internal static partial class Scene
 	static Transform UIParent(string field, Dictionary<string, Transform> holders, Transform root)
 	{
 		// "inGamePositiveFeedbackText" goes in "inGamePositiveFeedback", "fbspotRecord" in "fbspotGroup".
-		string best = holders.Keys.Where(k => field.Length > k.Length && (field.StartsWith(k) || k.EndsWith("Group") && field.StartsWith(k.Substring(0, k.Length - 5))) && !k.StartsWith("group"))
+		string best = holders.Keys.Where(k => field != k && (field.StartsWith(k) || k.EndsWith("Group") && field.StartsWith(k.Substring(0, k.Length - 5))) && !k.StartsWith("group"))
 			.OrderByDescending(k => k.Length).FirstOrDefault();
 		if (best != null) {
 			return holders[best];
