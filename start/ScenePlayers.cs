@@ -48,9 +48,12 @@ internal static partial class Scene
 		p.shadow = Make("Shadow", go.transform).transform;
 		p.shield = Make("Shield", go.transform, 0, 1, 0);
 		Add<MeshRenderer>(p.shield);
+		Add<IntermittentEffect>(p.shield);
 		p.magnet = Make("MagnetBackpack", go.transform, 0, 1, 0);
-		Add<MeshRenderer>(p.magnet);
-		Add<MeshRenderer>(Make("MagnetGlow", p.magnet.transform));
+		// The backpack blinks as the magnet runs out and is hidden when the blinking ends.
+		IntermittentEffect blink = Add<IntermittentEffect>(p.magnet);
+		blink.endingVisible = false;
+		blink.MRenderers = new[] { Add<MeshRenderer>(p.magnet), Add<MeshRenderer>(Make("MagnetGlow", p.magnet.transform)) };
 		GameObject cct = Make("CloseCallTrigger", go.transform, 0, 1, 2);
 		Box(cct, Vector3.zero, new Vector3(3, 2, 2), true);
 		Add<CloseCallTrigger>(cct);
@@ -98,7 +101,6 @@ internal static partial class Scene
 		a2.smartAnimator = bike.currentPassengerSmart.GetComponent<AnimatorController>();
 		a2.rosaAnimator = bike.currentPassengerPink.GetComponent<AnimatorController>();
 		mg2.players.Add(bike);
-		mg2.boost = PowerupPrefab("BoostMG2", Powerup.powerupType.BOOSTMG2, bike.transform);
 		mg2.initialBoost = PowerupPrefab("InitialBoostMG2", Powerup.powerupType.BOOSTMG2, mg2.transform);
 
 		// Swim: the diver, on the tide.
@@ -110,7 +112,6 @@ internal static partial class Scene
 		diver.currentCosmeticPrefab = Character("ModelDiver", diver.cosmeticParent);
 		a4.buzoAnimator = diver.currentCosmeticPrefab.GetComponent<AnimatorController>();
 		mg4.players.Add(diver);
-		mg4.boost = PowerupPrefab("BoostMG4", Powerup.powerupType.BOOSTMG4, diver.transform);
 		mg4.initialBoost = PowerupPrefab("InitialBoostMG4", Powerup.powerupType.BOOSTMG4, mg4.transform);
 
 		// The boost coin path, the magnet and the gesture reader.

@@ -27,6 +27,8 @@ internal static partial class Scene
 	static Powerup PowerupPrefab(string name, Powerup.powerupType type, Transform parent)
 	{
 		GameObject go = parent ? Make(name, parent, 0, 1, 0) : Prefab(name);
+		// A minigame's head start vehicle waits hidden until LaunchInitialBoost shows it.
+		go.SetActive(!parent);
 		Box(go, Vector3.zero, new Vector3(1.5f, 2, 1.5f), true);
 		Powerup p = Add<Powerup>(go);
 		p.currentPowerupType = type;

@@ -19,7 +19,7 @@ internal static partial class Scene
 		new[] { "shopSingleUse", "groupShopSingleUse" }, new[] { "shopPowerups", "groupShopPowerups" },
 		new[] { "shopHats", "groupShopHats" }, new[] { "shopSuperpowers", "groupShopSuperpowers" },
 		new[] { "shopCoins", "groupShopCoins" }, new[] { "shopMain", "groupShopMain" }, new[] { "shop", "groupShopCommon" },
-		new[] { "main", "groupMain" }, new[] { "inGame", "groupInGame" }, new[] { "ingame", "groupInGame" },
+		new[] { "main", "groupMain" }, new[] { "inGameSingleUse", "groupSingleUse" }, new[] { "inGame", "groupInGame" }, new[] { "ingame", "groupInGame" },
 		new[] { "powerupStatus", "groupInGame" }, new[] { "fbspot", "groupInGame" }, new[] { "dead", "groupDead" },
 		new[] { "pause", "groupPause" }, new[] { "countdown", "groupCountdown" }, new[] { "endLevel", "groupEndLevel" },
 		new[] { "endlevel", "groupEndLevel" }, new[] { "debug", "groupDebug" }, new[] { "textCurrentTrack", "groupDebug" },
@@ -87,7 +87,7 @@ internal static partial class Scene
 	}
 
 	static readonly System.Text.RegularExpressions.Regex hiddenAtStart = new System.Text.RegularExpressions.Regex(
-		"Popup|Group|Wrapper|Overlay|^tutorial(Shadow|Image|Hand|Text)|PositiveFeedback$|MultiplierCoins$|SwitchMultiplier$|SingleUseIntro$|MedallionUsed$|SingleUseItems$");
+		"Popup|Group|Wrapper|Overlay|^tutorial(Shadow|Image|Hand|Text)|PositiveFeedback$|MultiplierCoins$|SwitchMultiplier$|SingleUseIntro$|MedallionUsed$|SingleUseItems$|PowerupStatuses$");
 
 	static Transform UIParent(string field, Dictionary<string, Transform> holders, Transform root)
 	{
