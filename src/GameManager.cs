@@ -1469,10 +1469,9 @@ public class GameManager : MonoBehaviour {
 		Invincibility = true;
 	}
 
+	// Stays subscribed: every blinking player raises the end event, and callers subscribe once (-= then +=).
 	public void FinishPlayerIntermittence(){
 		Invincibility = false;
-		IntermittentEffect.OnStartIntermittence -= BeginPlayerIntermittence;
-		IntermittentEffect.OnEndIntermittence -= FinishPlayerIntermittence;
 	}
 
 	/// <summary>
