@@ -145,12 +145,12 @@ public class Issue10Tests
 		SingleUseItem[] items = UIManager.instance.inGameSingleUseItems;
 		string s = p.Run("press UIManager.Play", "show");
 		Assert.Equal(3, s.Split("inventoryText: 1").Length - 1);
-		// The super head start (second button): 1000 m of flight, 200 m of the partial score.
-		items[1].Use();
+		// The head start (first button): 500 m of flight for 150 m of the partial score; the super one leaves.
+		p.Run("press SingleUseItem.Use");
 		Assert.True(gm.isInitialBoostActive);
-		Assert.Equal(-200f, gm.PartialScore);
-		Assert.Equal(0, ShopManager.instance.SuperBoostCount);
-		Assert.Equal(1, ShopManager.instance.BoostCount);
+		Assert.Equal(-150f, gm.PartialScore);
+		Assert.Equal(0, ShopManager.instance.BoostCount);
+		Assert.Equal(1, ShopManager.instance.SuperBoostCount);
 		items[2].Use();
 		Assert.True(gm.IsCoinsx2Active);
 		Assert.Equal(0, ShopManager.instance.DoubleCoinsCount);
