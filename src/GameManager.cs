@@ -490,6 +490,7 @@ public class GameManager : MonoBehaviour {
 		if (newGame){
 			currentDiamondRevivesLeft = diamondRevivesPerGame;
 			currentRevivesLeft = revivesPerGame;
+			isCoinsx2Active = false;
 		}
 
 		EndPowerups();
@@ -1346,7 +1347,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Stops every running powerup, as at the start of a run or at a death.
+	/// Stops every running powerup, as at the start of a run or at a death. Double coins lasts the run.
 	/// </summary>
 	void EndPowerups(){
 		StopCoroutine("PowerupBoost");
@@ -1361,7 +1362,6 @@ public class GameManager : MonoBehaviour {
 		isTemporaryShieldActive = false;
 		IsFullShieldActive = false;
 		isCoinsx2PowerupActive = false;
-		isCoinsx2Active = false;
 		IsMagnetActive = false;
 		magnetIntermittence = false;
 		if (magnet)
@@ -1369,7 +1369,7 @@ public class GameManager : MonoBehaviour {
 		if (coinPath && coinPath.mTransform)
 			coinPath.Destroy();
 		if (levelManager)
-			levelManager.SwapCoins(false);
+			levelManager.SwapCoins(isCoinsx2Active);
 		if (!ForcedInvincibility)
 			Physics.IgnoreLayerCollision(8, 11, false);
 	}

@@ -161,6 +161,7 @@ public class Issue10Tests
 		p.Run("press SingleUseItem.Use");
 		Assert.Equal(GameManager.gameState.PLAYING, gm.currentGameState);
 		Assert.Equal(0, ShopManager.instance.ReviveCount);
+		Assert.True(gm.IsCoinsx2Active);
 		// Dead again: only the bomb is left; it clears the way.
 		s = p.Run("wait 4", "press PlayerController.Kill WALL", "wait 3", "show");
 		Assert.Equal(1, s.Split("inventoryText: 1").Length - 1);
