@@ -17,12 +17,14 @@ public class Issue10Tests
 		return UIManager.instance.inGamePowerupStatuses.FirstOrDefault(s => s.isActive && s.type == t && s.gameObject.activeInHierarchy);
 	}
 
-	// Runs the game until the condition holds (at most 10 seconds).
-	static void Until(Play p, System.Func<bool> f)
+	// Runs the game until the condition holds (at most 10 seconds); what it printed.
+	static string Until(Play p, System.Func<bool> f)
 	{
+		string s = "";
 		for (int i = 0; i < 50 && !f(); i++) {
-			p.Run("wait 0.2");
+			s += p.Run("wait 0.2");
 		}
+		return s;
 	}
 
 	static string Waits(Play p, int n, float s)
@@ -107,12 +109,16 @@ public class Issue10Tests
 	{
 		Play p = Start("tempShieldProc f 1");
 		GameManager gm = GameManager.SharedInstance();
-		p.Run("press UIManager.Play");
-		Until(p, () => gm.IsTemporaryShieldActive);
+		GameObject shield = gm.minigame01Manager.players[0].shield;
+		string s = p.Run("press UIManager.Play") + Until(p, () => gm.IsTemporaryShieldActive);
 		Assert.NotNull(Bar(Powerup.powerupType.SHIELD));
-		Assert.Contains("Lucky you", p.Run("press PlayerController.Kill WALL", "show"));
+		Assert.True(shield.GetComponent<MeshRenderer>().enabled);
+		s += p.Run("press PlayerController.Kill WALL", "show");
+		Assert.Contains("Lucky you", s);
 		Assert.False(gm.IsTemporaryShieldActive);
 		Assert.Null(Bar(Powerup.powerupType.SHIELD));
+		Assert.False(shield.GetComponent<MeshRenderer>().enabled);
+		Assert.DoesNotContain("error:", s);
 		Assert.Equal(GameManager.gameState.PLAYING, gm.currentGameState);
 		// The next hit, once the blinking is over, kills.
 		p.Run("wait 3.5", "press PlayerController.Kill WALL");
