@@ -35,9 +35,11 @@ public class Issue10Tests
 	[Fact]
 	public void CoinsAndADiamondArePickedAndKeptAtTheEndOfTheRun()
 	{
-		Play p = Start();
+		// A sure magnet, but not bought: none shows.
+		Play p = Start("magnetProc f 1");
 		GameManager gm = GameManager.SharedInstance();
 		string s = p.Run("press UIManager.Play") + Waits(p, 9, 1);
+		Assert.DoesNotContain(gm.poolManagerItems.powerups, x => x.currentPowerupType == Powerup.powerupType.MAGNET && x.gameObject.activeSelf);
 		Assert.Contains("It's so shiny", s);
 		Assert.Equal(1, gm.TotalDiamonds);
 		Assert.True(gm.TotalCoins > 5);
