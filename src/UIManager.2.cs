@@ -189,7 +189,9 @@ public partial class UIManager : MonoBehaviour {
 
     public void SkipReviveBar()
     {
-
+        // A tap on the dead screen moves the bar and the revive timer one second ahead.
+        secondsSkipped += 1f;
+        GameManager.SharedInstance().curTimeToRevive -= 1f;
     }
 
 	/// <summary>

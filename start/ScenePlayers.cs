@@ -70,16 +70,16 @@ internal static partial class Scene
 	static void BuildPlayers()
 	{
 		Powerup.powerupType MAG = Powerup.powerupType.MAGNET, SH = Powerup.powerupType.SHIELD, X2 = Powerup.powerupType.COINSX2;
-		// Run: three runners, left to right.
+		// Run: three runners, left to right, each in the lane PlayerController.RevivePlayer puts it back in.
 		Minigame01Manager mg1 = Minigame<Minigame01Manager>("Minigame01", MAG, SH, X2, Powerup.powerupType.BOOSTMG1);
 		MG01AnimController a1 = Add<MG01AnimController>(mg1.gameObject);
-		PC.character[] runners = { PC.character.PIERNAS, PC.character.SMART, PC.character.ROSA };
+		PC.character[] runners = { PC.character.PIERNAS, PC.character.ROSA, PC.character.SMART };
 		PC.lane[] lanes = { PC.lane.LEFT, PC.lane.MIDDLE, PC.lane.RIGHT };
 		for (int i = 0; i < 3; i++) {
 			PC p = Player("Runner" + runners[i], mg1.transform, runners[i], lanes[i]);
 			p.currentCosmeticPrefab = Character("Model" + runners[i], p.cosmeticParent);
 			AnimatorController ac = p.currentCosmeticPrefab.GetComponent<AnimatorController>();
-			if (i == 0) a1.piernasAnimator = ac; else if (i == 1) a1.smartAnimator = ac; else a1.rosaAnimator = ac;
+			if (i == 0) a1.piernasAnimator = ac; else if (i == 1) a1.rosaAnimator = ac; else a1.smartAnimator = ac;
 			mg1.players.Add(p);
 		}
 		mg1.initialBoost = PowerupPrefab("InitialBoostMG1", Powerup.powerupType.BOOSTMG1, mg1.transform);
@@ -144,7 +144,7 @@ internal static partial class Scene
 		Add<AnimatorController>(court);
 		sc.particleRef = pr;
 		sc.camValues = new List<CameraValues>();
-		PC run = Find("RunnerSMART").GetComponent<PC>(), bike = Find("Bike").GetComponent<PC>(), diver = Find("Diver").GetComponent<PC>();
+		PC run = Find("RunnerROSA").GetComponent<PC>(), bike = Find("Bike").GetComponent<PC>(), diver = Find("Diver").GetComponent<PC>();
 		foreach (SmoothCamera.mode m in Enum.GetValues(typeof(SmoothCamera.mode))) {
 			string n = m.ToString();
 			PC target = n.Contains("MG02") || n == "MINIGAME02" ? bike : n.Contains("04") || n.Contains("MG4") || n == "DIVE" ? diver : run;
