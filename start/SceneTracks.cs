@@ -104,13 +104,14 @@ internal static partial class Scene
 			t.hasDiamonds = true;
 			Make("Spot", Make("DiamondSpots", go.transform).transform, 0, 1, TrackLength * 0.75f);
 		}
-		// An obstacle in the middle lane of a run track; a hole across a bike track.
+		// An obstacle in the middle lane of a run track, close enough to the side lanes for a close call;
+		// a hole across a bike track.
 		if (content == Track.trackContent.OBSTACLE || content == Track.trackContent.HOLE) {
 			bool hole = content == Track.trackContent.HOLE;
 			GameObject ob = Make(hole ? "Hole" : "Obstacle", Make("Obstacles", go.transform).transform, 0, 0, TrackLength * 0.9f);
 			ob.tag = "Obstacle";
 			ob.layer = ObstacleLayer;
-			Box(ob, new Vector3(0, hole ? -0.5f : 1, 0), hole ? new Vector3(30, 1.2f, 4) : new Vector3(2, 2, 1), hole);
+			Box(ob, new Vector3(0, hole ? -0.5f : 1, 0), hole ? new Vector3(30, 1.2f, 4) : new Vector3(3.5f, 2, 1), hole);
 			Obstacle o = Add<Obstacle>(ob);
 			o.type = hole ? Obstacle.obstacleType.HOLE : Obstacle.obstacleType.REGULAR_OBSTACLE;
 			o.obsName = hole ? Obstacle.obstacleName.HOLE : Obstacle.obstacleName.PIEDRA;
