@@ -66,6 +66,7 @@ internal static partial class Scene
 		Parts(Add<FacebookFriendUI>(ui.endLevelWrapperFriend), ui.endLevelWrapperFriend.transform);
 		Parts(Add<FacebookFriendUI>(ui.endLevelWrapperConnecting), ui.endLevelWrapperConnecting.transform);
 		States(ui.missionAccomplishedGroup, "MissionAccomplishedIdle:1", "Show:3");
+		States(ui.missionsMultiplier, "Idle:1", "Increment:1");
 		Parts(ui, cv.transform, n => UIParent(n, holders, cv.transform));
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);

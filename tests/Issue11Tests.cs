@@ -107,4 +107,118 @@ public class Issue11RunEndTests
 		Assert.Contains("screen: endLevel", s);
 		Assert.DoesNotContain("error:", s);
 	}
+
+	[Fact]
+	public void TheResultsScreenSavesThenRestartsOrExits()
+	{
+		Play p = Player(2, "maxScore f 50", "totalCoins i 100");
+		p.Run("press UIManager.Play");
+		string s = Until(p, UIManager.UIGroup.endLevel);
+		string score = Util.FormatScore(GM.singleScore, true);
+		Assert.Contains("endlevelTextScore: " + score, s);
+		Assert.Contains("endlevelTextRecord: Record: " + score, s);
+		// A new record: the share card.
+		Assert.True(UIManager.instance.endLevelGroupShare.activeSelf);
+		string save = File.ReadAllText(Path.Combine(p.save, "savegame.txt"));
+		Assert.Contains("totalGamesPlayed\ti\t1\n", save);
+		Assert.Contains("totalCoins\ti\t" + GM.TotalCoins + "\n", save);
+		Assert.Contains("totalDiamonds\ti\t" + GM.TotalDiamonds + "\n", save);
+		Assert.True(GM.TotalCoins > 100);
+
+		s = p.Run("press UIManager.Restart", "wait 4", "show");
+		Assert.Contains("screen: inGame", s);
+		Assert.Equal(GameManager.gameState.PLAYING, GM.currentGameState);
+		Assert.InRange(GM.singleScore, 1, 50);
+		Until(p, UIManager.UIGroup.endLevel);
+		s = p.Run("press UIManager.Exit", "show");
+		Assert.Contains("screen: main", s);
+		Assert.DoesNotContain("error:", s);
+	}
+
+	[Fact]
+	public void TheResultsScreenShowsOneOfferOrTheShareCardAndNoOfferAfterANewRecord()
+	{
+		Play p = Player(0);
+		UIManager ui = UIManager.instance;
+		MethodInfo show = typeof(UIManager).GetMethod("ShowEndLevel", BindingFlags.Instance | BindingFlags.NonPublic);
+		MethodInfo hide = typeof(UIManager).GetMethod("HideEndLevel", BindingFlags.Instance | BindingFlags.NonPublic);
+		GameObject[] groups = { ui.endLevelGroupShare, ui.endLevelGroupOffer, ui.endLevelGroupNoOffer, ui.endLevelGroupWorld };
+		Random.Seed(11);
+		int offers = 0;
+		for (int i = 0; i < 42; i++) {
+			GM.newRecordUIShown = i >= 21;
+			ui.currentUI = UIManager.UIGroup.main;
+			hide.Invoke(ui, null);
+			show.Invoke(ui, null);
+			Assert.Equal(1, System.Array.FindAll(groups, g => g.activeSelf).Length);
+			if (!ui.endLevelGroupShare.activeSelf) {
+				Assert.False(GM.newRecordUIShown);
+				offers++;
+			}
+		}
+		Assert.InRange(offers, 3, 18);
+	}
+
+	[Fact]
+	public void PauseStopsTimeShowsMissionsTogglesSoundAndResumesAfterACountdown()
+	{
+		Play p = Player(0);
+		UIManager ui = UIManager.instance;
+		string s = p.Run("press UIManager.Play", "wait 3", "press UIManager.ShowPause", "show");
+		Assert.Contains("screen: pause", s);
+		Assert.Equal(3, s.Split("textName: ").Length - 1);
+		Assert.Equal(0f, Time.timeScale);
+		float score = GM.singleScore;
+		p.Run("wait 2", "press UIManager.ActivateOrDeactivateMusic", "press UIManager.ActivateOrDeactivateFx");
+		Assert.Equal(score, GM.singleScore);
+		AudioSource[] music = (AudioSource[])typeof(AudioManager).GetField("musicSourceChannels", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AudioManager.Instance);
+		Assert.False(SettingsManager.instance.isMusicActive);
+		Assert.False(SettingsManager.instance.isSFXActive);
+		Assert.Equal(0f, music[0].volume);
+		Assert.Same(ui.pauseImageMusicOff, ui.pauseImageMusic.sprite);
+		Assert.Same(ui.pauseImageFxOff, ui.pauseImageFx.sprite);
+		p.Run("press UIManager.ActivateOrDeactivateMusic");
+		Assert.Equal(AudioManager.Instance.musicDefaultVolume, music[0].volume);
+		Assert.Same(ui.pauseImageMusicOn, ui.pauseImageMusic.sprite);
+
+		s = p.Run("press UIManager.Resume", "show", "wait 2");
+		Assert.Contains("countdownTextCountdown: 3", s);
+		Assert.Equal(score, GM.singleScore);
+		p.Run("wait 1.5");
+		Assert.Equal(GameManager.gameState.PLAYING, GM.currentGameState);
+		Assert.True(GM.singleScore > score);
+	}
+
+	[Fact]
+	public void TheBackKeyOnEachScreen()
+	{
+		Play p = Player(0);
+		UIManager ui = UIManager.instance;
+		// Language goes back to the options, and the options to the main menu.
+		p.Run("press UIManager.ShowOptions", "press UIManager.ShowLangOptions", "key Escape");
+		Assert.Equal(UIManager.UIGroup.options, ui.currentUI);
+		Assert.True(ui.groupOptions.activeSelf);
+		Assert.False(ui.groupLanguage.activeSelf);
+		p.Run("key Escape");
+		Assert.Equal(UIManager.UIGroup.main, ui.currentUI);
+		foreach (string screen in new[] { "ShowShopWithAnimation true", "ShowPractice", "OpenLeaderboards", "ShowLeaderboards" }) {
+			p.Run("press UIManager." + screen, "key Escape");
+			Assert.Equal(UIManager.UIGroup.main, ui.currentUI);
+		}
+		Assert.False(Application.quitRequested);
+
+		// In a run: pause, resume, nothing on the dead screen, the main menu from the results.
+		p.Run("press UIManager.Play", "wait 3", "key Escape");
+		Assert.Equal(UIManager.UIGroup.pause, ui.currentUI);
+		p.Run("key Escape");
+		Assert.Equal(UIManager.UIGroup.inGame, ui.currentUI);
+		Until(p, UIManager.UIGroup.dead);
+		p.Run("key Escape");
+		Assert.Equal(UIManager.UIGroup.dead, ui.currentUI);
+		Until(p, UIManager.UIGroup.endLevel);
+		string s = p.Run("key Escape", "show", "key Escape");
+		Assert.Contains("screen: main", s);
+		Assert.Contains("* Application quit", s);
+		Assert.DoesNotContain("error:", s);
+	}
 }
