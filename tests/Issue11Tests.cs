@@ -42,6 +42,19 @@ public class Issue11RunEndTests
 	}
 
 	[Fact]
+	public void AHoleEndsABikeRun()
+	{
+		Play p = Player(5, "firstMinigameEver i 1", "currentMinigame i 1");
+		p.Run("press UIManager.Play");
+		string s = Until(p, UIManager.UIGroup.dead);
+		Assert.Equal(GameManager.minigameType.MINIGAME02, GM.currentMinigameType);
+		Assert.Equal("Hole", GM.deathObstacle.name);
+		Assert.True(MG02AnimController.Instance.biciAnimator.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("DEATH_HOLE"));
+		Assert.Contains("deadTextReviveCost: x1", s);
+		Assert.DoesNotContain("error:", s);
+	}
+
+	[Fact]
 	public void NoDeathBelowScoreFiveNorThroughAShieldAndADodgeIsACloseCall()
 	{
 		Play p = Player(5);
@@ -96,6 +109,7 @@ public class Issue11RunEndTests
 		GM.TotalDiamonds = 0;
 		string s = p.Run("press UIManager.Revive", "show");
 		Assert.Contains("screen: noDiamonds", s);
+		Assert.True(UIManager.instance.deadButtonReviveVideo.gameObject.activeSelf);
 		s = p.Run("key Escape", "press UIManager.ReviveAd", "show");
 		Assert.Contains("* Ads: rewarded video for revive", s);
 		Assert.Contains("screen: inGame", s);
@@ -103,7 +117,7 @@ public class Issue11RunEndTests
 		Assert.True(GM.minigame01Manager.players[1].isAlive);
 		// Dead again: three taps skip three of the bar's four seconds.
 		Assert.Contains("screen: dead", Until(p, UIManager.UIGroup.dead));
-		s = p.Run("press UIManager.SkipReviveBar", "press UIManager.SkipReviveBar", "press UIManager.SkipReviveBar", "wait 0.6", "show");
+		s = p.Run("press UIManager.SkipReviveBar", "press UIManager.SkipReviveBar", "press UIManager.SkipReviveBar", "wait 1", "show");
 		Assert.Contains("screen: endLevel", s);
 		Assert.DoesNotContain("error:", s);
 	}
