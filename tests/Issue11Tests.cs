@@ -110,7 +110,9 @@ public class Issue11RunEndTests
 		string s = p.Run("press UIManager.Revive", "show");
 		Assert.Contains("screen: noDiamonds", s);
 		Assert.True(UIManager.instance.deadButtonReviveVideo.gameObject.activeSelf);
-		s = p.Run("key Escape", "press UIManager.ReviveAd", "show");
+		p.Run("key Escape");
+		Assert.Equal(UIManager.UIGroup.dead, UIManager.instance.currentUI);
+		s = p.Run("press UIManager.ReviveAd", "show");
 		Assert.Contains("* Ads: rewarded video for revive", s);
 		Assert.Contains("screen: inGame", s);
 		Assert.Contains("countdownTextCountdown: 3", s);
