@@ -104,9 +104,9 @@ internal static partial class Scene
 			t.hasDiamonds = true;
 			Make("Spot", Make("DiamondSpots", go.transform).transform, 0, 1, TrackLength * 0.75f);
 		}
-		// An obstacle in the middle lane of a run track, close enough to the side lanes for a close call;
-		// a hole across a bike track.
-		if (content == Track.trackContent.OBSTACLE || content == Track.trackContent.HOLE) {
+		// On the straight run and bike tracks: an obstacle in the middle lane, close enough to the side
+		// lanes for a close call, or a hole across the track.
+		if ((content == Track.trackContent.OBSTACLE || content == Track.trackContent.HOLE) && special == Track.trackSpecial.STRAIGHT && diff != Track.trackDifficulty.TUTORIAL) {
 			bool hole = content == Track.trackContent.HOLE;
 			GameObject ob = Make(hole ? "Hole" : "Obstacle", Make("Obstacles", go.transform).transform, 0, 0, TrackLength * 0.9f);
 			ob.tag = "Obstacle";

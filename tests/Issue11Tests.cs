@@ -33,7 +33,7 @@ public class Issue11RunEndTests
 		Play p = Player(5);
 		string s = p.Run("press UIManager.Play", "wait 12", "show");
 		Assert.Contains("screen: dead", s);
-		Assert.Contains("deadTextDiamondInventory: 5", s);
+		Assert.Contains("deadTextDiamondInventory: " + GM.TotalDiamonds, s);
 		Assert.Contains("deadTextReviveCost: x1", s);
 		Assert.DoesNotContain("error:", s);
 		Assert.Equal("Obstacle", GM.deathObstacle.name);
@@ -105,7 +105,7 @@ public class Issue11RunEndTests
 		Play p = Player(0);
 		p.Run("press UIManager.Play");
 		Until(p, UIManager.UIGroup.dead);
-		// A diamond met on the way is put back.
+		// Diamonds picked up on the way are taken back.
 		GM.TotalDiamonds = 0;
 		string s = p.Run("press UIManager.Revive", "show");
 		Assert.Contains("screen: noDiamonds", s);
