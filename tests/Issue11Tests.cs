@@ -36,6 +36,8 @@ public class Issue11RunEndTests
 		Assert.Contains("deadTextDiamondInventory: " + GM.TotalDiamonds, s);
 		Assert.Contains("deadTextReviveCost: x1", s);
 		Assert.DoesNotContain("error:", s);
+		// The revive bar runs down from 425.
+		Assert.InRange(UIManager.instance.deadLoadingBlackBar.GetComponent<RectTransform>().anchoredPosition.x, 1f, 424f);
 		Assert.Equal("Obstacle", GM.deathObstacle.name);
 		Assert.False(GM.minigame01Manager.players[1].isAlive);
 		Assert.Equal(GameManager.gameState.DEAD, GM.currentGameState);
