@@ -19,6 +19,8 @@ internal static partial class Scene
 	{
 		GameObject go = Make(name, parent, x, 0.5f, z);
 		go.tag = "HookPrize";
+		// The claw's raycast finds prizes on layer 18.
+		go.layer = PrizeFloorLayer;
 		Box(go, Vector3.zero, new Vector3(0.2f, 0.2f, 0.2f), false);
 		Add<Rigidbody>(go);
 		Add<MeshRenderer>(go);
@@ -29,42 +31,66 @@ internal static partial class Scene
 
 	static void BuildHook()
 	{
-		// The claw machine stands apart from the course, with its own camera.
+		// The claw machine stands apart from the course, with its own camera looking at its front
+		// (-z): the joystick in the middle of the screen, the button on its right third.
 		GameObject go = Make("HookMachine", null, 1000, 0, 0);
 		HookManager hm = Add<HookManager>(go);
+		// The claw's bounds are world x and z: those of the machine where it stands.
+		hm.limits = new Vector4(1000.4f, 999.6f, 0.4f, -0.4f);
 		hm.cam = Add<Camera>(Make("HookCamera", go.transform, 0, 1.5f, -2));
 		hm.background = Make("Background", go.transform);
+		// The prizes lie on a floor whose top is at y 0.9; the claw hangs at y 2 and moves down its
+		// local -z (the model's axes).
 		GameObject floor = Make("Floor", go.transform);
-		floor.layer = PrizeFloorLayer;
-		Box(floor, new Vector3(0, -0.5f, 0), new Vector3(2, 1, 2), false);
-		hm.joystickRef = Make("JoystickRef", go.transform).transform;
+		Box(floor, new Vector3(0, 0.4f, 0), new Vector3(1.2f, 1, 1.2f), false);
+		hm.joystickRef = Make("JoystickRef", go.transform, 0, 1.5f, -1).transform;
 		GameObject ctl = Make("HookController", go.transform, 0, 2, 0);
 		hm.controller = Add<HookController>(ctl);
 		GameObject hk = Make("Hook", ctl.transform);
+		hk.transform.localEulerAngles = new Vector3(-90, 0, 0);
 		Add<SkinnedMeshRenderer>(hk);
 		Box(hk, Vector3.zero, new Vector3(0.2f, 0.2f, 0.2f), true);
 		Hook hook = Add<Hook>(hk);
-		hook.pivot = Make("Pivot", hk.transform).transform;
+		hook.pivot = Make("Pivot", hk.transform, 0, 0, -0.15f).transform;
 		hook.topBone = Make("TopBone", hk.transform).transform;
-		hook.prizeBoxHelper = Make("PrizeBoxHelper", hk.transform).transform;
+		// Above the prize box, where the claw carries a prize.
+		hook.prizeBoxHelper = Make("PrizeBoxHelper", go.transform, 0.8f, 2.1f, -0.8f).transform;
+		// Show turns the claw on; its intro ends with the event that takes a ticket and gives control.
+		Add<AnimatorController>(hk);
+		States(hk, "INTRO:1:ActivateHook");
 		hm.controller.hook = hook;
-		GameObject button = Make("Button", go.transform, 0.5f, 1, -0.8f);
-		button.layer = HookUILayer;
-		Box(button, Vector3.zero, new Vector3(0.2f, 0.2f, 0.2f), false);
-		Add<HookButton>(button).type = HookButton.buttonType.BUTTON;
-		hm.buttons = new[] { States(button, "IDLE:1", "PRESS:0.3") };
-		GameObject joy = Make("Joystick", go.transform, -0.5f, 1, -0.8f);
-		hm.joysticks = new[] { Add<HookJoystick>(joy) };
-		GameObject jt = Make("JoystickTrigger", joy.transform);
-		jt.layer = HookUILayer;
-		Box(jt, Vector3.zero, new Vector3(0.2f, 0.2f, 0.2f), false);
-		hm.joysticks[0].trigger = jt.transform;
+		// A button and a joystick on each of the four sides, which turn with the background: after
+		// n turns to the right, side n faces the camera.
+		hm.buttons = new Animator[4];
+		hm.joysticks = new HookJoystick[4];
+		for (int i = 0; i < 4; i++) {
+			Quaternion side = Quaternion.Euler(0, -90 * i, 0);
+			Vector3 at = side * new Vector3(0.22f, 1.5f, -1);
+			GameObject button = Make("Button" + i, hm.background.transform, at.x, at.y, at.z);
+			button.layer = HookUILayer;
+			Box(button, Vector3.zero, new Vector3(0.2f, 0.2f, 0.2f), false);
+			Add<MeshRenderer>(button);
+			Add<HookButton>(button).type = HookButton.buttonType.BUTTON;
+			hm.buttons[i] = States(button, "IDLE:1", "PRESS:0.3");
+			// The stick stands up along its local forward; its knob (the trigger) is what the finger grabs.
+			at = side * new Vector3(0, 1.3f, -1);
+			GameObject joy = Make("Joystick" + i, hm.background.transform, at.x, at.y, at.z);
+			joy.transform.rotation = side * Quaternion.Euler(-90, 0, 0);
+			hm.joysticks[i] = Add<HookJoystick>(joy);
+			GameObject jt = Make("JoystickTrigger" + i, joy.transform, 0, 0, 0.2f);
+			jt.layer = HookUILayer;
+			Box(jt, Vector3.zero, new Vector3(0.2f, 0.2f, 0.2f), false);
+			Add<MeshRenderer>(jt);
+			Add<HookButton>(jt).type = HookButton.buttonType.JOYSTICK;
+			hm.joysticks[i].trigger = jt.transform;
+		}
+		// One spawn point for each prize shown (5 and a spare when diamonds are hidden), one under the claw.
 		hm.prizeSpawn = Make("PrizeSpawn", go.transform).transform;
-		for (int i = 0; i < 8; i++) {
-			Make("SpawnPoint" + i, hm.prizeSpawn, -0.6f + (i % 4) * 0.4f, 0.5f, i < 4 ? -0.3f : 0.3f);
+		for (int i = 0; i < 6; i++) {
+			Make("SpawnPoint" + i, hm.prizeSpawn, -0.3f + (i % 3) * 0.3f, 1.05f, i < 3 ? 0 : 0.3f);
 		}
 		hm.prizeHolder = Make("Prizes", go.transform).transform;
-		HookPrize.prizeType[] kinds = { HookPrize.prizeType.COIN, HookPrize.prizeType.COIN, HookPrize.prizeType.DIAMOND, HookPrize.prizeType.PRESENT, HookPrize.prizeType.PRESENT, HookPrize.prizeType.COSMETIC };
+		HookPrize.prizeType[] kinds = { HookPrize.prizeType.COIN, HookPrize.prizeType.COIN, HookPrize.prizeType.DIAMOND, HookPrize.prizeType.PRESENT, HookPrize.prizeType.PRESENT, HookPrize.prizeType.PRESENT };
 		for (int i = 0; i < kinds.Length; i++) {
 			HookPrize p = Prize("Prize" + kinds[i] + i, hm.prizeHolder, kinds[i], 0, 0);
 			if (i == 0) {

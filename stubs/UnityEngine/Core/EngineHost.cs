@@ -105,11 +105,14 @@ namespace UnityEngine
 
 		// After an activation change of a subtree: coroutines of deactivated behaviours stop, then each is refreshed.
 		internal static void RefreshTree(GameObject root){
-			foreach (GameObject g in Subtree(root))
+			foreach (GameObject g in Subtree(root)){
+				// A deactivated Animator starts again from its default state, as Unity's does.
+				if (!g.activeInHierarchy) foreach (Component c in g.components) if (c is Animator) ((Animator)c).Rewind();
 				foreach (MonoBehaviour b in Behaviours(g)){
 					if (!g.activeInHierarchy) b.StopAllCoroutines();
 					Refresh(b);
 				}
+			}
 		}
 
 		internal static void Destroy(Object o){

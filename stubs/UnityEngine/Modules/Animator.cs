@@ -22,7 +22,7 @@
 // it keeps a state that is already playing, as Unity does. Calls take effect at once, so within one frame the
 // last Play on a layer wins. Time advances by dt * speed / length (scaled time: pause stops it).
 // Swapping runtimeAnimatorController keeps the current states. A new Animator (or an Instantiate clone) starts
-// fresh in the default state with no parameters, as in Unity. nameHash is a stable hash of the state name;
+// fresh in the default state with no parameters, as in Unity, and so does one whose object is deactivated. nameHash is a stable hash of the state name;
 // Play(hash, ...) resumes the named state.
 using System.Collections.Generic;
 using System.Linq;
@@ -93,6 +93,7 @@ namespace UnityEngine
 		}
 
 		Run R { get { return runs.GetValue(this, a => new Run()); } }
+		internal void Rewind(){ runs.Remove(this); }
 		Layer L(int layer){
 			if (layer < 0) layer = 0;
 			Layer l;

@@ -1,0 +1,47 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class Issue13Tests
+{
+	static GameManager GM { get { return GameManager.SharedInstance(); } }
+
+	// A save whose last daily gift was picked `hours` ago, with the next gift to give.
+	static string DailySave(double hours, int next, params string[] more)
+	{
+		string[] lines = { "tutorial b False", "lastGiftLoginTime l " + DateTime.Now.AddHours(-hours).Ticks, "nextDailyGift i " + next };
+		string[] all = new string[lines.Length + more.Length];
+		lines.CopyTo(all, 0);
+		more.CopyTo(all, lines.Length);
+		return Play.SaveWith(all);
+	}
+
+	[Fact]
+	public void ClawTicketTurnsMovesDropsAndPays()
+	{
+		Play p = new Play(DailySave(30, 4, "hookPrizeCount i 1"));
+		HookManager hm = GM.hookManager;
+		string s = p.Run("press UIManager.PickDailyGift", "wait 1.5", "show");
+		Assert.Contains("screen: hook", s);
+		Assert.Equal(0, GM.TotalHookCoins);
+		Assert.True(hm.controller.isActive);
+		Transform claw = hm.controller.hook.transform;
+		p.Run("swipe right");
+		Assert.True(claw.position.x > 1000.05f);
+		p.Run("swipe left");
+		Assert.InRange(claw.position.x, 999.98f, 1000.02f);
+		// Turned to its next side, the machine shows that side's button where the first was.
+		p.Run("press UIManager.HookRotateRight", "wait 11");
+		Assert.Equal(1, hm.buttonIndex);
+		int coins = GM.TotalCoins, diamonds = GM.TotalDiamonds;
+		s = p.Run("tap right", "wait 6", "show");
+		Assert.Single(hm.prizesWon);
+		Assert.Contains("* Analytics: event Hook / " + hm.prizesWon[0].type, s);
+		Assert.True(UIManager.instance.hookPopupReward.activeSelf);
+		s = p.Run("press UIManager.HideHook", "show");
+		Assert.Contains("screen: main", s);
+		Assert.Equal(GameManager.gameState.MENU, GM.currentGameState);
+		Assert.False(hm.cam.enabled);
+		Assert.DoesNotContain("error:", s);
+	}
+}
