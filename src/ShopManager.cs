@@ -435,8 +435,8 @@ public class ShopManager : MonoBehaviour
         tableCosmetics.Add(PlayerController.character.DIVESUIT + "_" + cosmetic.TOKYO, swimTokyo);
 
 
-        // Collects the lower-priced cosmetics that aren't owned yet. Ownership is read at this
-        // point in Awake, so anything set as owned later is not reflected in the list.
+        // Collects the lower-priced cosmetics that aren't owned yet; LoadInventory drops those the
+        // save owns.
         if (!smartSmoking.owned) cosmeticsNoPremiumNotOwned.Add(smartSmoking);
         if (!smartRocker.owned) cosmeticsNoPremiumNotOwned.Add(smartRocker);
         if (!legsHippie.owned) cosmeticsNoPremiumNotOwned.Add(legsHippie);

@@ -44,4 +44,18 @@ public class Issue13Tests
 		Assert.False(hm.cam.enabled);
 		Assert.DoesNotContain("error:", s);
 	}
+
+	[Fact]
+	public void AnOwnedOutfitIsNeverDrawnAsAPrize()
+	{
+		string[] owned = { "SMART_SMOKING", "SMART_ROCKER", "PIERNAS_HIPPIE", "PIERNAS_FOOTBALL", "ROSA_MONKEY", "ROSA_SAIYAN", "BICYCLE_FLAT", "BICYCLE_CANDY", "DIVESUIT_SMOKING", "DIVESUIT_KILL" };
+		Play p = new Play(Play.SaveWith(Array.ConvertAll(owned, k => "has" + k + " b True")));
+		Assert.Empty(ShopManager.instance.cosmeticsNoPremiumNotOwned);
+		HookPrize present = UIManager.instance.dailyGiftPrize;
+		present.type = HookPrize.prizeType.PRESENT;
+		for (int i = 0; i < 30; i++) {
+			present.CalculateSubType();
+			Assert.NotEqual(HookPrize.prizeSubType.COSMETIC, present.subType);
+		}
+	}
 }
