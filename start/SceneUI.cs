@@ -70,6 +70,12 @@ internal static partial class Scene
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
 		States(ui.tutorialHand, "IDLE:1");
+		// The prize popup shows over any screen (the daily gift's on the main one too) and holds the prize.
+		ui.hookPopupReward.transform.parent = cv.transform;
+		foreach (Component c in new Component[] { ui.hookGroupBox.transform, ui.hookGroupReward.transform, ui.hookRadiusGlow.transform, ui.hookImageReward, ui.hookTextCount, ui.hookButtonPickClose.transform, ui.hookButtonPickDaily.transform }) {
+			c.transform.parent = ui.hookPopupReward.transform;
+		}
+		States(ui.hookGroupBox, "Idle:1", "Open:0.3");
 		// Popups, banners, hints and row templates start hidden; the UI code shows them.
 		foreach (FieldInfo f in fields.Where(f => !f.Name.StartsWith("group") && hiddenAtStart.IsMatch(f.Name))) {
 			object v = f.GetValue(ui);

@@ -58,4 +58,39 @@ public class Issue13Tests
 			Assert.NotEqual(HookPrize.prizeSubType.COSMETIC, present.subType);
 		}
 	}
+
+	[Fact]
+	public void DailyGiftOfTheNextDayIsGivenAndSaved()
+	{
+		Play p = new Play(DailySave(30, 2, "totalCoins i 100"));
+		Assert.True(UIManager.instance.groupDailyGift.activeSelf);
+		string s = p.Run("press UIManager.PickDailyGift", "quit");
+		Assert.Contains("* Notification", s);
+		Assert.False(UIManager.instance.groupDailyGift.activeSelf);
+		Assert.Equal(850, GM.TotalCoins);
+		// The next start, a day later, gives the third gift: a head start.
+		Assert.Equal(3, CustomPlayerPrefs.GetInt("nextDailyGift"));
+		Assert.True(new TimeSpan(DateTime.Now.Ticks - CustomPlayerPrefs.GetLong("lastGiftLoginTime")).TotalMinutes < 1);
+		// The fifth and later gifts are a random prize, shown in the prize popup.
+		p = new Play(DailySave(30, 5));
+		s = p.Run("press UIManager.PickDailyGift", "wait 1", "show");
+		Assert.Matches("hookTextCount: [1-9]", s);
+		Assert.True(UIManager.instance.hookButtonPickDaily.activeInHierarchy);
+		Assert.DoesNotContain("error:", s);
+	}
+
+	[Fact]
+	public void DailyGiftCountStartsOnFirstStartAndStartsOverAfterTwoDays()
+	{
+		new Play();
+		Assert.Contains(EngineHost.Reports, r => r.StartsWith("Notification") && r.EndsWith("in 24 h"));
+		Assert.NotEqual(0, UIManager.instance.lastGiftLoginTime);
+		Assert.False(UIManager.instance.groupDailyGift.activeSelf);
+		new Play(DailySave(20, 3));
+		Assert.False(UIManager.instance.groupDailyGift.activeSelf);
+		Assert.Equal(3, UIManager.instance.nextDailyGift);
+		new Play(DailySave(60, 3));
+		Assert.False(UIManager.instance.groupDailyGift.activeSelf);
+		Assert.Equal(1, UIManager.instance.nextDailyGift);
+	}
 }
