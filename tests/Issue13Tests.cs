@@ -93,4 +93,53 @@ public class Issue13Tests
 		Assert.False(UIManager.instance.groupDailyGift.activeSelf);
 		Assert.Equal(1, UIManager.instance.nextDailyGift);
 	}
+
+	[Fact]
+	public void AThirdMissionShowsAtOncePaysRaisesTheMultiplierAndGivesAClawTicket()
+	{
+		// The third of three active missions, one coin short, two missions done before.
+		Play p = new Play(Play.SaveWith("tutorial b False", "activeMissionIDs s 36$1$2$", "Mission_36_curValue f 999", "missionsCompletedEver i 2"));
+		string s = p.Run("press UIManager.OpenLeaderboards", "show");
+		Assert.Contains("screen: missions", s);
+		Assert.Contains("textName: Collect 1,000 coins over several games", s);
+		Assert.Contains("textName: Run 500m", s);
+		Assert.Contains("textProgress: 999/1,000", s);
+		s = p.Run("press UIManager.HideMissions", "press UIManager.Play", "wait 5", "key Escape", "show");
+		Assert.Contains("missionAccomplishedText: Collect 1,000 coins over several games", s);
+		Assert.Contains("screen: pause", s);
+		Assert.Contains("textProgress: 1,000/1,000", s);
+		// The run ends: the missions screen pays the mission and puts the first one left in its place.
+		p.Run("press UIManager.Resume", "wait 4");
+		int coins = GM.TotalCoins;
+		s = p.Run("press PlayerController.Kill WALL", "wait 8", "show");
+		Assert.Contains("screen: missions", s);
+		Assert.Equal(coins + 700, GM.TotalCoins);
+		Assert.Contains("textName: Collect 100 coins in one game", s);
+		Assert.DoesNotContain("Collect 1,000", s.Substring(s.IndexOf("screen: missions")).Replace("missionAccomplishedText: Collect 1,000", ""));
+		Assert.Equal(3, GM.collectableManager.MissionsCompletedEver);
+		Assert.Equal(2f, GM.scoreMultiplier);
+		Assert.Contains("missionsTextMultiplierValue: x2", s);
+		Assert.Equal(1, GM.TotalHookCoins);
+		s = p.Run("press UIManager.HideMissions", "wait 1.5", "show");
+		Assert.Contains("screen: hook", s);
+		Assert.DoesNotContain("error:", s);
+		// Counters come back at the next start.
+		p.Run("quit");
+		new Play(p.save);
+		Assert.Equal(3, GM.collectableManager.MissionsCompletedEver);
+		Assert.Equal(1f, GM.collectableManager.achievementList.Find(a => a.statType == CollectableManager.statType.GET_HOOK_TICKET).curValue);
+	}
+
+	[Fact]
+	public void AtTheMultipliersCapAThirdMissionStillGivesATicket()
+	{
+		Play p = new Play(Play.SaveWith("tutorial b False", "activeMissionIDs s 36$1$2$", "Mission_36_isDone b True", "Mission_36_isRewarded b False",
+			"missionsCompletedEver i 5", "scoreMultiplier f 10"));
+		string s = p.Run("press UIManager.Play", "wait 5", "press PlayerController.Kill WALL", "wait 8", "show");
+		Assert.Contains("screen: missions", s);
+		Assert.Equal(6, GM.collectableManager.MissionsCompletedEver);
+		Assert.Equal(10f, GM.scoreMultiplier);
+		Assert.Equal(1, GM.TotalHookCoins);
+		Assert.DoesNotContain("error:", s);
+	}
 }
