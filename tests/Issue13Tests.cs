@@ -142,4 +142,35 @@ public class Issue13Tests
 		Assert.Equal(1, GM.TotalHookCoins);
 		Assert.DoesNotContain("error:", s);
 	}
+
+	[Fact]
+	public void PassingLondonsDistanceUnlocksItAndTheCannonTakesTheRunThere()
+	{
+		Play p = new Play(Play.SaveWith("tutorial b False", "totalDistanceTraveled f 4990"));
+		string s = p.Run("press UIManager.Play", "wait 8");
+		Assert.Contains("* Analytics: event UnlockAmbient / London", s);
+		Assert.True(GM.HasLondon);
+		Assert.True(CustomPlayerPrefs.GetBool("hasLondon"));
+		Assert.True(GM.levelManager.isCannonTrackPlaced);
+		// Half way along the cannon track the camera turns up and the cannon fires.
+		p.Run("wait 11");
+		Assert.Equal(GameManager.gameState.CHANGING_WORLD, GM.currentGameState);
+		Assert.InRange(GM.SmoothCamera.mTransform.localEulerAngles.x, 330f, 340f);
+		s = p.Run("wait 7", "quit");
+		Assert.Equal(AmbientManager.world.London, AmbientManager.Instance.currentWorld);
+		Assert.Equal(GameManager.gameState.PLAYING, GM.currentGameState);
+		Assert.Equal((int)AmbientManager.world.London, CustomPlayerPrefs.GetInt("world"));
+		Assert.DoesNotContain("error:", s);
+	}
+
+	[Fact]
+	public void WithLondonOwnedTokyosDistanceUnlocksTokyoAndGoesThere()
+	{
+		Play p = new Play(Play.SaveWith("tutorial b False", "hasLondon b True", "totalDistanceTraveled f 14990"));
+		string s = p.Run("press UIManager.Play", "wait 26");
+		Assert.Contains("* Analytics: event UnlockAmbient / Tokyo", s);
+		Assert.True(GM.HasTokyo);
+		Assert.False(GM.HasMoscow);
+		Assert.Equal(AmbientManager.world.Tokyo, AmbientManager.Instance.currentWorld);
+	}
 }
