@@ -19,7 +19,7 @@ public class Issue13Tests
 	[Fact]
 	public void ClawTicketTurnsMovesDropsAndPays()
 	{
-		Play p = new Play(DailySave(30, 4, "hookPrizeCount i 1"));
+		Play p = new Play(DailySave(30, 4, "hookPrizeCount i 1", "totalCoins i 50000"));
 		HookManager hm = GM.hookManager;
 		string s = p.Run("press UIManager.PickDailyGift", "wait 1.5", "show");
 		Assert.Contains("screen: hook", s);
@@ -42,6 +42,10 @@ public class Issue13Tests
 		Assert.Contains("screen: main", s);
 		Assert.Equal(GameManager.gameState.MENU, GM.currentGameState);
 		Assert.False(hm.cam.enabled);
+		// A ticket bought in the shop opens the machine again, with diamonds left out.
+		s += p.Run("press ShopSingleUse.BuyHookCoin", "wait 1.5");
+		Assert.True(hm.controller.isActive);
+		Assert.Equal(0, GM.TotalHookCoins);
 		Assert.DoesNotContain("error:", s);
 	}
 
