@@ -35,8 +35,11 @@ public class Issue13Tests
 		Assert.Equal(1, hm.buttonIndex);
 		int coins = GM.TotalCoins, diamonds = GM.TotalDiamonds;
 		s = p.Run("tap right", "wait 6", "show");
-		Assert.Single(hm.prizesWon);
-		Assert.Contains("* Analytics: event Hook / " + hm.prizesWon[0].type, s);
+		HookPrize won = Assert.Single(hm.prizesWon);
+		Assert.Contains("* Analytics: event Hook / " + won.type, s);
+		Assert.Contains("hookTextCount: " + (won.type == HookPrize.prizeType.PRESENT ? won.subTypeAmount : won.amount), s);
+		Assert.Equal(coins + (won.type == HookPrize.prizeType.COIN ? won.amount : 0), GM.TotalCoins);
+		Assert.Equal(diamonds + (won.type == HookPrize.prizeType.DIAMOND ? won.amount : 0), GM.TotalDiamonds);
 		Assert.True(UIManager.instance.hookPopupReward.activeSelf);
 		s = p.Run("press UIManager.HideHook", "show");
 		Assert.Contains("screen: main", s);
