@@ -77,7 +77,6 @@ internal static partial class Scene
 			c.transform.parent = ui.hookPopupReward.transform;
 		}
 		States(ui.hookGroupBox, "Idle:1", "Open:0.3");
-		States(ui.missionsMultiplier, "Idle:1", "Increment:1");
 		States(ui.fbspotGroup, "Idle:1", "Confetti:1");
 		// Popups, banners, hints and row templates start hidden; the UI code shows them.
 		foreach (FieldInfo f in fields.Where(f => !f.Name.StartsWith("group") && hiddenAtStart.IsMatch(f.Name))) {
