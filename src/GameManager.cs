@@ -402,6 +402,8 @@ public class GameManager : MonoBehaviour {
 		ChangeMinigame(currentMinigameType, true, !skipIntro);
 		if (skipIntro)
 			StartGame(false);
+		else
+			UIManager.instance.ShowMain();
 	}
 
 	void Update(){

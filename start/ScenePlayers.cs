@@ -48,6 +48,7 @@ internal static partial class Scene
 		p.shadow = Make("Shadow", go.transform).transform;
 		p.shield = Make("Shield", go.transform, 0, 1, 0);
 		Add<MeshRenderer>(p.shield);
+		Add<IntermittentEffect>(p.shield);
 		p.magnet = Make("MagnetBackpack", go.transform, 0, 1, 0);
 		Add<MeshRenderer>(p.magnet);
 		Add<MeshRenderer>(Make("MagnetGlow", p.magnet.transform));

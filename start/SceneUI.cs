@@ -67,6 +67,9 @@ internal static partial class Scene
 		Parts(Add<FacebookFriendUI>(ui.endLevelWrapperConnecting), ui.endLevelWrapperConnecting.transform);
 		States(ui.missionAccomplishedGroup, "MissionAccomplishedIdle:1", "Show:3");
 		Parts(ui, cv.transform, n => UIParent(n, holders, cv.transform));
+		// The menu's counts sit on their badge and button, and hide with them.
+		ui.mainTextShopInventory.transform.SetParent(ui.mainImageShopInventory.transform, false);
+		ui.mainTextVideoDiamonds.transform.SetParent(ui.mainButtonVideoDiamonds.transform, false);
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
 		States(ui.tutorialHand, "IDLE:1");
