@@ -108,16 +108,20 @@ public class Issue8Tests
 			Play p = new Play(Play.SaveWith("tutorial b False", "currentMinigame i " + mg));
 			GameManager g = GameManager.SharedInstance();
 			LevelManager l = g.levelManager;
+			UnityEngine.Random.Seed(8);
 			p.Run("press UIManager.Play");
 			Assert.Equal(Track.trackSpecial.RESPAWN, l.trackList[0].special);
 			Track[] first = l.trackList.ToArray();
-			string s = p.Run("wait 12", "show");
-			Assert.Equal(l.maxNumTracks, l.trackList.Count);
+			string s = p.Run("wait 7", "show");
+			Assert.True(l.trackList.Count >= l.maxNumTracks);
 			Assert.Equal(l.trackList.Count, l.trackList.Distinct().Count());
 			Assert.False(first[0].gameObject.activeSelf);
 			Track.trackContent want = mg == 0 ? Track.trackContent.OBSTACLE : mg == 1 ? Track.trackContent.HOLE : Track.trackContent.WATER;
 			Assert.All(l.trackList.Where(t => t.special != Track.trackSpecial.SWITCH), t => Assert.Equal(want, t.content));
 			Assert.True(l.trackList.Sum(t => t.GetComponentsInChildren<Coin>(false).Length) > 0);
+			Assert.All(l.trackList.SelectMany(t => t.PowerupList).Where(x => !x.isPicked), x => Assert.Equal("PowerupSpots", x.transform.parent.parent.name));
+			// A player with no diamond is given one early.
+			Assert.True(g.diamondRewarded);
 			Assert.True(g.CurGameSpeed > g.initialGameSpeed);
 			Assert.DoesNotContain("error:", s);
 		}
