@@ -73,6 +73,10 @@ internal static partial class Scene
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
 		States(ui.tutorialHand, "IDLE:1");
+		States(ui.fbspotGroup, "IDLE:1", "Confetti:1.5");
+		// The switch multiplier's animation ends by adding the multiplied score.
+		Add<SwitchMultiplier>(ui.inGameSwitchMultiplier);
+		States(ui.inGameSwitchMultiplier, "SHOW:1.5:UpdateScore");
 		// Popups, banners, hints and row templates start hidden; the UI code shows them.
 		foreach (FieldInfo f in fields.Where(f => !f.Name.StartsWith("group") && hiddenAtStart.IsMatch(f.Name))) {
 			object v = f.GetValue(ui);

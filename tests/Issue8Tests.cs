@@ -155,6 +155,23 @@ public class Issue8Tests
 	}
 
 	[Fact]
+	public void AtASwitchTheStretchRunCountsTimesTheMultiplier()
+	{
+		Play p = new Play(Play.SaveWith("tutorial b False", "scoreMultiplier f 2"));
+		GameManager g = GameManager.SharedInstance();
+		// A short stretch before each switch.
+		g.partialScoreLimitToChangeMinigame = 100;
+		string s = p.Run("press UIManager.Play", "wait 24", "show");
+		Assert.NotEqual(GameManager.minigameType.MINIGAME01, g.currentMinigameType);
+		Assert.Contains("inGameTextMultiplier: x2", s);
+		Assert.Contains("inGameTextScore: " + Util.FormatScore(g.singleScore, true), s);
+		// The score is the distance, plus the stretch before the switch once more.
+		float stretch = g.totalDistanceTraveled - g.PartialScore;
+		Assert.InRange(g.singleScore - g.totalDistanceTraveled, stretch - 1f, stretch + 1f);
+		Assert.DoesNotContain("error:", s);
+	}
+
+	[Fact]
 	public void FeedbackShowsFastFingersAndHidesAfterTwoSeconds()
 	{
 		Play p = new Play(Play.SaveWith("tutorial b False", "boostProc f 0", "magnetProc f 0", "tempShieldProc f 0", "coinsx2PowerupProc f 0"));

@@ -22,7 +22,8 @@
 // it keeps a state that is already playing, as Unity does. Calls take effect at once, so within one frame the
 // last Play on a layer wins. Time advances by dt * speed / length (scaled time: pause stops it).
 // Swapping runtimeAnimatorController keeps the current states. A new Animator (or an Instantiate clone) starts
-// fresh in the default state with no parameters, as in Unity. nameHash is a stable hash of the state name;
+// fresh in the default state with no parameters, as in Unity; so does one shown again after its object was hidden
+// (or it was disabled) at a tick, unless a state was entered since. nameHash is a stable hash of the state name;
 // Play(hash, ...) resumes the named state.
 using System.Collections.Generic;
 using System.Linq;
@@ -63,7 +64,7 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		class Layer { public string name; public float t; }
-		class Run { public Dictionary<int, Layer> layers = new Dictionary<int, Layer>(); public Dictionary<string, object> p = new Dictionary<string, object>(); }
+		class Run { public Dictionary<int, Layer> layers = new Dictionary<int, Layer>(); public Dictionary<string, object> p = new Dictionary<string, object>(); public int tick; }
 		// Runtime state is kept beside the component, so a clone does not share it.
 		static readonly ConditionalWeakTable<Animator, Run> runs = new ConditionalWeakTable<Animator, Run>();
 		static readonly Dictionary<int, string> names = new Dictionary<int, string>();
@@ -103,7 +104,7 @@ namespace UnityEngine
 		void Enter(int layer, string name, float time){
 			Layer l = L(layer);
 			if (float.IsNegativeInfinity(time)) { if (l.name == name) return; time = 0; }
-			l.name = name; l.t = time;
+			l.name = name; l.t = time; R.tick = ticks;
 		}
 
 		public void Play(string stateName){ Play(stateName, -1, float.NegativeInfinity); }
@@ -137,11 +138,16 @@ namespace UnityEngine
 			return new AnimatorStateInfo { name = l.name, time = l.t };
 		}
 
+		static int ticks;
 		internal static void Tick(float dt){
+			ticks++;
 			foreach (Animator a in Object.FindAll<Animator>().ToList()) if (a.enabled) a.Advance(dt);
 		}
 
 		void Advance(float dt){
+			// Hidden or disabled at the last tick, it starts again in its default state, unless one was entered since.
+			if (R.tick < ticks - 1) R.layers.Clear();
+			R.tick = ticks;
 			L(0);
 			foreach (var e in R.layers.ToList()) {
 				Layer l = e.Value;
