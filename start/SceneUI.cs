@@ -68,6 +68,9 @@ internal static partial class Scene
 		States(ui.missionAccomplishedGroup, "MissionAccomplishedIdle:1", "Show:3");
 		States(ui.missionsMultiplier, "Idle:1", "Increment:1");
 		Parts(ui, cv.transform, n => UIParent(n, holders, cv.transform));
+		// The menu's counts sit on their badge and button, and hide with them.
+		ui.mainTextShopInventory.transform.SetParent(ui.mainImageShopInventory.transform, false);
+		ui.mainTextVideoDiamonds.transform.SetParent(ui.mainButtonVideoDiamonds.transform, false);
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
 		States(ui.tutorialHand, "IDLE:1");
@@ -77,7 +80,10 @@ internal static partial class Scene
 			c.transform.parent = ui.hookPopupReward.transform;
 		}
 		States(ui.hookGroupBox, "Idle:1", "Open:0.3");
-		States(ui.fbspotGroup, "Idle:1", "Confetti:1");
+		States(ui.fbspotGroup, "IDLE:1", "Confetti:1.5");
+		// The switch multiplier's animation ends by adding the multiplied score.
+		Add<SwitchMultiplier>(ui.inGameSwitchMultiplier);
+		States(ui.inGameSwitchMultiplier, "SHOW:1.5:UpdateScore");
 		// Popups, banners, hints and row templates start hidden; the UI code shows them.
 		foreach (FieldInfo f in fields.Where(f => !f.Name.StartsWith("group") && hiddenAtStart.IsMatch(f.Name))) {
 			object v = f.GetValue(ui);
