@@ -601,10 +601,7 @@ public class GameManager : MonoBehaviour {
 			break;
 		}
 
-		if (isTutorialActive){
-			tutorialManager.StartTutorial();
-		}
-		else {
+		if (!isTutorialActive){
 			BaseGameSpeed = initialGameSpeed;
 			CurGameSpeed = BaseGameSpeed;
 		}
@@ -1043,6 +1040,9 @@ public class GameManager : MonoBehaviour {
 			levelManager.ResetLevel();
 			levelManager.trackLength = 0f;
 			levelManager.isCannonTrackPlaced = false;
+			// The tutorial's first track is forced before the level is built.
+			if (isTutorialActive)
+				tutorialManager.StartTutorial();
 			levelManager.TrackSetup(true);
 		}
 

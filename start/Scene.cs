@@ -222,6 +222,7 @@ internal static partial class Scene
 		{ "inGamePowerupStatuses", 4 }, { "inGameSingleUseItems", 3 }, { "optionsAccelerometerSensitivityBar", 3 },
 		{ "ingamePositiveFeedbackCharacters", 3 }, { "shopSingleUseItems", 9 }, { "shopPowerupsItems", 9 },
 		{ "shopHatsCosmetics", 6 }, { "tutorialShopTransforms", 4 }, { "level", 5 }, { "buttons", 1 }, { "joysticks", 2 },
+		{ "drift", 2 },
 	};
 
 	static bool IsPart(Type t)

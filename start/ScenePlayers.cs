@@ -88,7 +88,12 @@ internal static partial class Scene
 		Minigame02Manager mg2 = Minigame<Minigame02Manager>("Minigame02", MAG, SH, X2, Powerup.powerupType.BOOSTMG2);
 		MG02AnimController a2 = Add<MG02AnimController>(mg2.gameObject);
 		PC bike = Player("Bike", mg2.transform, PC.character.BICYCLE, PC.lane.MIDDLE);
-		Add<Accelerometer>(bike.gameObject).holder = bike.cosmeticParent;
+		Accelerometer acc = Add<Accelerometer>(bike.gameObject);
+		acc.holder = bike.cosmeticParent;
+		// Sideways units a second at full tilt, per options setting (Accelerometer.Update's comment gives 10).
+		acc.sensitivityLow = 6;
+		acc.sensitivityMid = 10;
+		acc.sensitivityHigh = 14;
 		bike.currentCosmeticPrefab = Character("ModelBike", bike.cosmeticParent);
 		a2.biciAnimator = bike.currentCosmeticPrefab.GetComponent<AnimatorController>();
 		bike.currentPassengerLegs = Character("PassengerPiernas", bike.cosmeticParent);

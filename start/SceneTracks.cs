@@ -148,10 +148,8 @@ internal static partial class Scene
 			MakeTrack("T" + i, Track.trackSpecial.T, E, Track.trackContent.HOLE, GM.MINIGAME02, p.TTracks);
 			MakeTrack("TrampolineDock" + i, S, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.trampolineDockTracks);
 			MakeTrack("TrampolineBoat" + i, S, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.trampolineBoatTracks);
-			MakeTrack("Tutorial01_" + i, S, TU, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.tutorialTracksM01);
-			MakeTrack("Tutorial02_" + i, S, TU, Track.trackContent.HOLE, GM.MINIGAME02, p.tutorialTracksM02);
-			MakeTrack("Tutorial04_" + i, S, TU, Track.trackContent.WATER, GM.MINIGAME04, p.tutorialTracksM04);
 		}
+		BuildTutorialTracks();
 		p.tutorialRespawnM01 = MakeTrack("TutorialRespawn01", Track.trackSpecial.RESPAWN, TU, Track.trackContent.PLAIN, GM.MINIGAME01, null);
 		p.tutorialRespawnM02 = MakeTrack("TutorialRespawn02", Track.trackSpecial.RESPAWN, TU, Track.trackContent.PLAIN, GM.MINIGAME02, null);
 		p.tutorialRespawnM04 = MakeTrack("TutorialRespawn04", Track.trackSpecial.RESPAWN, TU, Track.trackContent.PLAIN, GM.MINIGAME04, null);

@@ -77,6 +77,12 @@ internal static partial class Scene
 				(o as GameObject ?? (o as Component)?.gameObject)?.SetActive(false);
 			}
 		}
+		// The hint hands sit side by side in the HUD, the gesture hand inside the wrapper that the hints show.
+		foreach (GameObject h in new[] { ui.tutorialHandWrapper, ui.tutorialHandForbidden, ui.tutorialHandForbidden2 }) {
+			h.transform.SetParent(ui.groupInGame.transform, false);
+		}
+		ui.tutorialHand.transform.SetParent(ui.tutorialHandWrapper.transform, false);
+		ui.tutorialHand.SetActive(true);
 		// Shop rows hold a level toggle, which the shop code finds in their children.
 		foreach (RectTransform item in ui.shopSingleUseItems.Concat(ui.shopPowerupsItems)) {
 			Add<Toggle>(Make(item.name + "Toggle", item));
