@@ -117,6 +117,10 @@ internal static partial class Scene
 		mg4.players.Add(diver);
 		mg4.boost = PowerupPrefab("BoostMG4", Powerup.powerupType.BOOSTMG4, diver.transform);
 		mg4.initialBoost = PowerupPrefab("InitialBoostMG4", Powerup.powerupType.BOOSTMG4, mg4.transform);
+		// The initial boosts stay hidden until a run uses one (GameManager shows it).
+		foreach (MinigameManager m in new MinigameManager[] { mg1, mg2, mg4 }) {
+			m.initialBoost.gameObject.SetActive(false);
+		}
 
 		// The boost coin path, the magnet and the gesture reader.
 		GameObject cp = Make("CoinPath", null);

@@ -29,8 +29,11 @@ internal static partial class Scene
 	/// <summary>A tutorial step: the trigger near the start of a tutorial track that asks for its action.</summary>
 	static TutorialTrigger Step(Track t, TutorialManager.phase phase, TutorialManager.action action, TutorialManager.UITutorialMethods method, params TutorialManager.character[] involved)
 	{
-		GameObject go = Make("TutorialTrigger", t.transform, 0, 1, 20);
-		Box(go, Vector3.zero, new Vector3(30, 6, 1), true);
+		// No powerup interrupts a step.
+		t.canContainPowerups = false;
+		GameObject go = Make("TutorialTrigger", t.transform, 0, 1, 40);
+		// Tall enough for a player still coming down from a switch.
+		Box(go, Vector3.zero, new Vector3(30, 30, 1), true);
 		TutorialTrigger trig = Add<TutorialTrigger>(go);
 		trig.phase = phase;
 		trig.action = action;
