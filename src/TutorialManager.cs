@@ -173,6 +173,10 @@ public class TutorialManager : MonoBehaviour {
 		nextChangeGameReduceSpeed = true;
 
 		GameManager.SharedInstance().isTutorialActive = false;
+		CustomPlayerPrefs.SetBool ("tutorial", GameManager.SharedInstance().isTutorialActive);
+		CustomPlayerPrefs.SaveData (name + ", " + "Tutorial DISABLED");
+		// The shop tutorial follows, from the end of this run.
+		UIManager.ActivateTutorialShop();
 
 		// Advances the sequence index, wrapping to 0 at the end, until it points at the current
 		// minigame type; if that type is not in the sequence the loop never ends.

@@ -90,6 +90,12 @@ internal static partial class Scene
 		foreach (Component c in new Component[] { ui.groupShopSingleUse.GetComponent<ShopSingleUse>(), ui.groupShopPowerups.GetComponent<ShopPowerup>(), ui.groupShopSuperpowers.GetComponent<ShopSuperpowers>() }) {
 			Parts(c, c.transform);
 		}
+		// The buttons the shop tutorial's four steps point at (ClickButtonCopy presses the step's one):
+		// the end screen's shop, the shop's powerups, the magnet row, the magnet's buy.
+		Add<Button>(ui.tutorialShopStep1.gameObject).onClick += () => ui.ShowShopWithAnimation(false);
+		Add<Button>(ui.tutorialShopStep2.gameObject).onClick += () => ui.ShowShopPowerups(true);
+		Add<Button>(ui.tutorialShopStep3.gameObject).onClick += () => UIManager.OnExpandOrContractItem(ui.shopPowerupsItems[0].GetChild(0).gameObject, true);
+		Add<Button>(ui.tutorialShopStep4.gameObject).onClick += ui.groupShopPowerups.GetComponent<ShopPowerup>().BuyMagnet;
 	}
 
 	static readonly System.Text.RegularExpressions.Regex hiddenAtStart = new System.Text.RegularExpressions.Regex(
