@@ -66,6 +66,7 @@ internal static partial class Scene
 		Parts(Add<FacebookFriendUI>(ui.endLevelWrapperFriend), ui.endLevelWrapperFriend.transform);
 		Parts(Add<FacebookFriendUI>(ui.endLevelWrapperConnecting), ui.endLevelWrapperConnecting.transform);
 		States(ui.missionAccomplishedGroup, "MissionAccomplishedIdle:1", "Show:3");
+		States(ui.missionsMultiplier, "Idle:1");
 		Parts(ui, cv.transform, n => UIParent(n, holders, cv.transform));
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
@@ -85,13 +86,21 @@ internal static partial class Scene
 		ui.tutorialHand.SetActive(true);
 		// Shop rows hold a level toggle, which the shop code finds in their children.
 		foreach (RectTransform item in ui.shopSingleUseItems.Concat(ui.shopPowerupsItems)) {
-			Add<Toggle>(Make(item.name + "Toggle", item));
+			GameObject toggle = Make(item.name + "Toggle", item);
+			// The row's expandable part: its toggle, laid out and animated open and closed.
+			toggle.AddComponent<RectTransform>();
+			Add<Toggle>(toggle);
+			States(toggle, "Idle:1", "Expand:0.1", "Contract:0.1");
 		}
 		foreach (Component c in new Component[] { ui.groupShopSingleUse.GetComponent<ShopSingleUse>(), ui.groupShopPowerups.GetComponent<ShopPowerup>(), ui.groupShopSuperpowers.GetComponent<ShopSuperpowers>() }) {
 			Parts(c, c.transform);
 		}
 		// The buttons the shop tutorial's four steps point at (ClickButtonCopy presses the step's one):
 		// the end screen's shop, the shop's powerups, the magnet row, the magnet's buy.
+		ui.tutorialShopStep1.SetParent(ui.groupEndLevel.transform, false);
+		ui.tutorialShopStep2.SetParent(ui.groupShopMain.transform, false);
+		ui.tutorialShopStep3.SetParent(ui.groupShopPowerups.transform, false);
+		ui.tutorialShopStep4.SetParent(ui.groupShopPowerups.transform, false);
 		Add<Button>(ui.tutorialShopStep1.gameObject).onClick += () => ui.ShowShopWithAnimation(false);
 		Add<Button>(ui.tutorialShopStep2.gameObject).onClick += () => ui.ShowShopPowerups(true);
 		Add<Button>(ui.tutorialShopStep3.gameObject).onClick += () => UIManager.OnExpandOrContractItem(ui.shopPowerupsItems[0].GetChild(0).gameObject, true);

@@ -51,6 +51,28 @@ public class Issue14Tests
 	}
 
 	[Fact]
+	public void TheShopTutorialFollowsTheTutorial()
+	{
+		Play p = new Play();
+		string s = p.Run("press UIManager.Play", "wait 10", "swipe left", "wait 11", "tilt 0.5", "wait 1", "tilt -0.5", "wait 1", "tilt 0", "wait 5",
+			"swipe up", "wait 5.5", "swipe down", "wait 12.5", "swipe left", "wait 6", "swipe up", "wait 6", "swipe down", "wait 9");
+		Assert.False(GM.isTutorialActive);
+		// The scene has no obstacle to end the run on yet: the results come as the run's end brings them (missions first).
+		s += p.Run("press UIManager.ShowEndLevelStatic", "wait 3", "press UIManager.HideMissions", "show");
+		Assert.Contains("tutorialShopTextStep: Go to the shop", s);
+		string[] steps = { "Open the power-ups", "Tap the magnet", "Upgrade the magnet" };
+		foreach (string step in steps) {
+			s += p.Run("press UIManager.ClickButtonCopy", "wait 1", "show");
+			Assert.Contains("tutorialShopTextStep: " + step, s);
+		}
+		Assert.Equal(0, GM.MagnetLevel);
+		s += p.Run("press UIManager.ClickButtonCopy", "show");
+		Assert.Equal(1, GM.MagnetLevel);
+		Assert.False(UIManager.instance.groupTutorial.activeSelf);
+		Assert.DoesNotContain("error:", s);
+	}
+
+	[Fact]
 	public void PracticeIsBoughtAndRunsOneMinigame()
 	{
 		Play p = new Play();
