@@ -75,7 +75,7 @@ public class Issue14Tests
 	[Fact]
 	public void PracticeIsBoughtAndRunsOneMinigame()
 	{
-		Play p = new Play();
+		Play p = new Play(Play.SaveWith("maxScoreMG4 f 1234", "maxScore f 99"));
 		string s = p.Run("press UIManager.ShowPractice", "press UIManager.UnlockPractice");
 		Assert.Contains("screen: practice", p.Run("show"));
 		Assert.Contains("* Store: purchase of superpower_unlockpractice", s);
@@ -95,6 +95,9 @@ public class Issue14Tests
 		Assert.Equal(GameManager.minigameType.MINIGAME04, GM.currentMinigameType);
 		Assert.All(GM.levelManager.trackList, t => Assert.Equal(GameManager.minigameType.MINIGAME04, t.minigame));
 		Assert.Equal(FacebookManager.Leaderboard.PRACTICE_SWIM, GM.GetCurrentLeaderboard());
+		// The results show the swim's own record (the scene has no obstacle to end the run on yet).
+		s += p.Run("press UIManager.ShowEndLevelStatic", "show");
+		Assert.Contains("endlevelTextRecord: Record: 1,234m", s);
 		Assert.DoesNotContain("error:", s);
 	}
 
