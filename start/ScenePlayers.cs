@@ -91,7 +91,12 @@ internal static partial class Scene
 		Minigame02Manager mg2 = Minigame<Minigame02Manager>("Minigame02", MAG, SH, X2, Powerup.powerupType.BOOSTMG2);
 		MG02AnimController a2 = Add<MG02AnimController>(mg2.gameObject);
 		PC bike = Player("Bike", mg2.transform, PC.character.BICYCLE, PC.lane.MIDDLE);
-		Add<Accelerometer>(bike.gameObject).holder = bike.cosmeticParent;
+		Accelerometer acc = Add<Accelerometer>(bike.gameObject);
+		acc.holder = bike.cosmeticParent;
+		// Sideways units a second at full tilt, per options setting (Accelerometer.Update's comment gives 10).
+		acc.sensitivityLow = 6;
+		acc.sensitivityMid = 10;
+		acc.sensitivityHigh = 14;
 		bike.currentCosmeticPrefab = Character("ModelBike", bike.cosmeticParent);
 		a2.biciAnimator = bike.currentCosmeticPrefab.GetComponent<AnimatorController>();
 		bike.currentPassengerLegs = Character("PassengerPiernas", bike.cosmeticParent);
@@ -113,6 +118,10 @@ internal static partial class Scene
 		a4.buzoAnimator = diver.currentCosmeticPrefab.GetComponent<AnimatorController>();
 		mg4.players.Add(diver);
 		mg4.initialBoost = PowerupPrefab("InitialBoostMG4", Powerup.powerupType.BOOSTMG4, mg4.transform);
+		// The initial boosts stay hidden until a run uses one (GameManager shows it).
+		foreach (MinigameManager m in new MinigameManager[] { mg1, mg2, mg4 }) {
+			m.initialBoost.gameObject.SetActive(false);
+		}
 
 		// The boost coin path, the magnet and the gesture reader.
 		GameObject cp = Make("CoinPath", null);

@@ -91,9 +91,19 @@ internal static partial class Scene
 				(o as GameObject ?? (o as Component)?.gameObject)?.SetActive(false);
 			}
 		}
+		// The hint hands sit side by side in the HUD, the gesture hand inside the wrapper that the hints show.
+		foreach (GameObject h in new[] { ui.tutorialHandWrapper, ui.tutorialHandForbidden, ui.tutorialHandForbidden2 }) {
+			h.transform.SetParent(ui.groupInGame.transform, false);
+		}
+		ui.tutorialHand.transform.SetParent(ui.tutorialHandWrapper.transform, false);
+		ui.tutorialHand.SetActive(true);
 		// Shop rows hold a level toggle, which the shop code finds in their children.
 		foreach (RectTransform item in ui.shopSingleUseItems.Concat(ui.shopPowerupsItems)) {
-			Add<Toggle>(Make(item.name + "Toggle", item));
+			GameObject toggle = Make(item.name + "Toggle", item);
+			// The row's expandable part: its toggle, laid out and animated open and closed.
+			toggle.AddComponent<RectTransform>();
+			Add<Toggle>(toggle);
+			States(toggle, "Idle:1", "Expand:0.1", "Contract:0.1");
 		}
 		foreach (Component c in new Component[] { ui.groupShopSingleUse.GetComponent<ShopSingleUse>(), ui.groupShopPowerups.GetComponent<ShopPowerup>(), ui.groupShopSuperpowers.GetComponent<ShopSuperpowers>() }) {
 			Parts(c, c.transform);
@@ -109,6 +119,16 @@ internal static partial class Scene
 		ui.shopCoinsCoinsVideoAmount.transform.parent = ui.shopCoinsWrapperVideo.transform;
 		ui.shopCoinsCoinsFBAmount.transform.parent = ui.shopCoinsWrapperFB.transform;
 		ui.shopCoinsCoinsTWAmount.transform.parent = ui.shopCoinsWrapperTW.transform;
+		// The buttons the shop tutorial's four steps point at (ClickButtonCopy presses the step's one):
+		// the end screen's shop, the shop's powerups, the magnet row, the magnet's buy.
+		ui.tutorialShopStep1.SetParent(ui.groupEndLevel.transform, false);
+		ui.tutorialShopStep2.SetParent(ui.groupShopMain.transform, false);
+		ui.tutorialShopStep3.SetParent(ui.groupShopPowerups.transform, false);
+		ui.tutorialShopStep4.SetParent(ui.groupShopPowerups.transform, false);
+		Add<Button>(ui.tutorialShopStep1.gameObject).onClick += () => ui.ShowShopWithAnimation(false);
+		Add<Button>(ui.tutorialShopStep2.gameObject).onClick += () => ui.ShowShopPowerups(true);
+		Add<Button>(ui.tutorialShopStep3.gameObject).onClick += () => UIManager.OnExpandOrContractItem(ui.shopPowerupsItems[0].GetChild(0).gameObject, true);
+		Add<Button>(ui.tutorialShopStep4.gameObject).onClick += ui.groupShopPowerups.GetComponent<ShopPowerup>().BuyMagnet;
 	}
 
 	static readonly System.Text.RegularExpressions.Regex hiddenAtStart = new System.Text.RegularExpressions.Regex(
