@@ -1,6 +1,6 @@
 // A player's commands, one a line, run on the scene between frames of the player loop.
 //   press Component.Method [arg]   what a Button wired in the scene would call
-//   swipe left|right|up|down       a finger drawn across the screen
+//   swipe left|right|up|down       a finger drawn across the screen (from the last tap's place)
 //   tap left|middle|right          a finger put down and lifted on that third of the screen
 //   tilt X                         the device tilted sideways (acceleration x)
 //   key NAME                       a key pressed for one frame (Escape is the back button)
@@ -27,6 +27,7 @@ internal class Commands
 	public Commands(TextWriter output)
 	{
 		this.output = output;
+		tapX = -1;
 	}
 
 	/// <summary>Runs one command line; false once the app is closed.</summary>
@@ -124,6 +125,9 @@ internal class Commands
 	// Touches, in pixels of the screen (portrait).
 	static Vector2 Center { get { return new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f); } }
 
+	// Where the last tap was: a swipe starts there, on the runner it picked.
+	static float tapX = -1;
+
 	static void Swipe(string dir)
 	{
 		Vector2 d;
@@ -134,7 +138,7 @@ internal class Commands
 			case "down": d = new Vector2(0, -1); break;
 			default: throw new ArgumentException("swipe left, right, up or down");
 		}
-		Vector2 from = Center;
+		Vector2 from = tapX < 0 ? Center : new Vector2(tapX, Center.y);
 		Input.FeedTouch(from, TouchPhase.Began);
 		EngineHost.Frame();
 		for (int i = 1; i <= 3; i++) {
@@ -154,7 +158,7 @@ internal class Commands
 			case "right": x = UnityEngine.Screen.width * 5f / 6f; break;
 			default: throw new ArgumentException("tap left, middle or right");
 		}
-		Vector2 at = new Vector2(x, UnityEngine.Screen.height / 2f);
+		Vector2 at = new Vector2(tapX = x, UnityEngine.Screen.height / 2f);
 		Input.FeedTouch(at, TouchPhase.Began);
 		EngineHost.Frame();
 		Input.FeedTouch(at, TouchPhase.Ended);

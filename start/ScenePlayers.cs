@@ -48,6 +48,7 @@ internal static partial class Scene
 		p.shadow = Make("Shadow", go.transform).transform;
 		p.shield = Make("Shield", go.transform, 0, 1, 0);
 		Add<MeshRenderer>(p.shield);
+		Add<IntermittentEffect>(p.shield);
 		p.magnet = Make("MagnetBackpack", go.transform, 0, 1, 0);
 		Add<MeshRenderer>(p.magnet);
 		Add<MeshRenderer>(Make("MagnetGlow", p.magnet.transform));
@@ -77,6 +78,11 @@ internal static partial class Scene
 		PC.lane[] lanes = { PC.lane.LEFT, PC.lane.MIDDLE, PC.lane.RIGHT };
 		for (int i = 0; i < 3; i++) {
 			PC p = Player("Runner" + runners[i], mg1.transform, runners[i], lanes[i]);
+			// A runner is PlayerHeight (1.5) tall, so the one on top of a tower stands on the one below.
+			CharacterController rc = p.GetComponent<CharacterController>();
+			rc.center = new Vector3(0, 0.75f, 0);
+			rc.height = 1.5f;
+			Box(p.gameObject, rc.center, new Vector3(1, 1.5f, 1), false);
 			p.currentCosmeticPrefab = Character("Model" + runners[i], p.cosmeticParent);
 			AnimatorController ac = p.currentCosmeticPrefab.GetComponent<AnimatorController>();
 			if (i == 0) a1.piernasAnimator = ac; else if (i == 1) a1.smartAnimator = ac; else a1.rosaAnimator = ac;
@@ -88,7 +94,12 @@ internal static partial class Scene
 		Minigame02Manager mg2 = Minigame<Minigame02Manager>("Minigame02", MAG, SH, X2, Powerup.powerupType.BOOSTMG2);
 		MG02AnimController a2 = Add<MG02AnimController>(mg2.gameObject);
 		PC bike = Player("Bike", mg2.transform, PC.character.BICYCLE, PC.lane.MIDDLE);
-		Add<Accelerometer>(bike.gameObject).holder = bike.cosmeticParent;
+		Accelerometer acc = Add<Accelerometer>(bike.gameObject);
+		acc.holder = bike.cosmeticParent;
+		// The options' three tilt sensitivities (the code's comment takes 10 as its example).
+		acc.sensitivityLow = 5;
+		acc.sensitivityMid = 10;
+		acc.sensitivityHigh = 15;
 		bike.currentCosmeticPrefab = Character("ModelBike", bike.cosmeticParent);
 		a2.biciAnimator = bike.currentCosmeticPrefab.GetComponent<AnimatorController>();
 		bike.currentPassengerLegs = Character("PassengerPiernas", bike.cosmeticParent);

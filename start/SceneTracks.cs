@@ -130,7 +130,9 @@ internal static partial class Scene
 		PoolManager p = tracksPool;
 		Track.trackSpecial S = Track.trackSpecial.STRAIGHT;
 		Track.trackDifficulty E = Track.trackDifficulty.EASY, H = Track.trackDifficulty.HARD, TU = Track.trackDifficulty.TUTORIAL;
-		for (int i = 0; i < 4; i++) {
+		// Enough of each for the level's five tracks and a T junction's second branch, so the pool
+		// never hands out a track still in use.
+		for (int i = 0; i < 7; i++) {
 			MakeTrack("ObstacleEasy" + i, S, E, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.easyObstacleTracks);
 			MakeTrack("ObstacleHard" + i, S, H, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.hardObstacleTracks);
 			MakeTrack("HoleEasy" + i, S, E, Track.trackContent.HOLE, GM.MINIGAME02, p.easyHoleTracks);
