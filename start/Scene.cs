@@ -50,6 +50,12 @@ internal static partial class Scene
 		BuildSocial();
 		BuildUI();
 		Wire(gm);
+		// A sky for each world, under the ambient that turns with the bike at a T junction.
+		AmbientManager am = Find("AmbientManager").GetComponent<AmbientManager>();
+		am.skyboxes = new Transform[4];
+		for (int i = 0; i < 4; i++) {
+			am.skyboxes[i] = Make("Skybox" + (AmbientManager.world)i, gm.ambient).transform;
+		}
 		FillAll();
 		foreach (GameObject p in prefabs) {
 			EngineHost.MakeAsset(p);

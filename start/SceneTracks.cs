@@ -80,6 +80,8 @@ internal static partial class Scene
 		t.movingObstacles = new List<MovingObstacle>();
 		if (special == Track.trackSpecial.T) {
 			t.trackLoops = Track.loops.T;
+			// A T's road comes in from 107 behind its pivot (LevelManager places it so) to the crossing.
+			Box(go, new Vector3(0, -0.5f, -43.5f), new Vector3(30, 1, 127), false);
 			t.ends.Add(Make("EndLeft", go.transform, -10, 0, 10).transform);
 			t.ends.Add(Make("EndRight", go.transform, 10, 0, 10).transform);
 			t.ends[0].localEulerAngles = new Vector3(0, -90, 0);
