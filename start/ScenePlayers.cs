@@ -89,6 +89,8 @@ internal static partial class Scene
 			mg1.players.Add(p);
 		}
 		mg1.initialBoost = PowerupPrefab("InitialBoostMG1", Powerup.powerupType.BOOSTMG1, mg1.transform);
+		// The head start's vehicle waits hidden until a head start shows it (LaunchInitialBoost).
+		mg1.initialBoost.gameObject.SetActive(false);
 
 		// Bike: one rider with the accelerometer, carrying the three characters.
 		Minigame02Manager mg2 = Minigame<Minigame02Manager>("Minigame02", MAG, SH, X2, Powerup.powerupType.BOOSTMG2);
@@ -111,6 +113,7 @@ internal static partial class Scene
 		mg2.players.Add(bike);
 		mg2.boost = PowerupPrefab("BoostMG2", Powerup.powerupType.BOOSTMG2, bike.transform);
 		mg2.initialBoost = PowerupPrefab("InitialBoostMG2", Powerup.powerupType.BOOSTMG2, mg2.transform);
+		mg2.initialBoost.gameObject.SetActive(false);
 
 		// Swim: the diver, on the tide.
 		Minigame04Manager mg4 = Minigame<Minigame04Manager>("Minigame04", MAG, SH, X2, Powerup.powerupType.BOOSTMG4);
@@ -123,6 +126,7 @@ internal static partial class Scene
 		mg4.players.Add(diver);
 		mg4.boost = PowerupPrefab("BoostMG4", Powerup.powerupType.BOOSTMG4, diver.transform);
 		mg4.initialBoost = PowerupPrefab("InitialBoostMG4", Powerup.powerupType.BOOSTMG4, mg4.transform);
+		mg4.initialBoost.gameObject.SetActive(false);
 
 		// The boost coin path, the magnet and the gesture reader.
 		GameObject cp = Make("CoinPath", null);
