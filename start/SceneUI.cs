@@ -70,6 +70,9 @@ internal static partial class Scene
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
 		States(ui.tutorialHand, "IDLE:1");
+		// The switch multiplier popup's animation ends by adding the multiplied stretch.
+		Add<SwitchMultiplier>(ui.inGameSwitchMultiplier);
+		States(ui.inGameSwitchMultiplier, "Show:2:UpdateScore");
 		// Popups, banners, hints and row templates start hidden; the UI code shows them.
 		foreach (FieldInfo f in fields.Where(f => !f.Name.StartsWith("group") && hiddenAtStart.IsMatch(f.Name))) {
 			object v = f.GetValue(ui);

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: the player loop and the host API (what the start and the tests use to build a
 // scene and run frames; internal, the assembly lets Start and Tests see it).
 //
-//   EngineHost.Reset()             forget every object (each one then compares equal to null), coroutine, Invoke,
+//   EngineHost.Reset()             OnDisable/OnDestroy to the old scene's behaviours, then forget every object (each one then compares equal to null), coroutine, Invoke,
 //                                  input, log line, error, report and Resources entry; Time back to 0, timeScale 1;
 //                                  Physics.Reset() (layer matrix, contacts). Call before each scene.
 //   EngineHost.BeginScene()        start building: AddComponent/Instantiate/SetActive send no Awake/OnEnable meanwhile.
@@ -57,6 +57,10 @@ namespace UnityEngine
 		}
 
 		internal static void Reset(){
+			// The old scene unloads as in Unity: OnDisable and OnDestroy, so no static event keeps its handlers.
+			List<Component> all = new List<Component>();
+			foreach (GameObject g in objects) if (!g.destroyed && !g.asset) all.AddRange(g.components);
+			KillBehaviours(all);
 			foreach (GameObject g in objects){ g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); starts.Clear(); doomed.Clear();
 			Errors.Clear(); Reports.Clear(); Debug.lines.Clear(); Resources.assets.Clear();
