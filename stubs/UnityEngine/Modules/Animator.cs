@@ -21,7 +21,8 @@
 // Play(name[, layer[, time]]) enters any state, defined or not (undefined: length 1, no events); without a time
 // it keeps a state that is already playing, as Unity does. Calls take effect at once, so within one frame the
 // last Play on a layer wins. Time advances by dt * speed / length (scaled time: pause stops it).
-// Swapping runtimeAnimatorController keeps the current states. A new Animator (or an Instantiate clone) starts
+// An Animator deactivated or disabled for a frame or more starts again in its default state unless a state was
+// entered since. Swapping runtimeAnimatorController keeps the current states. A new Animator (or an Instantiate clone) starts
 // fresh in the default state with no parameters, as in Unity. nameHash is a stable hash of the state name;
 // Play(hash, ...) resumes the named state.
 using System.Collections.Generic;
@@ -69,6 +70,7 @@ namespace UnityEngine
 		static readonly Dictionary<int, string> names = new Dictionary<int, string>();
 
 		RuntimeAnimatorController controller, own;
+		int ticked = -1, entered = -1;
 		public float speed = 1f;
 
 		public RuntimeAnimatorController runtimeAnimatorController { get { return controller; } set { controller = value; } }
@@ -101,6 +103,7 @@ namespace UnityEngine
 			return l;
 		}
 		void Enter(int layer, string name, float time){
+			entered = Time.frameCount;
 			Layer l = L(layer);
 			if (float.IsNegativeInfinity(time)) { if (l.name == name) return; time = 0; }
 			l.name = name; l.t = time;
@@ -142,6 +145,9 @@ namespace UnityEngine
 		}
 
 		void Advance(float dt){
+			// Deactivated or disabled since the last frame and not played since: back to the default state, as in Unity.
+			if (ticked >= 0 && ticked < Time.frameCount - 1 && entered <= ticked) R.layers.Clear();
+			ticked = Time.frameCount;
 			L(0);
 			foreach (var e in R.layers.ToList()) {
 				Layer l = e.Value;
