@@ -129,6 +129,8 @@ public class Issue9SteeringTests
 		Assert.False(G.controlBlocked);
 		Assert.False(UIManager.instance.isMultiplierShowing);
 		Assert.True(G.currentMinigameManager.players[0].isAlive);
+		Assert.False(G.IsBoostActive);
+		Assert.Equal(next, G.levelManager.trackList.Last().minigame);
 		Assert.DoesNotContain("error:", s);
 	}
 }
