@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: the player loop and the host API (what the start and the tests use to build a
 // scene and run frames; internal, the assembly lets Start and Tests see it).
 //
-//   EngineHost.Reset()             OnDisable/OnDestroy to the old scene's behaviours, then forget every object (each one then compares equal to null), coroutine, Invoke,
+//   EngineHost.Reset()             the old scene unloads (OnDisable, OnDestroy); then forget every object
+//                                  (each one then compares equal to null), coroutine, Invoke,
 //                                  input, log line, error, report and Resources entry; Time back to 0, timeScale 1;
 //                                  Physics.Reset() (layer matrix, contacts). Call before each scene.
 //   EngineHost.BeginScene()        start building: AddComponent/Instantiate/SetActive send no Awake/OnEnable meanwhile.

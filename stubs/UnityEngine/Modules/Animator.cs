@@ -22,7 +22,8 @@
 // it keeps a state that is already playing, as Unity does. Calls take effect at once, so within one frame the
 // last Play on a layer wins. Time advances by dt * speed / length (scaled time: pause stops it).
 // An Animator deactivated or disabled for a frame or more starts again in its default state unless a state was
-// entered since. Swapping runtimeAnimatorController keeps the current states. A new Animator (or an Instantiate clone) starts
+// entered since.
+// Swapping runtimeAnimatorController keeps the current states. A new Animator (or an Instantiate clone) starts
 // fresh in the default state with no parameters, as in Unity. nameHash is a stable hash of the state name;
 // Play(hash, ...) resumes the named state.
 using System.Collections.Generic;
