@@ -80,12 +80,19 @@ internal static partial class Scene
 		PC.lane[] lanes = { PC.lane.LEFT, PC.lane.MIDDLE, PC.lane.RIGHT };
 		for (int i = 0; i < 3; i++) {
 			PC p = Player("Runner" + runners[i], mg1.transform, runners[i], lanes[i]);
+			// A runner is PlayerHeight (1.5) tall, so the one on top of a tower stands on the one below.
+			CharacterController rc = p.GetComponent<CharacterController>();
+			rc.center = new Vector3(0, 0.75f, 0);
+			rc.height = 1.5f;
+			Box(p.gameObject, rc.center, new Vector3(1, 1.5f, 1), false);
 			p.currentCosmeticPrefab = Character("Model" + runners[i], p.cosmeticParent);
 			AnimatorController ac = p.currentCosmeticPrefab.GetComponent<AnimatorController>();
 			if (i == 0) a1.piernasAnimator = ac; else if (i == 1) a1.rosaAnimator = ac; else a1.smartAnimator = ac;
 			mg1.players.Add(p);
 		}
 		mg1.initialBoost = PowerupPrefab("InitialBoostMG1", Powerup.powerupType.BOOSTMG1, mg1.transform);
+		// The head start's vehicle waits hidden until a head start shows it (LaunchInitialBoost).
+		mg1.initialBoost.gameObject.SetActive(false);
 
 		// Bike: one rider with the accelerometer, carrying the three characters.
 		Minigame02Manager mg2 = Minigame<Minigame02Manager>("Minigame02", MAG, SH, X2, Powerup.powerupType.BOOSTMG2);
@@ -107,6 +114,7 @@ internal static partial class Scene
 		a2.rosaAnimator = bike.currentPassengerPink.GetComponent<AnimatorController>();
 		mg2.players.Add(bike);
 		mg2.initialBoost = PowerupPrefab("InitialBoostMG2", Powerup.powerupType.BOOSTMG2, mg2.transform);
+		mg2.initialBoost.gameObject.SetActive(false);
 
 		// Swim: the diver, on the tide.
 		Minigame04Manager mg4 = Minigame<Minigame04Manager>("Minigame04", MAG, SH, X2, Powerup.powerupType.BOOSTMG4);

@@ -82,6 +82,8 @@ internal static partial class Scene
 		t.movingObstacles = new List<MovingObstacle>();
 		if (special == Track.trackSpecial.T) {
 			t.trackLoops = Track.loops.T;
+			// A T's road comes in from 107 behind its pivot (LevelManager places it so) to the crossing.
+			Box(go, new Vector3(0, -0.5f, -43.5f), new Vector3(30, 1, 127), false);
 			t.ends.Add(Make("EndLeft", go.transform, -10, 0, 10).transform);
 			t.ends.Add(Make("EndRight", go.transform, 10, 0, 10).transform);
 			t.ends[0].localEulerAngles = new Vector3(0, -90, 0);
@@ -144,8 +146,9 @@ internal static partial class Scene
 		PoolManager p = tracksPool;
 		Track.trackSpecial S = Track.trackSpecial.STRAIGHT;
 		Track.trackDifficulty E = Track.trackDifficulty.EASY, H = Track.trackDifficulty.HARD, TU = Track.trackDifficulty.TUTORIAL;
-		// More of each than maxNumTracks, so the course never needs one it already holds.
-		for (int i = 0; i < 6; i++) {
+		// Enough of each for the level's five tracks and a T junction's second branch, so the pool
+		// never hands out a track still in use.
+		for (int i = 0; i < 7; i++) {
 			MakeTrack("ObstacleEasy" + i, S, E, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.easyObstacleTracks);
 			MakeTrack("ObstacleHard" + i, S, H, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.hardObstacleTracks);
 			MakeTrack("HoleEasy" + i, S, E, Track.trackContent.HOLE, GM.MINIGAME02, p.easyHoleTracks);
