@@ -426,6 +426,7 @@ public class FacebookManager : MonoBehaviour
 
 			UIManager.UpdateFacebookConnected ();
 			UIManager.EndLevelFillFacebookFriends(FacebookInitManager.Instance.flusUI);
+			UIManager.LeaderboardsFillFacebookFriends(FacebookInitManager.Instance.flusUI);
 		}
 	}
 	
@@ -664,6 +665,7 @@ public class FacebookManager : MonoBehaviour
 			// The IDs are passed in the order the service returned them, which is the ranking for
 			// this board.
 			UIManager.EndLevelFillFacebookFriends(sortedIds);
+			UIManager.LeaderboardsFillFacebookFriends(sortedIds);
 		}
 
 		public void OnException (System.Exception e)

@@ -1718,10 +1718,11 @@ public class LevelManager : MonoBehaviour
 					// uf there are spot candidates left
 					FacebookLeaderboardUser user = FacebookManager.GetLeaderboardUser(leaderboardUsersIDsCurrentGame[facebookScoreIndex]);
 
-					// The player's own entry is skipped.
+					// The player's own entry is skipped and taken out of the list, so the entry
+					// after the index stays the one just passed.
 					if(user.id == FB.UserId)
 					{
-						facebookScoreIndex--;
+						leaderboardUsersIDsCurrentGame.RemoveAt(facebookScoreIndex--);
 					}
 					else if(user.GetScore() < maxScoreToCheck && FacebookManager.Instance.ignoreLowerEntries)
 					{

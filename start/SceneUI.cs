@@ -77,6 +77,13 @@ internal static partial class Scene
 				(o as GameObject ?? (o as Component)?.gameObject)?.SetActive(false);
 			}
 		}
+		// The friend list rows are prefabs the UI code instantiates.
+		foreach (GameObject row in new[] { ui.endLevelWrapperFriend, ui.endLevelWrapperConnecting, ui.endLevelWrapperInviteFriends }) {
+			row.transform.SetParent(null);
+			row.SetActive(true);
+			prefabs.Add(row);
+		}
+		States(ui.fbspotGroup, "Idle:1", "Confetti:1");
 		// Shop rows hold a level toggle, which the shop code finds in their children.
 		foreach (RectTransform item in ui.shopSingleUseItems.Concat(ui.shopPowerupsItems)) {
 			Add<Toggle>(Make(item.name + "Toggle", item));
