@@ -426,7 +426,7 @@ public class FacebookManager : MonoBehaviour
 
 			UIManager.UpdateFacebookConnected ();
 			UIManager.EndLevelFillFacebookFriends(FacebookInitManager.Instance.flusUI);
-			UIManager.LeaderboardsFillFacebookFriends(FacebookInitManager.Instance.flusUI);
+			UIManager.LeaderboardsFillFacebookFriends(GenerateUsersForLeaderboard(Leaderboard.TRIATHLON));
 		}
 	}
 	
@@ -665,7 +665,8 @@ public class FacebookManager : MonoBehaviour
 			// The IDs are passed in the order the service returned them, which is the ranking for
 			// this board.
 			UIManager.EndLevelFillFacebookFriends(sortedIds);
-			UIManager.LeaderboardsFillFacebookFriends(sortedIds);
+			// The leaderboards screen ranks everyone known on the triathlon board.
+			UIManager.LeaderboardsFillFacebookFriends(FacebookManager.Instance.GenerateUsersForLeaderboard(Leaderboard.TRIATHLON));
 		}
 
 		public void OnException (System.Exception e)
