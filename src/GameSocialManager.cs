@@ -39,6 +39,7 @@ public class GameSocialManager : MonoBehaviour
 			return;
 		
 		PlayGameServices.signOut();
+		UIManager.UpdateGooglePlusStatus();
 	}
 
 	public static bool IsLogged()

@@ -61,9 +61,8 @@ public partial class UIManager : MonoBehaviour {
 
 	public void ChangeMinigame01()
 	{
-        // Switching only goes ahead when the current type already equals the target type. In every
-        // other case it logs the error and returns.
-        if (GameManager.SharedInstance().currentMinigameType != GameManager.minigameType.MINIGAME01)
+        // Switching is refused when the forced minigame sequence holds no entry of the target type.
+        if (!GameManager.SharedInstance().minigameSequence.Contains(GameManager.minigameType.MINIGAME01))
         {
             Debug.LogError("No es posible cambiar de minijuego cuando se tiene una secuencia de minijuegos forzada.");
             return;
@@ -72,9 +71,7 @@ public partial class UIManager : MonoBehaviour {
         GameManager.SharedInstance().ChangeMinigame(GameManager.minigameType.MINIGAME01, true, true);
 
         // The sequence index moves forward, wrapping around, until it reaches an entry of this
-        // minigame type. The next step in the sequence then continues from here. If
-        // minigameSequence holds no MINIGAME01 entry, this loop never ends. If the list is empty,
-        // indexing throws.
+        // minigame type. The next step in the sequence then continues from here.
         do
         {
             GameManager.SharedInstance().currentMinigameSequenceIndex++;
@@ -87,7 +84,7 @@ public partial class UIManager : MonoBehaviour {
 
 	public void ChangeMinigame02()
 	{
-        if (GameManager.SharedInstance().currentMinigameType != GameManager.minigameType.MINIGAME02)
+        if (!GameManager.SharedInstance().minigameSequence.Contains(GameManager.minigameType.MINIGAME02))
         {
             Debug.LogError("No es posible cambiar de minijuego cuando se tiene una secuencia de minijuegos forzada.");
             return;
@@ -95,8 +92,7 @@ public partial class UIManager : MonoBehaviour {
 
         GameManager.SharedInstance().ChangeMinigame(GameManager.minigameType.MINIGAME02, true, true);
 
-        // Uses the same wrap-around search as ChangeMinigame01. It never ends if MINIGAME02 is
-        // missing from minigameSequence.
+        // Uses the same wrap-around search as ChangeMinigame01.
         do
         {
             GameManager.SharedInstance().currentMinigameSequenceIndex++;
@@ -109,7 +105,7 @@ public partial class UIManager : MonoBehaviour {
 
 	public void ChangeMinigame03()
 	{
-        if (GameManager.SharedInstance().currentMinigameType != GameManager.minigameType.MINIGAME03)
+        if (!GameManager.SharedInstance().minigameSequence.Contains(GameManager.minigameType.MINIGAME03))
         {
             Debug.LogError("No es posible cambiar de minijuego cuando se tiene una secuencia de minijuegos forzada.");
             return;
@@ -117,8 +113,7 @@ public partial class UIManager : MonoBehaviour {
 
         GameManager.SharedInstance().ChangeMinigame(GameManager.minigameType.MINIGAME03, true, true);
 
-        // Uses the same wrap-around search. It never ends if MINIGAME03 is missing from
-        // minigameSequence.
+        // Uses the same wrap-around search.
         do
         {
             GameManager.SharedInstance().currentMinigameSequenceIndex++;
@@ -131,7 +126,7 @@ public partial class UIManager : MonoBehaviour {
 
 	public void ChangeMinigame04()
 	{
-        if (GameManager.SharedInstance().currentMinigameType != GameManager.minigameType.MINIGAME04)
+        if (!GameManager.SharedInstance().minigameSequence.Contains(GameManager.minigameType.MINIGAME04))
         {
             Debug.LogError("No es posible cambiar de minijuego cuando se tiene una secuencia de minijuegos forzada.");
             return;
@@ -139,8 +134,7 @@ public partial class UIManager : MonoBehaviour {
 
         GameManager.SharedInstance().ChangeMinigame(GameManager.minigameType.MINIGAME04, true, true);
 
-        // Uses the same wrap-around search. It never ends if MINIGAME04 is missing from
-        // minigameSequence.
+        // Uses the same wrap-around search.
         do
         {
             GameManager.SharedInstance().currentMinigameSequenceIndex++;

@@ -221,7 +221,7 @@ internal static partial class Scene
 		{ "coinPickUp", 4 }, { "wallCollision", 2 }, { "changeLaneWater", 2 }, { "fbspotCharacters", 3 },
 		{ "inGamePowerupStatuses", 4 }, { "inGameSingleUseItems", 3 }, { "optionsAccelerometerSensitivityBar", 3 },
 		{ "ingamePositiveFeedbackCharacters", 3 }, { "shopSingleUseItems", 9 }, { "shopPowerupsItems", 9 },
-		{ "shopHatsCosmetics", 6 }, { "tutorialShopTransforms", 4 }, { "level", 5 }, { "buttons", 1 }, { "joysticks", 2 },
+		{ "shopHatsCosmetics", 6 }, { "tutorialShopTransforms", 4 }, { "level", 5 }, { "buttons", 1 }, { "joysticks", 2 }, { "drift", 2 },
 	};
 
 	static bool IsPart(Type t)

@@ -192,5 +192,9 @@ internal static partial class Scene
 		Deco("WarmupMG1", p.warmupDecorationMG1);
 		Deco("WarmupMG2", p.warmupDecorationMG2);
 		Deco("WarmupMG4", p.warmupDecorationMG4);
+		// The track a developer tries with LevelManager.testing, and the pool's copies of it.
+		for (int i = 0; i < 4; i++) {
+			Add<TestTrack>(Find("LevelManager")).track = MakeTrack("TestTrack", S, E, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.easyObstacleTracks);
+		}
 	}
 }

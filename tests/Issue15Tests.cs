@@ -75,3 +75,31 @@ public class Issue15SocialTests
 		Assert.True(Stat(CollectableManager.statType.SHARE_FB_TW) >= 1f);
 	}
 }
+
+public class Issue15DebugToolTests
+{
+	[Fact]
+	public void TestTrackInvincibilityAndMinigameSwitches()
+	{
+		Play p = new Play(Play.SaveWith("tutorial b False"));
+		GameManager gm = GameManager.SharedInstance();
+		gm.levelManager.testing = true;
+		p.Run("press UIManager.Play", "wait 6");
+		// The tracks laid in the run are the track under test.
+		Assert.True(gm.levelManager.trackList.Count(t => t.name == "TestTrack") >= 2);
+		Assert.Equal("TestTrack", gm.levelManager.trackList.Last().name);
+		UIManager.instance.debugToggleInvincibility.isOn = true;
+		p.Run("press UIManager.ToggleInvincibility", "press PlayerController.Kill REGULAR_OBSTACLE", "wait 2");
+		Assert.Equal(GameManager.gameState.PLAYING, gm.currentGameState);
+		string s = p.Run("press UIManager.ChangeMinigame02");
+		Assert.Equal(GameManager.minigameType.MINIGAME02, gm.currentMinigameType);
+		Assert.Equal(GameManager.minigameType.MINIGAME02, gm.minigameSequence[gm.currentMinigameSequenceIndex]);
+		Assert.DoesNotContain("error:", s);
+		// A minigame missing from the sequence is refused, without hanging.
+		p.Run("press UIManager.ChangeMinigame03");
+		Assert.Equal(GameManager.minigameType.MINIGAME02, gm.currentMinigameType);
+		Assert.Contains(UnityEngine.Debug.lines, l => l.Contains("secuencia de minijuegos forzada"));
+		p.Run("press UIManager.ChangeMinigame01");
+		Assert.Equal(GameManager.minigameType.MINIGAME01, gm.currentMinigameType);
+	}
+}
