@@ -84,10 +84,12 @@ public class Issue15DebugToolTests
 		Play p = new Play(Play.SaveWith("tutorial b False"));
 		GameManager gm = GameManager.SharedInstance();
 		gm.levelManager.testing = true;
-		p.Run("press UIManager.Play", "wait 6");
+		System.Collections.Generic.List<Track> before = gm.levelManager.trackList.ToList();
+		p.Run("press UIManager.Play", "wait 8");
 		// The tracks laid in the run are the track under test.
-		Assert.True(gm.levelManager.trackList.Count(t => t.name == "TestTrack") >= 2);
-		Assert.Equal("TestTrack", gm.levelManager.trackList.Last().name);
+		Track[] laid = gm.levelManager.trackList.Except(before).ToArray();
+		Assert.NotEmpty(laid);
+		Assert.All(laid, t => Assert.Equal("TestTrack", t.name));
 		UIManager.instance.debugToggleInvincibility.isOn = true;
 		p.Run("press UIManager.ToggleInvincibility", "press PlayerController.Kill REGULAR_OBSTACLE", "wait 2");
 		Assert.Equal(GameManager.gameState.PLAYING, gm.currentGameState);
@@ -101,5 +103,77 @@ public class Issue15DebugToolTests
 		Assert.Contains(UnityEngine.Debug.lines, l => l.Contains("secuencia de minijuegos forzada"));
 		p.Run("press UIManager.ChangeMinigame01");
 		Assert.Equal(GameManager.minigameType.MINIGAME01, gm.currentMinigameType);
+	}
+}
+
+public class Issue15ServiceTests
+{
+	[Fact]
+	public void GooglePlaySignsInAtFirstStartOutAndInAgainAndShowsAchievements()
+	{
+		Play p = new Play(Play.SaveWith("tutorial b False"));
+		Assert.Contains("Google Play Games: signed in as", string.Join("\n", UnityEngine.EngineHost.Reports));
+		string s = p.Run("press UIManager.ShowOptions", "press UIManager.GoogleConnect", "show");
+		Assert.Contains("* Google Play Games: signed out", s);
+		Assert.Contains("optionsTextGooglePlus: Connect", s);
+		s = p.Run("press UIManager.GoogleConnect", "show", "press UIManager.OpenMail");
+		Assert.Contains("optionsTextGooglePlus: Log out", s);
+		Assert.Contains("* Google Play Games: achievements unlocked (0)", s);
+		// A claw prize of 5,000 coins or more unlocks its achievement; 4,900 does not.
+		GameManager gm = GameManager.SharedInstance();
+		gm.coinGoodGroup = 1f;
+		gm.coinGoodGroupProc = new UnityEngine.Vector2(4900, 4900);
+		gm.hookManager.PrizeWon(gm.hookManager.coinPrize);
+		Assert.DoesNotContain("achievement unlocked", p.Run("wait 0.1"));
+		gm.coinGoodGroupProc = new UnityEngine.Vector2(5000, 5000);
+		gm.hookManager.PrizeWon(gm.hookManager.coinPrize);
+		s = p.Run("press UIManager.OpenMail");
+		Assert.Contains("* Google Play Games: achievements unlocked (1): YOUR_ACHIEVEMENT_ID_WIN_5K_COINS", s);
+	}
+
+	[Fact]
+	public void LinksAndTheAppRaterDoWhatTheySay()
+	{
+		Play p = new Play(Play.SaveWith("tutorial b False"));
+		string s = p.Run("press UIManager.OpenFacebook", "press UIManager.OpenTwitter");
+		Assert.Contains("* URL opened: https://facebook.", s);
+		Assert.Contains("* URL opened: https://twitter.", s);
+		UIManager ui = UIManager.instance;
+		s = p.Run("press UIManager.ShowAppRater", "press UIManager.AppRaterMarket");
+		Assert.Contains("* Analytics: event AppRater / Showed", s);
+		Assert.Contains("* URL opened: https://play.google.com/store/apps/details?id=", s);
+		Assert.Equal(UIManager.UIGroup.main, ui.currentUI);
+		p.Run("press UIManager.ShowAppRater", "press UIManager.AppRaterShowMail");
+		Assert.True(ui.appRaterGroup2.activeSelf && !ui.appRaterGroup1.activeSelf);
+		Assert.Contains("* URL opened: mailto:", p.Run("press UIManager.AppRaterSendMail"));
+		s = p.Run("press UIManager.ShowAppRater", "key Escape");
+		Assert.Contains("* Analytics: event AppRater / None", s);
+		Assert.False(ui.groupAppRater.activeSelf);
+		Assert.Equal(UIManager.UIGroup.main, ui.currentUI);
+	}
+
+	[Fact]
+	public void AdsGoThroughTheAdServiceAndScreensToAnalytics()
+	{
+		Play p = new Play(Play.SaveWith("tutorial b False", "totalDistanceTraveled f 500"));
+		string s = string.Join("\n", UnityEngine.EngineHost.Reports);
+		Assert.Contains("Analytics: screen main", s);
+		Assert.DoesNotContain("menu ad", s);
+		int diamonds = GameManager.SharedInstance().TotalDiamonds;
+		s = p.Run("press UIManager.GetCoinsShowVideo", "wait 0.1");
+		Assert.Contains("* Ads: rewarded video for freeDiamond", s);
+		Assert.True(GameManager.SharedInstance().TotalDiamonds > diamonds);
+		// The first run ends with the interstitial; the first menu opening has no ad, the next one has.
+		s = p.Run("press UIManager.Play", "wait 4", "press PlayerController.Kill REGULAR_OBSTACLE", "wait 12", "press UIManager.Exit");
+		Assert.Contains("* Analytics: screen dead", s);
+		Assert.Contains("* Analytics: screen endLevel", s);
+		Assert.Contains("* Ads: interstitial", s);
+		Assert.DoesNotContain("menu ad", s);
+		s = p.Run("press UIManager.Play", "wait 4", "press PlayerController.Kill REGULAR_OBSTACLE", "wait 3", "press UIManager.ReviveAd", "wait 1");
+		Assert.Contains("* Ads: rewarded video for revive", s);
+		Assert.Equal(UIManager.UIGroup.inGame, UIManager.instance.currentUI);
+		s = p.Run("wait 4", "press UIManager.ShowPause", "press UIManager.Exit");
+		Assert.Contains("* Analytics: screen pause", s);
+		Assert.Contains("* Ads: menu ad", s);
 	}
 }
