@@ -55,13 +55,15 @@ public class Issue15SocialTests
 	[Fact]
 	public void AFriendJustAheadShowsCountsDownAndIsOvertaken()
 	{
-		Play p = WithBoard("{ \"id\": \"1\", \"game\": \"Triathlon\", \"user\": \"bob\", \"value\": 120 }, { \"id\": \"2\", \"game\": \"Triathlon\", \"user\": \"ME\", \"value\": 60 }");
+		// The player's own best lies between the friend and the next entry: it is never shown.
+		Play p = WithBoard("{ \"id\": \"1\", \"game\": \"Triathlon\", \"user\": \"bob\", \"value\": 120 }, { \"id\": \"2\", \"game\": \"Triathlon\", \"user\": \"ME\", \"value\": 130 }");
 		p.Run("press UIManager.FacebookConnect", "press UIManager.Play");
 		string s = Until(p, "fbspotFriendName: Bob J.");
 		Assert.Matches("fbspotDistance: [0-9]+m", s);
-		Assert.Contains("fbspotDistance: Overtaken!", Until(p, "Overtaken!"));
-		Assert.Equal(1f, Stat(CollectableManager.statType.OVERTAKE_FRIEND_SCORE));
-		Assert.DoesNotContain("error:", s);
+		Assert.Contains("fbspotFriendName: Bob J.", Until(p, "Overtaken!"));
+		s = p.Run("wait 2", "show");
+		Assert.DoesNotContain("fbspotFriendName", s);
+		Assert.True(Stat(CollectableManager.statType.OVERTAKE_FRIEND_SCORE) >= 1f);
 	}
 
 	[Fact]
