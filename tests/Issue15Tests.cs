@@ -57,7 +57,9 @@ public class Issue15SocialTests
 	{
 		// The player's own best lies between the friend and the next entry: it is never shown.
 		Play p = WithBoard("{ \"id\": \"1\", \"game\": \"Triathlon\", \"user\": \"bob\", \"value\": 120 }, { \"id\": \"2\", \"game\": \"Triathlon\", \"user\": \"ME\", \"value\": 130 }");
-		p.Run("press UIManager.FacebookConnect", "press UIManager.Play");
+		// Invincible (the debug toggle), so no obstacle ends the run first.
+		UIManager.instance.debugToggleInvincibility.isOn = true;
+		p.Run("press UIManager.ToggleInvincibility", "press UIManager.FacebookConnect", "press UIManager.Play");
 		string s = Until(p, "fbspotFriendName: Bob J.");
 		Assert.Matches("fbspotDistance: [0-9]+m", s);
 		Assert.Contains("fbspotFriendName: Bob J.", Until(p, "Overtaken!"));
@@ -86,14 +88,15 @@ public class Issue15DebugToolTests
 		Play p = new Play(Play.SaveWith("tutorial b False"));
 		GameManager gm = GameManager.SharedInstance();
 		gm.levelManager.testing = true;
+		UIManager.instance.debugToggleInvincibility.isOn = true;
+		p.Run("press UIManager.ToggleInvincibility");
 		System.Collections.Generic.List<Track> before = gm.levelManager.trackList.ToList();
 		p.Run("press UIManager.Play", "wait 8");
 		// The tracks laid in the run are the track under test.
 		Track[] laid = gm.levelManager.trackList.Except(before).ToArray();
 		Assert.NotEmpty(laid);
 		Assert.All(laid, t => Assert.Equal("TestTrack", t.name));
-		UIManager.instance.debugToggleInvincibility.isOn = true;
-		p.Run("press UIManager.ToggleInvincibility", "press PlayerController.Kill REGULAR_OBSTACLE", "wait 2");
+		p.Run("press PlayerController.Kill REGULAR_OBSTACLE", "wait 2");
 		Assert.Equal(GameManager.gameState.PLAYING, gm.currentGameState);
 		string s = p.Run("press UIManager.ChangeMinigame02");
 		Assert.Equal(GameManager.minigameType.MINIGAME02, gm.currentMinigameType);
