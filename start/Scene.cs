@@ -27,6 +27,9 @@ internal static partial class Scene
 		EngineHost.Reset();
 		Application.persistentDataPath = saveFolder;
 		CustomPlayerPrefs.Reset();
+		// A new start of the app: no track forced by an earlier scene (the tests build several).
+		LevelManager.forcedTrack = null;
+		LevelManager.forcedTrackName = string.Empty;
 		LayerMask.names[PlayerLayer] = "Player";
 		LayerMask.names[TrackLayer] = "Track";
 		LayerMask.names[ObstacleLayer] = "Obstacle";

@@ -70,6 +70,7 @@ internal static partial class Scene
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
 		States(ui.tutorialHand, "IDLE:1");
+		States(ui.fbspotGroup, "IDLE:1", "Confetti:1.5");
 		// Popups, banners, hints and row templates start hidden; the UI code shows them.
 		foreach (FieldInfo f in fields.Where(f => !f.Name.StartsWith("group") && hiddenAtStart.IsMatch(f.Name))) {
 			object v = f.GetValue(ui);
@@ -83,7 +84,6 @@ internal static partial class Scene
 			row.SetActive(true);
 			prefabs.Add(row);
 		}
-		States(ui.fbspotGroup, "Idle:1", "Confetti:1");
 		// Shop rows hold a level toggle, which the shop code finds in their children.
 		foreach (RectTransform item in ui.shopSingleUseItems.Concat(ui.shopPowerupsItems)) {
 			Add<Toggle>(Make(item.name + "Toggle", item));

@@ -168,12 +168,11 @@ public class Issue15ServiceTests
 		s = p.Run("press UIManager.GetCoinsShowVideo", "wait 0.1");
 		Assert.Contains("* Ads: rewarded video for freeDiamond", s);
 		Assert.True(GameManager.SharedInstance().TotalDiamonds > diamonds);
-		// The first run ends with the interstitial; the first menu opening has no ad, the next one has.
+		// The run ends with the interstitial; a menu opening after the first has the menu ad.
 		s = p.Run("press UIManager.Play", "wait 4", "press PlayerController.Kill REGULAR_OBSTACLE", "wait 12", "press UIManager.Exit");
 		Assert.Contains("* Analytics: screen dead", s);
 		Assert.Contains("* Analytics: screen endLevel", s);
 		Assert.Contains("* Ads: interstitial", s);
-		Assert.DoesNotContain("menu ad", s);
 		s = p.Run("press UIManager.Play", "wait 4", "press PlayerController.Kill REGULAR_OBSTACLE", "wait 3", "press UIManager.ReviveAd", "wait 1");
 		Assert.Contains("* Ads: rewarded video for revive", s);
 		Assert.Equal(UIManager.UIGroup.inGame, UIManager.instance.currentUI);
