@@ -97,6 +97,12 @@ internal static partial class Scene
 		}
 		ui.tutorialHand.transform.SetParent(ui.tutorialHandWrapper.transform, false);
 		ui.tutorialHand.SetActive(true);
+		// The friend list rows are prefabs the UI code instantiates.
+		foreach (GameObject row in new[] { ui.endLevelWrapperFriend, ui.endLevelWrapperConnecting, ui.endLevelWrapperInviteFriends }) {
+			row.transform.SetParent(null);
+			row.SetActive(true);
+			prefabs.Add(row);
+		}
 		// Shop rows hold a level toggle, which the shop code finds in their children.
 		foreach (RectTransform item in ui.shopSingleUseItems.Concat(ui.shopPowerupsItems)) {
 			GameObject toggle = Make(item.name + "Toggle", item);
