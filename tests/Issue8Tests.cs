@@ -157,11 +157,14 @@ public class Issue8Tests
 	[Fact]
 	public void AtASwitchTheStretchRunCountsTimesTheMultiplier()
 	{
+		// A sequence with the swim (no obstacles) after the run.
+		UnityEngine.Random.Seed(2);
 		Play p = new Play(Play.SaveWith("tutorial b False", "scoreMultiplier f 2"));
 		GameManager g = GameManager.SharedInstance();
 		// A short stretch before each switch.
 		g.partialScoreLimitToChangeMinigame = 100;
-		string s = p.Run("press UIManager.Play", "wait 24", "show");
+		// The middle runner joins the left one, clear of the middle lane's obstacles.
+		string s = p.Run("press UIManager.Play", "wait 3", "tap middle", "swipe left", "wait 21", "show");
 		Assert.NotEqual(GameManager.minigameType.MINIGAME01, g.currentMinigameType);
 		Assert.Contains("inGameTextMultiplier: x2", s);
 		Assert.Contains("inGameTextScore: " + Util.FormatScore(g.singleScore, true), s);
