@@ -38,6 +38,18 @@ public class Issue9SteeringTests
 		Assert.DoesNotContain("error:", s);
 	}
 
+	/// <summary>Rides on, jumping the holes just ahead, until the T junction's window opens.</summary>
+	static string RideToTheT(Play p, PlayerController bike)
+	{
+		string s = "";
+		for (int i = 0; i < 300 && G.minigame02Manager.allowedDirections.Count == 0; i++) {
+			float z = bike.mTransform.position.z;
+			bool hole = G.levelManager.trackList.SelectMany(t => t.GetComponentsInChildren<Obstacle>(false)).Any(o => o.transform.position.z - z > 4 && o.transform.position.z - z < 12);
+			s += p.Run(hole && !bike.isJumping ? "swipe up" : "wait 0.1");
+		}
+		return s;
+	}
+
 	[Fact]
 	public void BikeTiltsJumpsCrouchesAndTurnsAtATJunction()
 	{
@@ -49,14 +61,13 @@ public class Issue9SteeringTests
 		Assert.Equal(G.scenaryLimits.y, bike.mTransform.localPosition.x, 2);
 		s += p.Run("tilt -0.5", "wait 2", "tilt 0");
 		Assert.Equal(G.scenaryLimits.x, bike.mTransform.localPosition.x, 2);
-		s += p.Run("swipe up");
+		// The jump clears the first hole.
+		s += p.Run("wait 0.5", "swipe up");
 		Assert.True(bike.mTransform.localPosition.y > 1f);
 		s += p.Run("wait 1.5", "swipe down");
 		Assert.True(bike.isCrouching);
 		// At the T junction's window a swipe left turns the bike 90 degrees to the left.
-		for (int i = 0; i < 300 && G.minigame02Manager.allowedDirections.Count == 0; i++) {
-			s += p.Run("wait 0.1");
-		}
+		s += RideToTheT(p, bike);
 		s += p.Run("swipe left", "wait 5");
 		Assert.Equal(270f, bike.mTransform.eulerAngles.y, 1);
 		Assert.True(bike.isAlive);
@@ -70,11 +81,10 @@ public class Issue9SteeringTests
 		Random.Seed(1);
 		Play p = new Play(Play.SaveWith("tutorial b False", "firstMinigameEver i 1", "currentMinigame i 1"));
 		p.Run("press UIManager.Play", "wait 3");
-		for (int i = 0; i < 300 && G.minigame02Manager.allowedDirections.Count == 0; i++) {
-			p.Run("wait 0.1");
-		}
-		p.Run("wait 5");
 		PlayerController bike = G.minigame02Manager.players[0];
+		RideToTheT(p, bike);
+		Assert.True(bike.isAlive);
+		p.Run("wait 5");
 		Assert.Equal(0f, bike.mTransform.eulerAngles.y, 1);
 		Assert.False(bike.isAlive);
 	}
@@ -109,7 +119,8 @@ public class Issue9SteeringTests
 	{
 		Random.Seed(1);
 		Play p = new Play(Play.SaveWith("tutorial b False"));
-		p.Run("press UIManager.Play");
+		// The middle runner steps onto the left one, out of the obstacles' lane.
+		p.Run("press UIManager.Play", "wait 2", "swipe left");
 		GameManager.minigameType next = G.minigameSequence[1];
 		string s = "";
 		bool flyOver = false;
