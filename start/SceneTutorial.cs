@@ -51,7 +51,7 @@ internal static partial class Scene
 		Track.trackSpecial S = Track.trackSpecial.STRAIGHT;
 		Track.trackDifficulty TU = Track.trackDifficulty.TUTORIAL;
 		TutorialManager.UITutorialMethods ARROW = TutorialManager.UITutorialMethods.ShowTutorialArrow, FREE = TutorialManager.UITutorialMethods.FreeRide;
-		TutorialManager.character RUNNER = TutorialManager.character.MG1_SMART, BIKE = TutorialManager.character.MG2_BICI, DIVER = TutorialManager.character.MG4_BUZO;
+		TutorialManager.character RUNNER = TutorialManager.character.MG1_ROSA, BIKE = TutorialManager.character.MG2_BICI, DIVER = TutorialManager.character.MG4_BUZO;
 		// Run: the middle runner moves left, then free ride.
 		TutorialTrigger lane = Step(MakeTrack("Tutorial01_Lane", S, TU, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.tutorialTracksM01), TutorialManager.phase.MG1_CHANGE_LANE, TutorialManager.action.CHANGE_LANE_LEFT, ARROW, RUNNER);
 		lane.lane = PC.lane.MIDDLE;
