@@ -91,6 +91,8 @@ internal static partial class Scene
 				(o as GameObject ?? (o as Component)?.gameObject)?.SetActive(false);
 			}
 		}
+		// The mission banner stays up: its animator brings it in and out.
+		ui.missionAccomplishedGroup.SetActive(true);
 		// The hint hands sit side by side in the HUD, the gesture hand inside the wrapper that the hints show.
 		foreach (GameObject h in new[] { ui.tutorialHandWrapper, ui.tutorialHandForbidden, ui.tutorialHandForbidden2 }) {
 			h.transform.SetParent(ui.groupInGame.transform, false);

@@ -154,7 +154,8 @@ public class Issue13Tests
 	public void PassingLondonsDistanceUnlocksItAndTheCannonTakesTheRunThere()
 	{
 		Play p = new Play(Play.SaveWith("tutorial b False", "totalDistanceTraveled f 4990"));
-		string s = p.Run("press UIManager.Play", "wait 8");
+		// The middle runner stacks onto the left one, clear of the obstacles in the middle lane.
+		string s = p.Run("press UIManager.Play", "wait 2", "tap middle", "swipe left", "wait 6");
 		Assert.Contains("* Analytics: event UnlockAmbient / London", s);
 		Assert.True(GM.HasLondon);
 		Assert.True(CustomPlayerPrefs.GetBool("hasLondon"));
@@ -174,7 +175,7 @@ public class Issue13Tests
 	public void WithLondonOwnedTokyosDistanceUnlocksTokyoAndGoesThere()
 	{
 		Play p = new Play(Play.SaveWith("tutorial b False", "hasLondon b True", "totalDistanceTraveled f 14990"));
-		string s = p.Run("press UIManager.Play", "wait 26");
+		string s = p.Run("press UIManager.Play", "wait 2", "tap middle", "swipe left", "wait 24");
 		Assert.Contains("* Analytics: event UnlockAmbient / Tokyo", s);
 		Assert.True(GM.HasTokyo);
 		Assert.False(GM.HasMoscow);
