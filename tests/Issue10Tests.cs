@@ -63,7 +63,8 @@ public class Issue10Tests
 		Assert.NotNull(Bar(Powerup.powerupType.MAGNET));
 		PlayerController carrier = gm.magnet.carryingPlayer;
 		Assert.True(carrier.magnet.GetComponent<MeshRenderer>().enabled);
-		p.Run("wait 1");
+		// The carrier steps onto the left runner, out of the middle lane's obstacles.
+		p.Run("tap middle", "swipe left", "wait 1");
 		// Coins are pulled off the spots they were laid on (z 10, 15 ... on their track) to the player.
 		Assert.Contains(EngineHost.objects.Where(g => g && !g.asset && g.activeInHierarchy).Select(g => g.GetComponent<Coin>()).Where(c => c), c => c.type == Coin.coinType.COIN && Mathf.Abs(c.transform.localPosition.z % 5) > 0.01f);
 		// Level 2: 10 + 2 seconds, blinking from 2 seconds before the end.
@@ -95,12 +96,15 @@ public class Issue10Tests
 		Assert.True(gm.currentMinigameManager.players[0].transform.position.y > 5);
 		Assert.NotEmpty(gm.coinPath.path);
 		int coins = gm.TotalCoins;
-		string s = p.Run("wait 3.5", "show");
+		string s = p.Run("wait 3.1", "show");
 		Assert.False(gm.IsBoostActive);
 		Assert.Null(Bar(boost));
 		Assert.True(gm.TotalCoins >= coins + 10);
 		Assert.Contains("They're all mine", s);
-		p.Run("wait 1");
+		// Landed, the middle runner or the bike jumps the obstacle or hole ahead.
+		if (minigame < 3)
+			p.Run("tap middle", "wait 0.3", "swipe up");
+		p.Run("wait 1.5");
 		Assert.True(gm.currentMinigameManager.players[0].transform.position.y < 1);
 		Assert.Equal(GameManager.gameState.PLAYING, gm.currentGameState);
 		Assert.DoesNotContain("error:", s);
@@ -136,13 +140,15 @@ public class Issue10Tests
 		Until(p, () => gm.IsCoinsx2PowerupActive);
 		Assert.NotNull(Bar(Powerup.powerupType.COINSX2));
 		int coins = gm.TotalCoins;
-		p.Run("wait 2");
+		// The middle runner jumps the obstacle ahead and picks the coins after it.
+		p.Run("wait 0.6", "tap middle", "swipe up", "wait 1.5");
 		Assert.True(gm.TotalCoins > coins);
 		Assert.Equal(0, (gm.TotalCoins - coins) % 2);
-		// Level 1: 10 seconds.
-		p.Run("wait 8.5");
+		// Level 1: 10 seconds, stepped aside from the obstacles onto the left runner.
+		p.Run("tap middle", "swipe left", "wait 8");
 		Assert.False(gm.IsCoinsx2PowerupActive);
 		Assert.Null(Bar(Powerup.powerupType.COINSX2));
+		Assert.Equal(GameManager.gameState.PLAYING, gm.currentGameState);
 	}
 
 	[Fact]
