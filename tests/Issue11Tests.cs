@@ -15,6 +15,8 @@ public class Issue11RunEndTests
 		lines[0] = "tutorial b False";
 		lines[1] = "totalDiamonds i " + diamonds;
 		more.CopyTo(lines, 2);
+		// The same course every time.
+		Random.Seed(1);
 		return new Play(Play.SaveWith(lines));
 	}
 
