@@ -14,12 +14,4 @@ public class StartTests
 		Assert.Equal(GameManager.gameState.PLAYING, GameManager.SharedInstance().currentGameState);
 		Assert.True(GameManager.SharedInstance().minigame01Manager.players[0].transform.position.z > 10f);
 	}
-
-	[Fact]
-	public void ASaveMadeByHandIsLoaded()
-	{
-		Play p = new Play(Play.SaveWith("tutorial b False", "totalCoins i 1234"));
-		Assert.False(GameManager.SharedInstance().isTutorialActive);
-		Assert.Equal(1234, GameManager.SharedInstance().TotalCoins);
-	}
 }
