@@ -330,7 +330,7 @@ public class Track : MonoBehaviour
 		if (Time.frameCount % 30 == 0)
 			CheckPosition (GameManager.SharedInstance().currentMinigameManager.players[0].mTransform.forward);
 		
-		if (special == trackSpecial.T)
+		if (special == trackSpecial.T && gameObject.activeSelf)
 		{
 			// hasRotated is set once the turn fires and cleared only in Reset, so each segment
 			// turns the player at most once.
