@@ -58,8 +58,13 @@ internal static partial class Scene
 		lane.left = true;
 		Step(MakeTrack("Tutorial01_Free", S, TU, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.tutorialTracksM01), TutorialManager.phase.MG1_FREE_RIDE, TutorialManager.action.NONE, FREE);
 		Step(SwitchTrack("Tutorial01_Switch", GM.MINIGAME01, GM.MINIGAME02, p.tutorialTracksM01), TutorialManager.phase.SWITCH12, TutorialManager.action.NONE, TutorialManager.UITutorialMethods.None);
-		// Bike: tilt, jump, crouch, free ride.
+		// Bike: tilt, turn, jump, crouch, free ride.
 		Step(MakeTrack("Tutorial02_Tilt", S, TU, Track.trackContent.HOLE, GM.MINIGAME02, p.tutorialTracksM02), TutorialManager.phase.MG2_ACCELEROMETER, TutorialManager.action.MOVE_ACCELEROMETER, TutorialManager.UITutorialMethods.ShowTutorialAccelerometerBig);
+		// The turn: an L to the left, its trigger 60 before the crossing, inside the turn window.
+		Track turn = MakeTrack("Tutorial02_T", Track.trackSpecial.T, TU, Track.trackContent.HOLE, GM.MINIGAME02, p.tutorialTracksM02);
+		turn.isL = true;
+		turn.LDir = Track.Ldirection.LEFT;
+		Step(turn, TutorialManager.phase.MG2_T_TRACKS, TutorialManager.action.TURN_AT_A_T, TutorialManager.UITutorialMethods.ShowTutorialTurnLeft, BIKE).transform.localPosition = new Vector3(0, 1, -60);
 		Step(MakeTrack("Tutorial02_Jump", S, TU, Track.trackContent.HOLE, GM.MINIGAME02, p.tutorialTracksM02), TutorialManager.phase.MG2_JUMPING, TutorialManager.action.JUMP, TutorialManager.UITutorialMethods.ShowTutorialJump, BIKE);
 		Step(MakeTrack("Tutorial02_Crouch", S, TU, Track.trackContent.HOLE, GM.MINIGAME02, p.tutorialTracksM02), TutorialManager.phase.MG2_CROUCHING, TutorialManager.action.CROUCH, TutorialManager.UITutorialMethods.ShowTutorialCrouch, BIKE);
 		Step(MakeTrack("Tutorial02_Free", S, TU, Track.trackContent.HOLE, GM.MINIGAME02, p.tutorialTracksM02), TutorialManager.phase.MG2_FREE_RIDE, TutorialManager.action.NONE, FREE);

@@ -22,13 +22,21 @@ public class Issue14Tests
 		s += p.Run("swipe left", "wait 1");
 		Assert.False(UIManager.instance.tutorialImageArrow1.activeInHierarchy);
 		Assert.Equal(Tutorial.tutorialGameSpeed, GM.CurGameSpeed);
-		// Bike: tilt hint, then jump and crouch, each shown with the hand until done.
+		// Bike: tilt hint, then turn, jump and crouch, each shown with the hand until done.
 		s += p.Run("wait 10", "tilt 0.5", "wait 1");
 		Assert.Equal(GameManager.minigameType.MINIGAME02, GM.currentMinigameType);
 		Assert.Equal(TutorialManager.phase.MG2_ACCELEROMETER, Tutorial.currentTutorialPhase);
 		Assert.True(UIManager.instance.tutorialImageAccelerometer.activeInHierarchy);
 		s += p.Run("tilt -0.5", "wait 1", "tilt 0", "wait 5");
 		Assert.False(UIManager.instance.tutorialImageAccelerometer.activeInHierarchy);
+		// The turn: the game stops at the L with the hand until the swipe left, which turns the bike.
+		Assert.Equal(TutorialManager.phase.MG2_T_TRACKS, Tutorial.currentTutorialPhase);
+		Assert.Equal(0f, GM.CurGameSpeed);
+		Assert.True(UIManager.instance.tutorialHandWrapper.activeInHierarchy);
+		s += p.Run("swipe left", "wait 0.5");
+		Assert.False(UIManager.instance.tutorialHandWrapper.activeInHierarchy);
+		s += p.Run("wait 9");
+		Assert.Equal(270f, GM.minigame02Manager.players[0].mTransform.eulerAngles.y, 1);
 		foreach (string gesture in new[] { "up", "down" }) {
 			Assert.Equal(gesture == "up" ? TutorialManager.action.JUMP : TutorialManager.action.CROUCH, Tutorial.currentAction);
 			Assert.Equal(0f, GM.CurGameSpeed);
@@ -55,7 +63,7 @@ public class Issue14Tests
 	{
 		Play p = new Play();
 		string s = p.Run("press UIManager.Play", "wait 10", "swipe left", "wait 11", "tilt 0.5", "wait 1", "tilt -0.5", "wait 1", "tilt 0", "wait 5",
-			"swipe up", "wait 5.5", "swipe down", "wait 12.5", "swipe left", "wait 6", "swipe up", "wait 6", "swipe down", "wait 9");
+			"swipe left", "wait 9.5", "swipe up", "wait 5.5", "swipe down", "wait 12.5", "swipe left", "wait 6", "swipe up", "wait 6", "swipe down", "wait 9");
 		Assert.False(GM.isTutorialActive);
 		// The scene has no obstacle to end the run on yet: the results come as the run's end brings them (missions first).
 		s += p.Run("press UIManager.ShowEndLevelStatic", "wait 3", "press UIManager.HideMissions", "show");

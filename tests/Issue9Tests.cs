@@ -144,4 +144,29 @@ public class Issue9SteeringTests
 		Assert.Equal(next, G.levelManager.trackList.Last().minigame);
 		Assert.DoesNotContain("error:", s);
 	}
+
+	[Fact]
+	public void TheSwitchAfterATurnGoesOnAlongTheTurnedCourse()
+	{
+		Random.Seed(2);
+		Play p = new Play(Play.SaveWith("tutorial b False", "firstMinigameEver i 1", "currentMinigame i 1"));
+		p.Run("press UIManager.Play", "wait 3");
+		PlayerController bike = G.minigame02Manager.players[0];
+		// The bike turns left at each T and jumps each hole ahead, until the switch to swimming.
+		string s = "";
+		for (int i = 0; i < 900 && G.currentMinigameType == GameManager.minigameType.MINIGAME02; i++) {
+			Vector3 at = bike.mTransform.position, ahead = bike.mTransform.forward;
+			bool hole = G.levelManager.trackList.SelectMany(t => t.GetComponentsInChildren<Obstacle>(false)).Any(o => Vector3.Dot(o.transform.position - at, ahead) is > 4 and < 12);
+			bool turn = G.minigame02Manager.allowedDirections.Count > 0 && bike.currentTurnDirection == PlayerController.turn.NONE;
+			s += p.Run(turn ? "swipe left" : hole && !bike.isJumping ? "swipe up" : "wait 0.1");
+		}
+		Assert.Equal(GameManager.minigameType.MINIGAME04, G.currentMinigameType);
+		Assert.Equal(180f, bike.mTransform.eulerAngles.y, 1);
+		// The swimmer goes on along z, as swimming does, on the course that was turned back to it.
+		s += p.Run("wait 5");
+		Vector3 diver = G.minigame04Manager.players[0].mTransform.position;
+		Assert.Contains(G.levelManager.trackList, t => Mathf.Abs(t.transform.position.x - diver.x) < 15 && t.transform.position.z <= diver.z && diver.z < t.transform.position.z + 60);
+		Assert.True(G.minigame04Manager.players[0].isAlive);
+		Assert.DoesNotContain("error:", s);
+	}
 }
