@@ -1116,11 +1116,13 @@ public class GameManager : MonoBehaviour {
 
 	void SwitchMinigame(minigameType type){
 		Vector3 position = currentMinigameManager.mTransform.position;
-		// The other minigames run along z: a course the bike turned at T junctions is turned back around it.
+		// The other minigames run along z: a course the bike turned at T junctions is turned back around it,
+		// and the scenery that turned with the bike.
 		if (currentMinigameType == minigameType.MINIGAME02){
 			Quaternion back = Quaternion.Euler(0, -minigame02Manager.players[0].mTransform.eulerAngles.y, 0);
 			poolManager.trackHolder.position = position + back * (poolManager.trackHolder.position - position);
 			poolManager.trackHolder.rotation = back * poolManager.trackHolder.rotation;
+			ambient.localEulerAngles = Vector3.zero;
 		}
 
 		currentMinigameType = type;
