@@ -84,13 +84,14 @@ internal static partial class Scene
 			t.trackLoops = Track.loops.T;
 			// A T's road comes in from 107 behind its pivot (LevelManager places it so) to the crossing.
 			Box(go, new Vector3(0, -0.5f, -43.5f), new Vector3(30, 1, 127), false);
-			t.ends.Add(Make("EndLeft", go.transform, -10, 0, 10).transform);
-			t.ends.Add(Make("EndRight", go.transform, 10, 0, 10).transform);
+			// The branches leave from the crossing's line, where the turn pulls the bike to the pivot.
+			t.ends.Add(Make("EndLeft", go.transform, -10, 0, 0).transform);
+			t.ends.Add(Make("EndRight", go.transform, 10, 0, 0).transform);
 			t.ends[0].localEulerAngles = new Vector3(0, -90, 0);
 			t.ends[1].localEulerAngles = new Vector3(0, 90, 0);
 			t.leftEnd = t.ends[0];
 			t.rightEnd = t.ends[1];
-			t.rotatingPivot = Make("RotatingPivot", go.transform, 0, 0, 10).transform;
+			t.rotatingPivot = Make("RotatingPivot", go.transform).transform;
 		}
 		else {
 			t.ends.Add(Make("End", go.transform, 0, 0, TrackLength).transform);
