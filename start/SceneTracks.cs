@@ -168,7 +168,6 @@ internal static partial class Scene
 			MakeTrack("TrampolineDock" + i, S, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.trampolineDockTracks);
 			MakeTrack("TrampolineBoat" + i, S, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.trampolineBoatTracks);
 		}
-		BuildTutorialTracks();
 		p.tutorialRespawnM01 = MakeTrack("TutorialRespawn01", Track.trackSpecial.RESPAWN, TU, Track.trackContent.PLAIN, GM.MINIGAME01, null);
 		p.tutorialRespawnM02 = MakeTrack("TutorialRespawn02", Track.trackSpecial.RESPAWN, TU, Track.trackContent.PLAIN, GM.MINIGAME02, null);
 		p.tutorialRespawnM04 = MakeTrack("TutorialRespawn04", Track.trackSpecial.RESPAWN, TU, Track.trackContent.PLAIN, GM.MINIGAME04, null);
@@ -197,6 +196,9 @@ internal static partial class Scene
 				}
 			}
 		}
+		// After the plain switches: a run takes the first free switch of its pair, so a plain one;
+		// the tutorial takes its own by name.
+		BuildTutorialTracks();
 		// Scenery: a few blank pieces for each minigame's track loop lengths and warmups.
 		for (int i = 0; i < 6; i++) {
 			Deco("DecoMG1_" + i, p.decorationMG1_3);

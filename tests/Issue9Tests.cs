@@ -72,6 +72,8 @@ public class Issue9SteeringTests
 		Assert.Equal(270f, bike.mTransform.eulerAngles.y, 1);
 		Assert.True(bike.isAlive);
 		Assert.True(bike.mTransform.position.x < -20f);
+		// It rides along the branch's centre line.
+		Assert.Contains(G.levelManager.trackList, t => Mathf.Abs(t.transform.eulerAngles.y - 270f) < 1f && Mathf.Abs(t.transform.position.z - G.minigame02Manager.mTransform.position.z) < 0.1f);
 		Assert.DoesNotContain("error:", s);
 	}
 
@@ -130,6 +132,8 @@ public class Issue9SteeringTests
 		}
 		Assert.True(flyOver);
 		Assert.Equal(next, G.currentMinigameType);
+		// A plain run takes a plain switch, not one of the tutorial's.
+		Assert.Contains(G.levelManager.trackList, t => t.special == Track.trackSpecial.SWITCH && t.GetComponentsInChildren<TutorialTrigger>(true).Length == 0);
 		Assert.Same(G.currentMinigameManager, next == GameManager.minigameType.MINIGAME02 ? (MinigameManager)G.minigame02Manager : G.minigame04Manager);
 		Assert.False(G.minigame01Manager.gameObject.activeSelf);
 		Assert.True(G.currentMinigameManager.players[0].mTransform.position.z > G.partialScoreLimitToChangeMinigame);
