@@ -57,9 +57,8 @@ public class Issue15SocialTests
 	{
 		// The player's own best lies between the friend and the next entry: it is never shown.
 		Play p = WithBoard("{ \"id\": \"1\", \"game\": \"Triathlon\", \"user\": \"bob\", \"value\": 120 }, { \"id\": \"2\", \"game\": \"Triathlon\", \"user\": \"ME\", \"value\": 130 }");
-		// Invincible (the debug toggle), so no obstacle ends the run first.
-		UIManager.instance.debugToggleInvincibility.isOn = true;
-		p.Run("press UIManager.ToggleInvincibility", "press UIManager.FacebookConnect", "press UIManager.Play");
+		// The middle runner steps onto the left one, so no runner meets the middle lane's obstacles.
+		p.Run("press UIManager.FacebookConnect", "press UIManager.Play", "wait 2", "tap middle", "swipe left");
 		string s = Until(p, "fbspotFriendName: Bob J.");
 		Assert.Matches("fbspotDistance: [0-9]+m", s);
 		Assert.Contains("fbspotFriendName: Bob J.", Until(p, "Overtaken!"));
