@@ -1156,6 +1156,9 @@ public class GameManager : MonoBehaviour {
 		levelManager.isSwitchingMinigame = false;
 
 		AddMinigamePlayed(type);
+		// The tutorial's switches are its own tracks, so its sequence index follows here; a reset reads it.
+		if (isTutorialActive)
+			currentMinigameSequenceIndex = minigameSequence.IndexOf(type);
 		// The tutorial ends when it comes back to its first minigame.
 		if (isTutorialActive && type == minigameSequence[0])
 			tutorialManager.SetPhase(TutorialManager.phase.DONE);

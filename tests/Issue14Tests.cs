@@ -59,6 +59,18 @@ public class Issue14Tests
 	}
 
 	[Fact]
+	public void ARestartOnTheBikeStartsTheBikesTutorialAgain()
+	{
+		Play p = new Play();
+		// A restart in the tutorial (from the pause, as after a death) starts the current minigame's steps again.
+		string s = p.Run("press UIManager.Play", "wait 10", "swipe left", "wait 11", "press UIManager.ShowPause", "press UIManager.Restart", "wait 11");
+		Assert.Equal(GameManager.minigameType.MINIGAME02, GM.currentMinigameType);
+		Assert.Equal(TutorialManager.phase.MG2_ACCELEROMETER, Tutorial.currentTutorialPhase);
+		Assert.True(UIManager.instance.tutorialImageAccelerometer.activeInHierarchy);
+		Assert.DoesNotContain("error:", s);
+	}
+
+	[Fact]
 	public void TheShopTutorialFollowsTheTutorial()
 	{
 		Play p = new Play();
