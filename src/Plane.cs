@@ -188,9 +188,9 @@ public class Plane : MonoBehaviour {
 					mTransform.localPosition = waypoints[spawnWptIndex].mTransform.localPosition;
 		            mTransform.LookAt(waypoints[currentWaypointIndex].mTransform);
 					
-					// sentido is -1 when spawning below the target index, +1 otherwise; only ONCE
-					// mode steps by it.
-					if(spawnWptIndex < currentWaypointIndex)
+					// sentido is +1 when spawning below the target index, -1 otherwise, so the prop
+					// flies on the way it came, as FIRST_OR_LAST_ONLY does; only ONCE mode steps by it.
+					if(spawnWptIndex > currentWaypointIndex)
 					{
 						sentido = -1;
 					}
@@ -487,7 +487,7 @@ public class Plane : MonoBehaviour {
 				
 				if(currentWaypointIndex < 0)
 				{
-					currentWaypointIndex = waypoints.Length;
+					currentWaypointIndex = waypoints.Length - 1;
 				}
 
                 // wayptsReached counts arrivals since activation; the run ends after Length - 1 of
@@ -564,7 +564,7 @@ public class Plane : MonoBehaviour {
 		// name[0], anything else plays animName.
 		float proc = Random.value;
 			
-		// Guards an index one past the end, which ONCE mode can set when stepping below 0.
+		// Guards an index past the end of waypoints.
 		if(currentWaypointIndex >= waypoints.Length)
 		{
 			if(hideOnFinish)

@@ -128,6 +128,30 @@ internal static partial class Scene
 		return t;
 	}
 
+	/// <summary>
+	/// A flying prop on a track: a trigger across it, the Plane as the trigger's first child and its
+	/// waypoints beside it (Plane moves between their local positions); it flies its path once from a
+	/// random start when a runner passes, and comes back after a while.
+	/// </summary>
+	static void PlaneProp(Track t)
+	{
+		GameObject trig = Make("PlaneTrigger", t.transform, 0, 1, 20);
+		Box(trig, Vector3.zero, new Vector3(30, 6, 1), true);
+		Plane plane = t.plane = Add<Plane>(Make("Plane", trig.transform, 0, 10, 0));
+		plane.currentStart = Plane.start.RANDOM;
+		plane.currentRepeatType = Plane.repeatType.ONCE;
+		plane.currentSpawnMethod = Plane.spawnMethod.TIME;
+		plane.restart = true;
+		plane.restartTimeRange = new Vector2(5, 10);
+		plane.waypoints = new PlaneWaypoint[3];
+		for (int i = 0; i < 3; i++) {
+			plane.waypoints[i] = Add<PlaneWaypoint>(Make("Waypoint" + i, trig.transform, -8 + i * 8, 10, 0));
+		}
+		plane.materialBannerChanger = Add<MaterialBannerChanger>(Make("Banner", plane.transform));
+		plane.materialBannerChanger.bannerRenderer = Add<MeshRenderer>(plane.materialBannerChanger.gameObject);
+		Add<PlaneTrigger>(trig);
+	}
+
 	static GameObject Deco(string name, List<GameObject> list)
 	{
 		GameObject go = Make(name, tracksPool.transform);
@@ -158,7 +182,7 @@ internal static partial class Scene
 			MakeTrack("WaterHard" + i, S, H, Track.trackContent.WATER, GM.MINIGAME04, p.hardWaterTracks);
 		}
 		for (int i = 0; i < 3; i++) {
-			MakeTrack("Respawn01_" + i, Track.trackSpecial.RESPAWN, E, Track.trackContent.PLAIN, GM.MINIGAME01, p.respawnTracks01);
+			PlaneProp(MakeTrack("Respawn01_" + i, Track.trackSpecial.RESPAWN, E, Track.trackContent.PLAIN, GM.MINIGAME01, p.respawnTracks01));
 			MakeTrack("Respawn02_" + i, Track.trackSpecial.RESPAWN, E, Track.trackContent.PLAIN, GM.MINIGAME02, p.respawnTracks02);
 			MakeTrack("Respawn04_" + i, Track.trackSpecial.RESPAWN, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.respawnTracks04);
 			MakeTrack("Empty04_" + i, Track.trackSpecial.RESPAWN, E, Track.trackContent.PLAIN, GM.MINIGAME04, p.emptyTracks04);

@@ -188,4 +188,30 @@ public class Issue8Tests
 		Assert.DoesNotContain("inGamePositiveFeedbackText", p.Run("wait 2", "show"));
 		Assert.DoesNotContain("error:", s);
 	}
+
+	[Fact]
+	public void APlaneFromARandomStartFliesOnTheWayItCame()
+	{
+		// Seeded as the runner nears the prop: seed 11 spawns it at waypoint 0 aiming at 1, seed 16 at 1 aiming
+		// at 0 and then round to 2 (its track is passed first).
+		foreach (var run in new[] { (11, "012"), (16, "10") }) {
+			Play p = new Play(Play.SaveWith("tutorial b False"));
+			string s = p.Run("press UIManager.Play");
+			Plane plane = GameManager.SharedInstance().levelManager.trackList[0].plane;
+			s += p.Run("wait 2", "tap middle", "swipe left");
+			Random.Seed(run.Item1);
+			string passed = "";
+			for (int k = 0; k < 40; k++) {
+				s += p.Run("wait 0.1");
+				for (int w = 0; w < 3; w++) {
+					if (plane.isActive && Vector3.Distance(plane.transform.position, plane.waypoints[w].transform.position) < 1f && !passed.EndsWith(w.ToString())) {
+						passed += w;
+					}
+				}
+			}
+			// It flies on past its first waypoint instead of turning back, and never past the end.
+			Assert.Equal(run.Item2, passed);
+			Assert.DoesNotContain("error:", s);
+		}
+	}
 }
