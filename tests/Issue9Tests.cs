@@ -119,7 +119,7 @@ public class Issue9SteeringTests
 	[Fact]
 	public void ASwitchTrackChangesToTheNextMinigame()
 	{
-		Random.Seed(1);
+		Random.Seed(2);
 		Play p = new Play(Play.SaveWith("tutorial b False"));
 		// The middle runner steps onto the left one, out of the obstacles' lane.
 		p.Run("press UIManager.Play", "wait 2", "swipe left");
