@@ -105,10 +105,10 @@ public class Issue8Tests
 	public void TheCourseGrowsAheadForEachMinigame()
 	{
 		foreach (int mg in new[] { 0, 1, 3 }) {
+			UnityEngine.Random.Seed(8);
 			Play p = new Play(Play.SaveWith("tutorial b False", "currentMinigame i " + mg));
 			GameManager g = GameManager.SharedInstance();
 			LevelManager l = g.levelManager;
-			UnityEngine.Random.Seed(8);
 			p.Run("press UIManager.Play");
 			Assert.Equal(Track.trackSpecial.RESPAWN, l.trackList[0].special);
 			Track[] first = l.trackList.ToArray();
