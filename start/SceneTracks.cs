@@ -205,18 +205,7 @@ internal static partial class Scene
 					continue;
 				}
 				for (int i = 0; i < 2; i++) {
-					Track t = MakeTrack("Switch" + (int)from + (int)to + "_" + i, Track.trackSpecial.SWITCH, E, Track.trackContent.PLAIN, from, p.switchTracks);
-					t.switchFrom = from;
-					t.switchTo = to;
-					MinigameSwitch.type[] kinds = { MinigameSwitch.type.BLOCK_CONTROL, MinigameSwitch.type.CAMERA_TRIGGER, MinigameSwitch.type.SOUND_TRIGGER, MinigameSwitch.type.MULTIPLIER_TRIGGER, MinigameSwitch.type.MINIGAME_CHANGER };
-					for (int k = 0; k < kinds.Length; k++) {
-						GameObject trig = Make(kinds[k].ToString(), t.transform, 0, 1, 10 + k * 10);
-						Box(trig, Vector3.zero, new Vector3(30, 6, 1), true);
-						Add<MinigameSwitch>(trig).currentType = kinds[k];
-						if (kinds[k] == MinigameSwitch.type.MINIGAME_CHANGER) {
-							t.minigameSwitchTrigger = trig.transform;
-						}
-					}
+					SwitchTriggers(MakeTrack("Switch" + (int)from + (int)to + "_" + i, Track.trackSpecial.SWITCH, E, Track.trackContent.PLAIN, from, p.switchTracks), from, to);
 				}
 			}
 		}

@@ -12,6 +12,13 @@ internal static partial class Scene
 		// The pool finds a switch track by name among its switch tracks.
 		Track t = MakeTrack(name, Track.trackSpecial.SWITCH, Track.trackDifficulty.EASY, Track.trackContent.PLAIN, from, list);
 		tracksPool.switchTracks.Add(t);
+		SwitchTriggers(t, from, to);
+		return t;
+	}
+
+	/// <summary>The triggers a switch track holds, from one minigame to the next.</summary>
+	static void SwitchTriggers(Track t, GM from, GM to)
+	{
 		t.switchFrom = from;
 		t.switchTo = to;
 		MinigameSwitch.type[] kinds = { MinigameSwitch.type.BLOCK_CONTROL, MinigameSwitch.type.CAMERA_TRIGGER, MinigameSwitch.type.SOUND_TRIGGER, MinigameSwitch.type.MULTIPLIER_TRIGGER, MinigameSwitch.type.MINIGAME_CHANGER };
@@ -23,7 +30,6 @@ internal static partial class Scene
 				t.minigameSwitchTrigger = trig.transform;
 			}
 		}
-		return t;
 	}
 
 	/// <summary>A tutorial step: the trigger near the start of a tutorial track that asks for its action.</summary>
