@@ -91,8 +91,6 @@ internal static partial class Scene
 			mg1.players.Add(p);
 		}
 		mg1.initialBoost = PowerupPrefab("InitialBoostMG1", Powerup.powerupType.BOOSTMG1, mg1.transform);
-		// The head start's vehicle waits hidden until a head start shows it (LaunchInitialBoost).
-		mg1.initialBoost.gameObject.SetActive(false);
 
 		// Bike: one rider with the accelerometer, carrying the three characters.
 		Minigame02Manager mg2 = Minigame<Minigame02Manager>("Minigame02", MAG, SH, X2, Powerup.powerupType.BOOSTMG2);
@@ -114,7 +112,6 @@ internal static partial class Scene
 		a2.rosaAnimator = bike.currentPassengerPink.GetComponent<AnimatorController>();
 		mg2.players.Add(bike);
 		mg2.initialBoost = PowerupPrefab("InitialBoostMG2", Powerup.powerupType.BOOSTMG2, mg2.transform);
-		mg2.initialBoost.gameObject.SetActive(false);
 
 		// Swim: the diver, on the tide.
 		Minigame04Manager mg4 = Minigame<Minigame04Manager>("Minigame04", MAG, SH, X2, Powerup.powerupType.BOOSTMG4);
