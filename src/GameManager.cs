@@ -810,13 +810,18 @@ public class GameManager : MonoBehaviour {
 
 		yield return new WaitForSeconds(seconds);
 
-		if (skipRevive || (currentDiamondRevivesLeft <= 0 && currentRevivesLeft <= 0)){
+		// A revive is left while diamond or video revives are, or a heart is both allowed and in stock.
+		if (skipRevive || (currentDiamondRevivesLeft <= 0 && (currentRevivesLeft <= 0 || ShopManager.instance.ReviveCount <= 0))){
 			EndGame();
 			yield break;
 		}
 
+		// ShowDead runs the bar over timeToRevive; the timer and the heart and bomb start with it.
 		UIManager.ShowDead(TotalDiamonds, GetRevivePrice());
-		UIManager.ResetReviveBar();
+		UIManager.instance.deadButtonReviveDiamond.gameObject.SetActive(currentDiamondRevivesLeft > 0);
+		curTimeToRevive = timeToRevive;
+		decreaseReviveTime = true;
+		UIManager.ShowSingleUse(false, 0);
 	}
 
 	/// <summary>
@@ -926,6 +931,7 @@ public class GameManager : MonoBehaviour {
 		SettingsManager.SaveGameStats();
 
 		UIManager.instance.HideDead();
+		UIManager.instance.HideSingleUseImmediate(true);
 		UIManager.ShowEndLevelStatic();
 	}
 
@@ -1377,6 +1383,7 @@ public class GameManager : MonoBehaviour {
 		isCoinsx2PowerupActive = false;
 		IsMagnetActive = false;
 		magnetIntermittence = false;
+		UIManager.HidePowerupStatus();
 		if (magnet)
 			magnet.ClearCoinList();
 		if (coinPath && coinPath.mTransform)
@@ -1439,6 +1446,11 @@ public class GameManager : MonoBehaviour {
 		if (levelManager.curTracksWithoutCoinsx2 >= levelManager.tracksWithoutPowerups && !isCoinsx2PowerupActive && Random.value < curCoinsx2PowerupSpawnProc)
 			candidates.Add(Powerup.powerupType.COINSX2);
 
+		// A spot counts as a gap for every type it does not get.
+		levelManager.curTracksWithoutBoosts++;
+		levelManager.curTracksWithoutMagnets++;
+		levelManager.curTracksWithoutShields++;
+		levelManager.curTracksWithoutCoinsx2++;
 		if (candidates.Count == 0)
 			return Powerup.powerupType.NONE;
 
@@ -1496,7 +1508,8 @@ public class GameManager : MonoBehaviour {
 		else
 			yield return null;
 
-		if (player && player.isAlive && playersToDie.Count == 0 && currentGameState == gameState.PLAYING && obstacle != deathObstacle){
+		// A hit that a shield took, or that passed through the blinking, is no near miss.
+		if (player && player.isAlive && playersToDie.Count == 0 && currentGameState == gameState.PLAYING && obstacle != deathObstacle && !Invincibility){
 			collectableManager.AddValue(CollectableManager.statType.CLOSE_CALLS, 1);
 			UIManager.ShowFeedback(UIManager.PositiveFeedbackType.closeCall);
 		}

@@ -722,8 +722,12 @@ public class LevelManager : MonoBehaviour
 		public int IterateTracksToPlacePowerups()
 		{
 			// Powerups still on a track are unparented back to the item pool before placement
-			// starts again. Picked ones are left alone.
+			// starts again. Picked ones are left alone. Every type is due again, as at a run's start.
 			int numPowerups = 0;
+			curTracksWithoutMagnets = tracksWithoutPowerups;
+			curTracksWithoutBoosts = tracksWithoutPowerups;
+			curTracksWithoutShields = tracksWithoutPowerups;
+			curTracksWithoutCoinsx2 = tracksWithoutPowerups;
 			for (int i = 0; i < trackList.Count; i++) 
 			{
 				// reset

@@ -175,8 +175,9 @@ public partial class UIManager : MonoBehaviour {
 
 	IEnumerator LoadingBarProgress (Vector3 source, Vector3 target, float overTime) {
 		float startTime = Time.time;
-        // secondsSkipped moves the bar ahead as if that much time had already passed; it is reset
-        // to 0 once the bar finishes.
+        // secondsSkipped moves the bar ahead as if that much time had already passed; each bar
+        // starts unskipped.
+        secondsSkipped = 0;
         while (Time.time + secondsSkipped < startTime + overTime) {
             deadLoadingBlackBar.GetComponent<RectTransform>().anchoredPosition = Vector3.Lerp (source, target, (Time.time - startTime + secondsSkipped) / overTime);
 			yield return null;
@@ -184,7 +185,6 @@ public partial class UIManager : MonoBehaviour {
         // At the end the bar snaps back to its start position, not to the target, so it is ready
         // for the next death.
         deadLoadingBlackBar.GetComponent<RectTransform>().anchoredPosition = source;
-        secondsSkipped = 0;
 	}
 
     public void SkipReviveBar()

@@ -70,6 +70,8 @@ public class Issue11RunEndTests
 		Assert.Contains("screen: inGame", s);
 		Assert.False(GM.IsTemporaryShieldActive);
 		Assert.True(GM.minigame01Manager.players[1].isAlive);
+		// The hit the shield took is no close call.
+		Assert.DoesNotContain("Sooooo close", s);
 
 		p = Player(5);
 		// The middle runner steps aside; the obstacle passes by the side lanes.
