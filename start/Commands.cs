@@ -1,12 +1,13 @@
 // A player's commands, one a line, run on the scene between frames of the player loop.
 //   press Component.Method [arg]   what a Button wired in the scene would call
+//   click NAME                     a finger on the active UI object NAME: a Button or Toggle there clicks
 //   swipe left|right|up|down       a finger drawn across the screen (from the last tap's place)
 //   tap left|middle|right          a finger put down and lifted on that third of the screen
 //   tilt X                         the device tilted sideways (acceleration x)
 //   key NAME                       a key pressed for one frame (Escape is the back button)
 //   wait SECONDS                   the game runs on
 //   focus on|off                   the app gains or loses focus
-//   show                           prints the screen
+//   show                           prints the screen (the group, the texts' fonts, every active text)
 //   quit                           the app is closed
 using System;
 using System.Collections;
@@ -16,6 +17,7 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 internal class Commands
 {
@@ -41,6 +43,7 @@ internal class Commands
 		try {
 			switch (w[0].ToLowerInvariant()) {
 				case "press": Press(arg, w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); break;
+				case "click": Click(arg); break;
 				case "swipe": Swipe(arg); break;
 				case "tap": Tap(arg); break;
 				case "tilt": Input.acceleration = new Vector3(Num(arg), Input.acceleration.y, Input.acceleration.z); Frames(SettleFrames); break;
@@ -111,6 +114,16 @@ internal class Commands
 		Frames(SettleFrames);
 	}
 
+	static void Click(string name)
+	{
+		GameObject go = EngineHost.objects.FirstOrDefault(g => g && !g.asset && g.name == name && g.activeInHierarchy);
+		if (go == null) {
+			throw new ArgumentException("no active " + name + " in the scene");
+		}
+		ExecuteEvents.Execute(go, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
+		Frames(SettleFrames);
+	}
+
 	static object Convert(string s, Type t)
 	{
 		if (t.IsEnum) {
@@ -165,13 +178,14 @@ internal class Commands
 		Frames(SettleFrames);
 	}
 
-	/// <summary>The screen: the current UI group and every active text in the UI, with its object's name.</summary>
+	/// <summary>The screen: the current UI group, the fonts its texts carry and every active text in the UI, with its object's name.</summary>
 	public static string Screen()
 	{
 		StringWriter s = new StringWriter();
 		UIManager ui = UIManager.instance;
 		s.WriteLine("screen: " + (ui ? ui.currentUI.ToString() : "(no UI)"));
 		if (ui) {
+			s.WriteLine("font: " + string.Join(", ", ui.canvasUI.GetComponentsInChildren<TextMeshProUGUI>(false).Where(t => t.enabled && t.font).Select(t => t.font.name).Distinct()));
 			foreach (TextMeshProUGUI t in ui.canvasUI.GetComponentsInChildren<TextMeshProUGUI>(false)) {
 				if (t.enabled) {
 					s.WriteLine("  " + t.name + ": " + (t.text ?? string.Empty).Replace("\n", " / "));

@@ -1,9 +1,11 @@
 // The start: builds the scene, runs the player loop and takes a player's commands, one a line,
 // from a file named on the command line or from standard input.
-//   dotnet run --project start -- [--save DIR] [commandsFile]
+//   dotnet run --project start -- [--save DIR] [--testing] [--debug-group] [commandsFile]
 // With --save the game's progress is kept in DIR from one start to the next; without it, a fresh
-// folder is used. What a stand-in does for the player is printed as it happens.
+// folder is used. --testing and --debug-group are a developer's (Scene.Option). What a stand-in
+// does for the player is printed as it happens.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -15,9 +17,13 @@ internal static class Program
 	static int Main(string[] args)
 	{
 		string save = null, file = null;
+		List<string> options = new List<string>();
 		for (int i = 0; i < args.Length; i++) {
 			if (args[i] == "--save" && i + 1 < args.Length) {
 				save = args[++i];
+			}
+			else if (args[i].StartsWith("--")) {
+				options.Add(args[i]);
 			}
 			else {
 				file = args[i];
@@ -28,6 +34,11 @@ internal static class Program
 		}
 		EngineHost.Reporter = line => Console.WriteLine("* " + line);
 		Scene.Build(Path.GetFullPath(save));
+		foreach (string o in options) {
+			if (!Scene.Option(o)) {
+				Console.WriteLine("unknown option: " + o);
+			}
+		}
 		Commands commands = new Commands(Console.Out);
 		// The first frames: every Start runs and the main menu comes up.
 		EngineHost.Run(1f);

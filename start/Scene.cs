@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -38,6 +39,11 @@ internal static partial class Scene
 		EngineHost.BeginScene();
 
 		GameManager gm = Add<GameManager>(Make("GameManager", null));
+		// The fonts of each language, before SettingsManager, whose Awake loads the language: the
+		// loading screen's, on its text, and the game UI's, on the canvas texts (below).
+		GameObject loading = Make("LoadingScreen", null);
+		Add<FontManagerLoading>(loading).texts = new[] { Add<TextMeshProUGUI>(Make("loadingText", loading.transform)) };
+		FontManager fonts = Add<FontManager>(Make("FontManager", null));
 		Add<SettingsManager>(Make("SettingsManager", null));
 		BuildAudio();
 		Add<MaterialManager>(Make("MaterialManager", null));
@@ -52,6 +58,7 @@ internal static partial class Scene
 		BuildHook();
 		BuildSocial();
 		BuildUI();
+		fonts.texts = canvas.GetComponentsInChildren<TextMeshProUGUI>(true);
 		Wire(gm);
 		// A sky for each world, under the ambient that turns with the bike at a T junction.
 		AmbientManager am = Find("AmbientManager").GetComponent<AmbientManager>();
@@ -64,6 +71,20 @@ internal static partial class Scene
 			EngineHost.MakeAsset(p);
 		}
 		EngineHost.EndScene();
+	}
+
+	/// <summary>
+	/// A developer's start option, ticked as in the inspector, before the first frame: --testing sets
+	/// LevelManager.testing (every track laid is the TestTrack), --debug-group shows the debug group
+	/// (the track names and the invincibility toggle). False for any other argument.
+	/// </summary>
+	internal static bool Option(string arg)
+	{
+		switch (arg) {
+			case "--testing": Find("LevelManager").GetComponent<LevelManager>().testing = true; return true;
+			case "--debug-group": ui.groupDebug.SetActive(true); return true;
+		}
+		return false;
 	}
 
 	//========================================
@@ -146,7 +167,7 @@ internal static partial class Scene
 	//========================================
 	// Blank art and Unity's serialization defaults
 	//========================================
-	static readonly Type[] artTypes = { typeof(Sprite), typeof(Material), typeof(AudioClip), typeof(Mesh), typeof(Texture2D), typeof(RuntimeAnimatorController) };
+	static readonly Type[] artTypes = { typeof(Sprite), typeof(Material), typeof(AudioClip), typeof(Mesh), typeof(Texture2D), typeof(RuntimeAnimatorController), typeof(TMP_FontAsset) };
 
 	static bool IsSerialized(FieldInfo f)
 	{

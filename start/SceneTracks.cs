@@ -224,8 +224,9 @@ internal static partial class Scene
 		Deco("WarmupMG1", p.warmupDecorationMG1);
 		Deco("WarmupMG2", p.warmupDecorationMG2);
 		Deco("WarmupMG4", p.warmupDecorationMG4);
-		// The track a developer tries with LevelManager.testing, and the pool's copies of it.
-		for (int i = 0; i < 4; i++) {
+		// The track a developer tries with LevelManager.testing, and the pool's copies of it: one for
+		// each place on the course, as every track laid is one.
+		for (int i = 0; i < Find("LevelManager").GetComponent<LevelManager>().maxNumTracks; i++) {
 			Add<TestTrack>(Find("LevelManager")).track = MakeTrack("TestTrack", S, E, Track.trackContent.OBSTACLE, GM.MINIGAME01, p.easyObstacleTracks);
 		}
 	}

@@ -73,6 +73,8 @@ internal static partial class Scene
 		ui.mainTextVideoDiamonds.transform.SetParent(ui.mainButtonVideoDiamonds.transform, false);
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
+		// The debug group's invincibility toggle calls its handler on each click.
+		ui.debugToggleInvincibility.onValueChanged += on => ui.ToggleInvincibility();
 		States(ui.tutorialHand, "IDLE:1");
 		// The prize popup shows over any screen (the daily gift's on the main one too) and holds the prize.
 		ui.hookPopupReward.transform.parent = cv.transform;

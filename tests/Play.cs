@@ -2,18 +2,19 @@ using System;
 using System.IO;
 using UnityEngine;
 
-/// <summary>A start of the game for a test: the start's scene in its own save folder, driven by the start's commands.</summary>
+/// <summary>A start of the game for a test: the start's scene in its own save folder, with the start's developer options, driven by the start's commands.</summary>
 internal class Play
 {
 	public readonly string save;
 	readonly StringWriter output = new StringWriter();
 	readonly Commands commands;
 
-	public Play(string saveFolder = null)
+	public Play(string saveFolder = null, params string[] options)
 	{
 		save = saveFolder ?? Path.Combine(Path.GetTempPath(), "triathlon-test-" + Guid.NewGuid().ToString("N"));
 		EngineHost.Reporter = line => output.WriteLine("* " + line);
 		Scene.Build(save);
+		Array.ForEach(options, o => Scene.Option(o));
 		commands = new Commands(output);
 		EngineHost.Run(1f);
 	}

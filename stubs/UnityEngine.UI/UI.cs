@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: UnityEngine.UI (Image, Button, Toggle, Scrollbar). Nothing is drawn; they hold
 // what the game sets. A Button clicks on a submit event (ExecuteEvents.Execute(go, data, submitHandler)) when it
 // is enabled on an active object: the click selects its object in the EventSystem and calls its onClick actions,
-// which the scene wires (button.onClick += ...), as the Inspector would.
+// which the scene wires (button.onClick += ...), as the Inspector would. A Toggle clicks on the same event and
+// terms: it flips isOn and calls its onValueChanged actions with the new value.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -25,9 +26,16 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Toggle : Behaviour
+	public class Toggle : Behaviour, ISubmitHandler
 	{
 		public bool isOn;
+		internal System.Action<bool> onValueChanged;
+
+		void ISubmitHandler.OnSubmit(BaseEventData eventData){
+			if (!enabled || !gameObject.activeInHierarchy) return;
+			isOn = !isOn;
+			if (onValueChanged != null) onValueChanged(isOn);
+		}
 	}
 
 	public class Scrollbar : Behaviour
