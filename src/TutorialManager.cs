@@ -29,6 +29,7 @@ public class TutorialManager : MonoBehaviour {
 
 	internal bool reduceSpeed;
 	internal bool dontStopMeNow;
+	internal bool shopTutorialDue;
 
 	float speedDampingAux = 60;
 
@@ -175,8 +176,8 @@ public class TutorialManager : MonoBehaviour {
 		GameManager.SharedInstance().isTutorialActive = false;
 		CustomPlayerPrefs.SetBool ("tutorial", GameManager.SharedInstance().isTutorialActive);
 		CustomPlayerPrefs.SaveData (name + ", " + "Tutorial DISABLED");
-		// The shop tutorial follows, from the end of this run.
-		UIManager.ActivateTutorialShop();
+		// The shop tutorial follows, with this run's results (UIManager.ShowEndLevelStatic).
+		shopTutorialDue = true;
 
 		// Advances the sequence index, wrapping to 0 at the end, until it points at the current
 		// minigame type; if that type is not in the sequence the loop never ends.

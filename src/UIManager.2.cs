@@ -542,9 +542,14 @@ public partial class UIManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Completed missions are shown first, before the results screen.
+    /// Completed missions are shown first, before the results screen. The shop tutorial due since
+    /// the tutorial's end comes up with these results.
     /// </summary>
     public static void ShowEndLevelStatic() {
+        if(GameManager.SharedInstance().tutorialManager.shopTutorialDue) {
+            GameManager.SharedInstance().tutorialManager.shopTutorialDue = false;
+            ActivateTutorialShop();
+        }
         if(GameManager.SharedInstance().collectableManager.AreThereCompletedMissions()) {
             instance.ShowMissions(true);
         }
