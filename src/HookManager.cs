@@ -332,9 +332,11 @@ public class HookManager : MonoBehaviour
     #region helpers
     public void Reset()
     {
-        // curAngle keeps its value here, while the transforms go back to their start rotations.
+        // The machine turns back to its front, as at the first game.
         this.mTransform.localEulerAngles = Vector3.zero;
         this.controller.mTransform.localEulerAngles = this.initControllerRot;
+        this.curAngle = 0;
+        this.background.transform.localEulerAngles = new Vector3 (background.transform.localEulerAngles.x, 0, background.transform.localEulerAngles.z);
         this.buttonIndex = 0;
         this.controller.mTransform.position = controller.initPos;
         this.controller.isActive = false;
