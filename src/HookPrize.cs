@@ -134,6 +134,8 @@ public class HookPrize : MonoBehaviour {
 		actualProbability = Random.value;
 		if(actualProbability < GameManager.SharedInstance().presentGroupProc.x)
 		{
+			// Outfits owned since the list was made (loaded or bought) are dropped first.
+			ShopManager.instance.cosmeticsNoPremiumNotOwned.RemoveAll(c => c.owned);
 			// This method does not change cosmeticHookPrizesEver, so the cap depends on it being
 			// counted elsewhere.
 			if(GameManager.SharedInstance().cosmeticHookPrizesEver < GameManager.SharedInstance().hookManager.maxCosmeticPrizesEver && ShopManager.instance.cosmeticsNoPremiumNotOwned.Count > 0)

@@ -566,7 +566,6 @@ public class SettingsManager : MonoBehaviour {
 		foreach (string key in ShopManager.instance.tableCosmetics.Keys){
 			ShopManager.instance.tableCosmetics[key].owned = reset ? ShopManager.instance.tableCosmetics[key].owned : CustomPlayerPrefs.GetBool("has" + key, ShopManager.instance.tableCosmetics[key].owned);
 		}
-		ShopManager.instance.cosmeticsNoPremiumNotOwned.RemoveAll(c => c.owned);
 	}
 
 	/// <summary>

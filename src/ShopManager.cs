@@ -435,8 +435,8 @@ public class ShopManager : MonoBehaviour
         tableCosmetics.Add(PlayerController.character.DIVESUIT + "_" + cosmetic.TOKYO, swimTokyo);
 
 
-        // Collects the lower-priced cosmetics that aren't owned yet; LoadInventory drops those the
-        // save owns.
+        // Collects the lower-priced cosmetics that aren't owned yet; HookPrize.CalculateSubType
+        // drops those owned later (loaded or bought).
         if (!smartSmoking.owned) cosmeticsNoPremiumNotOwned.Add(smartSmoking);
         if (!smartRocker.owned) cosmeticsNoPremiumNotOwned.Add(smartRocker);
         if (!legsHippie.owned) cosmeticsNoPremiumNotOwned.Add(legsHippie);

@@ -57,7 +57,6 @@ public class Issue13Tests
 	{
 		string[] owned = { "SMART_SMOKING", "SMART_ROCKER", "PIERNAS_HIPPIE", "PIERNAS_FOOTBALL", "ROSA_MONKEY", "ROSA_SAIYAN", "BICYCLE_FLAT", "BICYCLE_CANDY", "DIVESUIT_SMOKING", "DIVESUIT_KILL" };
 		Play p = new Play(Play.SaveWith(Array.ConvertAll(owned, k => "has" + k + " b True")));
-		Assert.Empty(ShopManager.instance.cosmeticsNoPremiumNotOwned);
 		HookPrize present = UIManager.instance.dailyGiftPrize;
 		present.type = HookPrize.prizeType.PRESENT;
 		for (int i = 0; i < 30; i++) {
