@@ -201,7 +201,8 @@ public class GameManager : MonoBehaviour {
 
 	// Prizes of the claw machine
 	public float coinGoodGroup = 0.3f;
-	public Vector2 coinGoodGroupProc = new Vector2(500, 1000);
+	// Up to 5,000 coins once rounded to hundreds, the claw's achievement (HookManager.PrizeWon).
+	public Vector2 coinGoodGroupProc = new Vector2(500, 5000);
 	public Vector2 coinBadGroupProc = new Vector2(100, 400);
 	public float diamondGoodGroup = 0.2f;
 	public Vector2 diamondGoodGroupProc = new Vector2(3, 6);
