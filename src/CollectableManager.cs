@@ -44,7 +44,7 @@ public class CollectableManager : MonoBehaviour {
 		Mission(statCategory.SHOP, statType.SHORT_HEADSTART_USED, doubleStatType.HEADSTART, true, "M_USE_SINGLEUSE", "", 1, 200),
 		Mission(statCategory.SKILL1, statType.OBSTACLES_PASSED_BELOW, doubleStatType.NONE, true, "M_GO_BELOW_GAME", "", 15, 250),
 		Mission(statCategory.OBJECTS, statType.COINS_PICKED, doubleStatType.MG2, false, "M_COINS_COLLECTED_OPTION", "", 100, 250),
-		Mission(statCategory.SKILL3, statType.JUMPS, doubleStatType.NONE, true, "M_JUMP_GAME", "", 10, 250),
+		Mission(statCategory.SKILL3, statType.JUMPS, doubleStatType.MG4, true, "M_JUMP_GAME", "", 10, 250),
 		Mission(statCategory.SOCIAL, statType.OVERTAKE_FAKE_SCORE, doubleStatType.NONE, false, "M_OVERTAKE_FAKESCORE", "", 1, 250),
 		Mission(statCategory.SKILL1, statType.CLOSE_CALLS, doubleStatType.NONE, true, "M_CLOSE_CALL", "", 10, 300),
 		Mission(statCategory.OBJECTS, statType.COINS_PICKED, doubleStatType.MAGNET, true, "M_COINS_COLLECTED_POWERUP", "", 200, 300),

@@ -16,7 +16,7 @@ public class Issue9SteeringTests
 	public void RunnersChangeLaneStackIntoTowersAndJump()
 	{
 		Random.Seed(1);
-		// Missions 5 and 12 count lane changes and jumps.
+		// Missions 5 and 12 count lane changes and jumps out of the water (not a runner's).
 		Play p = new Play(Play.SaveWith("tutorial b False", "activeMissionIDs s 5$12$"));
 		p.Run("press UIManager.Play", "wait 3");
 		var run = G.minigame01Manager.players;
@@ -34,7 +34,7 @@ public class Issue9SteeringTests
 		s += p.Run("tap middle", "swipe up");
 		Assert.True(run[2].mTransform.localPosition.y > 3.5f);
 		Assert.True(2 == Mission(CollectableManager.statType.LANE_CHANGES), s + string.Join(",", G.collectableManager.activeMissionList.Select(m => m.ID + ":" + m.curValue)));
-		Assert.Equal(1, Mission(CollectableManager.statType.JUMPS));
+		Assert.Equal(0, Mission(CollectableManager.statType.JUMPS));
 		Assert.DoesNotContain("error:", s);
 	}
 
