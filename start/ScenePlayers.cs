@@ -58,6 +58,17 @@ internal static partial class Scene
 		Box(cct, Vector3.zero, new Vector3(3, 2, 2), true);
 		Add<CloseCallTrigger>(cct);
 		p.closeCallTrigger = cct.transform;
+		// The jump and crouch stats' detectors, a player wide, on "Ignore Raycast" (2): a runner's
+		// landing ray looks for a runner below and would take its own detector for one. Below: deep
+		// enough to reach a hole's top (0.1) from the top of a jump (3.1). Above: over a standing
+		// rider and over the obstacles (2 high) that a runner runs into.
+		JumpCrouchObstacleDetector.triggerType[] kinds = { JumpCrouchObstacleDetector.triggerType.JUMP, JumpCrouchObstacleDetector.triggerType.CROUCH };
+		for (int i = 0; i < 2; i++) {
+			GameObject d = Make(kinds[i] + "Detector", go.transform, 0, i == 0 ? -1.75f : 2.5f, 0);
+			d.layer = 2;
+			Box(d, Vector3.zero, new Vector3(1, i == 0 ? 3.5f : 1, 1), true);
+			Add<JumpCrouchObstacleDetector>(d).currentTriggerType = kinds[i];
+		}
 		p.cosmeticParent = Make("Model", go.transform).transform;
 		return p;
 	}
