@@ -87,7 +87,8 @@ public class LevelManager : MonoBehaviour
 		public void TrackSetup(bool newGame)
 		{
 			// T tracks are held at zero probability while the first tracks are built. They are
-			// re-enabled at the end only if no T track and no MG2 boost were spawned.
+			// re-enabled at the end only if no T track was spawned; GetRandomTrack holds them back
+			// while an MG2 boost is on the course.
 			SetCurrentTTrackProbability(0f);
 
 			// Warmup decoration only when the level is empty
@@ -387,9 +388,9 @@ public class LevelManager : MonoBehaviour
 			}
 			while (trackList.Count < maxNumTracks);
 
-			// T tracks are re-enabled only outside the tutorial, and only when no T track or MG2
-			// boost is already on the course.
-			if (!GameManager.SharedInstance().isTutorialActive && TTracksSpawned == 0 && GameManager.SharedInstance().boostsSpawned == 0) 
+			// T tracks are re-enabled only outside the tutorial, and only when no T track is
+			// already on the course.
+			if (!GameManager.SharedInstance().isTutorialActive && TTracksSpawned == 0) 
 			{
 				SetCurrentTTrackProbability(TTrackProc);
 			}
@@ -737,6 +738,10 @@ public class LevelManager : MonoBehaviour
 							trackList[i].PowerupList[j].mTransform.parent = GameManager.SharedInstance().poolManagerItems.mTransform;
 							trackList[i].PowerupList[j].mTransform.localPosition = Vector3.zero;
 							trackList[i].PowerupList[j].gameObject.SetActive(false);
+							if (trackList[i].PowerupList[j].currentPowerupType == Powerup.powerupType.BOOSTMG2)
+							{
+								GameManager.SharedInstance().boostsSpawned--;
+							}
 						}
 					}
 					trackList[i].PowerupList.Clear();
@@ -1414,7 +1419,7 @@ public class LevelManager : MonoBehaviour
 					}
 				} 
 
-				if (track.special == Track.trackSpecial.SWITCH && TTracksSpawned == 0 && GameManager.SharedInstance().boostsSpawned == 0 && !GameManager.SharedInstance().isTutorialActive) 
+				if (track.special == Track.trackSpecial.SWITCH && TTracksSpawned == 0 && !GameManager.SharedInstance().isTutorialActive) 
 				{
 					SetCurrentTTrackProbability(TTrackProc);
 				}
@@ -1423,20 +1428,6 @@ public class LevelManager : MonoBehaviour
 				if (track.content == Track.trackContent.CANNON)
 				{
 					isCannonTrackPlaced = false;
-				}
-
-				// Check if any MG2 boost was removed from track
-				if (track.hasPowerups) 
-				{
-					for (int i = 0; i < track.PowerupList.Count; i++) 
-					{
-						// Only unpicked MG2 boosts are subtracted, because boostsSpawned counts
-						// only those still on the course.
-						if (track.PowerupList[i] && track.PowerupList[i].currentPowerupType == Powerup.powerupType.BOOSTMG2 && !track.PowerupList[i].isPicked) 
-						{
-							GameManager.SharedInstance().boostsSpawned--;
-						}
-					}
 				}
 
 				

@@ -122,6 +122,10 @@ public class Powerup : MonoBehaviour {
 						if(alaDeltaHolder){
 							alaDeltaHolder.SetTrigger("STOP");
 						}
+						// A boost picked from the course leaves it; the head start was never on it.
+						if (!GameManager.SharedInstance ().isInitialBoostActive) {
+							GameManager.SharedInstance ().boostsSpawned--;
+						}
 						GameManager.SharedInstance().minigame02Manager.boost = this;
 						mTransform.parent = player.Accelerometer.holder;
 						mTransform.localPosition = new Vector3(0, 1.65f, 0);

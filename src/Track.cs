@@ -809,6 +809,9 @@ public class Track : MonoBehaviour
 					powerupList[i].mTransform.parent = GameManager.SharedInstance().poolManagerItems.mTransform;
 					powerupList[i].gameObject.SetActive(false);
 					//if ispicked -> do not add to pool !
+					// An unpicked MG2 boost leaves the course with its track.
+					if(powerupList[i].currentPowerupType == Powerup.powerupType.BOOSTMG2)
+						GameManager.SharedInstance().boostsSpawned--;
 				}
 			}
 			

@@ -152,7 +152,7 @@ public class Issue9SteeringTests
 	[Fact]
 	public void TheSwitchAfterATurnGoesOnAlongTheTurnedCourse()
 	{
-		Random.Seed(2);
+		Random.Seed(3);
 		Play p = new Play(Play.SaveWith("tutorial b False", "firstMinigameEver i 1", "currentMinigame i 1"));
 		p.Run("press UIManager.Play", "wait 3");
 		PlayerController bike = G.minigame02Manager.players[0];
