@@ -488,6 +488,7 @@ public class Minigame02Manager : MinigameManager
                     // second later, so tilt input settles after the heading has snapped.
                     players[0].Accelerometer.Invoke("EnableAccelerometer", 1.0f);
                     Accelerometer.Instance.sensitivity = Accelerometer.Instance.lastSensitivity;
+                    Accelerometer.Instance.lastSensitivity = 0;
 
                     // The saved lane offset is put back on the axis that now runs sideways, and
                     // the forward coordinate is zeroed. This is the inverse of the mapping in

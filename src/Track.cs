@@ -350,8 +350,9 @@ public class Track : MonoBehaviour
 					// no crouch
 					GameManager.SharedInstance().minigame02Manager.players[0].canCrouch = false;
 
-					// increase hardness
-					if(Accelerometer.Instance.sensitivity != 10)
+					// increase hardness; lastSensitivity keeps the player's own (0 when none is kept)
+					// until the turn gives it back
+					if(Accelerometer.Instance.lastSensitivity == 0)
 					{
 						Accelerometer.Instance.lastSensitivity = Accelerometer.Instance.sensitivity;
 						Accelerometer.Instance.sensitivity = 10;
