@@ -422,9 +422,9 @@ public class GameManager : MonoBehaviour {
 		IncreaseSpeed();
 
 		// The minigame managers move their players CurGameSpeed units a second, so this is the
-		// distance run in this frame.
+		// distance run in this frame; the bike stands while it turns at a T.
 		float distance = CurGameSpeed * Time.deltaTime;
-		if (currentMinigameManager && !currentMinigameManager.move)
+		if (currentMinigameManager && !currentMinigameManager.move || currentMinigameManager == minigame02Manager && minigame02Manager.canRotate)
 			distance = 0;
 
 		singleScore += distance;

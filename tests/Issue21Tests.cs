@@ -46,4 +46,25 @@ public class Issue21BikeTTests
 		Assert.Equal(2, GM.BoostLevel);
 		Assert.Equal(BoostsOnCourse(), GM.boostsSpawned);
 	}
+
+	[Fact]
+	public void TheBikeScoresNothingWhileItTurnsAtATAndTiltSteersAfterwards()
+	{
+		Play p = Bike(1);
+		Minigame02Manager mg = GM.minigame02Manager;
+		p.Run("press UIManager.Play");
+		Assert.True(Ride(p, () => mg.allowedDirections.Count > 0));
+		p.Run(mg.allowedDirections.Contains(PlayerController.turn.RIGHT) ? "swipe right" : "swipe left");
+		Assert.True(Ride(p, () => mg.canRotate));
+		float score = GM.singleScore;
+		Assert.True(Ride(p, () => !mg.canRotate));
+		// At most the last step ridden after the turn, not the 27 m of a turn.
+		Assert.InRange(GM.singleScore, score, score + GM.CurGameSpeed * 0.15f);
+
+		// The scene's sensitivity, 10, is the player's own.
+		Assert.Equal(10f, Accelerometer.Instance.sensitivity);
+		Vector3 at = mg.players[0].mTransform.localPosition;
+		p.Run("wait 1", "tilt -0.5", "wait 0.5");
+		Assert.True((mg.players[0].mTransform.localPosition - at).magnitude > 1f);
+	}
 }
