@@ -350,8 +350,9 @@ public class Track : MonoBehaviour
 					// no crouch
 					GameManager.SharedInstance().minigame02Manager.players[0].canCrouch = false;
 
-					// increase hardness
-					if(Accelerometer.Instance.sensitivity != 10)
+					// increase hardness; lastSensitivity keeps the player's own (0 when none is kept)
+					// until the turn gives it back
+					if(Accelerometer.Instance.lastSensitivity == 0)
 					{
 						Accelerometer.Instance.lastSensitivity = Accelerometer.Instance.sensitivity;
 						Accelerometer.Instance.sensitivity = 10;
@@ -809,6 +810,9 @@ public class Track : MonoBehaviour
 					powerupList[i].mTransform.parent = GameManager.SharedInstance().poolManagerItems.mTransform;
 					powerupList[i].gameObject.SetActive(false);
 					//if ispicked -> do not add to pool !
+					// An unpicked MG2 boost leaves the course with its track.
+					if(powerupList[i].currentPowerupType == Powerup.powerupType.BOOSTMG2)
+						GameManager.SharedInstance().boostsSpawned--;
 				}
 			}
 			
