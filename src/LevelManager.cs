@@ -508,6 +508,7 @@ public class LevelManager : MonoBehaviour
 			}
 			isSwitchingMinigame = false;
 			placingSwitch = false;
+			twoSwitch = false;
 			TTracksSpawned = 0;
 			GameManager.SharedInstance().boostsSpawned = 0;
 			canShowFacebookSpots = true;
@@ -1033,6 +1034,7 @@ public class LevelManager : MonoBehaviour
 		// Check for two switch
 		if (trackToAdd.special == Track.trackSpecial.SWITCH && trackToAdd.previousTrack.special == Track.trackSpecial.SWITCH) 
 		{
+			trackToAdd.Reset();
 			AddNewTrack(openEnd, diff);
 			return;
 		}

@@ -107,6 +107,16 @@ internal static partial class Scene
 		Minigame02Manager mg2 = Minigame<Minigame02Manager>("Minigame02", MAG, SH, X2, Powerup.powerupType.BOOSTMG2);
 		MG02AnimController a2 = Add<MG02AnimController>(mg2.gameObject);
 		PC bike = Player("Bike", mg2.transform, PC.character.BICYCLE, PC.lane.MIDDLE);
+		// A crouch halves the riders' collider and the close-call trigger; the bike itself moves low.
+		CharacterController bc = bike.GetComponent<CharacterController>();
+		bc.center = new Vector3(0, 0.5f, 0);
+		bc.height = 1;
+		mg2.crouchColliderCenter = bc.center;
+		mg2.crouchColliderSize = new Vector3(1, 1, 1);
+		mg2.closeCallTriggerYPos = 1;
+		mg2.closeCallTriggerYSize = 2;
+		mg2.closeCallTriggerYPosCrouch = 0.5f;
+		mg2.closeCallTriggerYSizeCrouch = 1;
 		Accelerometer acc = Add<Accelerometer>(bike.gameObject);
 		acc.holder = bike.cosmeticParent;
 		// Sideways units a second at full tilt, per options setting (Accelerometer.Update's comment gives 10).

@@ -113,19 +113,31 @@ internal static partial class Scene
 		// lanes for a close call, or a hole across the track.
 		if ((content == Track.trackContent.OBSTACLE || content == Track.trackContent.HOLE) && special == Track.trackSpecial.STRAIGHT && diff != Track.trackDifficulty.TUTORIAL) {
 			bool hole = content == Track.trackContent.HOLE;
-			GameObject ob = Make(hole ? "Hole" : "Obstacle", Make("Obstacles", go.transform).transform, 0, 0, TrackLength * 0.9f);
-			ob.tag = "Obstacle";
-			ob.layer = ObstacleLayer;
-			Box(ob, new Vector3(0, hole ? -0.5f : 1, 0), hole ? new Vector3(30, 1.2f, 4) : new Vector3(3.5f, 2, 1), hole);
-			Obstacle o = Add<Obstacle>(ob);
-			o.type = hole ? Obstacle.obstacleType.HOLE : Obstacle.obstacleType.REGULAR_OBSTACLE;
-			o.obsName = hole ? Obstacle.obstacleName.HOLE : Obstacle.obstacleName.PIEDRA;
+			Transform obstacles = Make("Obstacles", go.transform).transform;
+			ObstacleBox(obstacles, hole ? "Hole" : "Obstacle", TrackLength * 0.9f, new Vector3(0, hole ? -0.5f : 1, 0), hole ? new Vector3(30, 1.2f, 4) : new Vector3(3.5f, 2, 1), hole,
+				hole ? Obstacle.obstacleType.HOLE : Obstacle.obstacleType.REGULAR_OBSTACLE, hole ? Obstacle.obstacleName.HOLE : Obstacle.obstacleName.PIEDRA);
+			// On the bike's hard tracks, halfway: a banner across the road, from 1.4 up, over the
+			// crouching rider (1 high, Minigame02Manager's crouch collider) and into the standing one (2).
+			if (hole && diff == Track.trackDifficulty.HARD) {
+				ObstacleBox(obstacles, "Banner", TrackLength / 2, new Vector3(0, 2.2f, 0), new Vector3(30, 1.6f, 1), false, Obstacle.obstacleType.CROUCH_OBSTACLE, Obstacle.obstacleName.PANCARTA);
+			}
 		}
 		go.SetActive(false);
 		if (list != null) {
 			list.Add(t);
 		}
 		return t;
+	}
+
+	static void ObstacleBox(Transform parent, string name, float z, Vector3 center, Vector3 size, bool trigger, Obstacle.obstacleType type, Obstacle.obstacleName obsName)
+	{
+		GameObject ob = Make(name, parent, 0, 0, z);
+		ob.tag = "Obstacle";
+		ob.layer = ObstacleLayer;
+		Box(ob, center, size, trigger);
+		Obstacle o = Add<Obstacle>(ob);
+		o.type = type;
+		o.obsName = obsName;
 	}
 
 	/// <summary>

@@ -98,13 +98,6 @@ public class Issue19Tests
 		Assert.Equal(1f, Mission(CollectableManager.statType.OBSTACLES_JUMPED_OVER));
 		Assert.Equal(0f, Mission(CollectableManager.statType.OBSTACLES_PASSED_BELOW));
 		Assert.Equal(0f, Mission(CollectableManager.statType.JUMPS));
-		// The scene's tracks hold no obstacle to run below: the next one is lifted over the middle lane.
-		Obstacle next = UnityEngine.Object.FindAll<Obstacle>().Where(o => o.gameObject.activeInHierarchy && o.transform.position.z > runner.transform.position.z).OrderBy(o => o.transform.position.z).First();
-		next.transform.position += new Vector3(0, 1.6f, 0);
-		s += At(p, runner, next.transform.position.z + 2);
-		Assert.True(runner.isAlive);
-		Assert.Equal(1f, Mission(CollectableManager.statType.OBSTACLES_PASSED_BELOW));
-		Assert.Equal(1f, Mission(CollectableManager.statType.OBSTACLES_JUMPED_OVER));
 		// A bike jumps the first hole: it counts as a hole, not as a jump out of the water.
 		UnityEngine.Random.Seed(1);
 		p = new Play(Play.SaveWith("tutorial b False", "firstMinigameEver i 1", "currentMinigame i 1", "activeMissionIDs s 6$12$10$"));

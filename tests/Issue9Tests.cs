@@ -156,13 +156,15 @@ public class Issue9SteeringTests
 		Play p = new Play(Play.SaveWith("tutorial b False", "firstMinigameEver i 1", "currentMinigame i 1"));
 		p.Run("press UIManager.Play", "wait 3");
 		PlayerController bike = G.minigame02Manager.players[0];
-		// The bike turns left at each T and jumps each hole ahead, until the switch to swimming.
+		// The bike turns left at each T, crouches below each banner and jumps each hole ahead, until the switch to swimming.
 		string s = "";
 		for (int i = 0; i < 900 && G.currentMinigameType == GameManager.minigameType.MINIGAME02; i++) {
 			Vector3 at = bike.mTransform.position, ahead = bike.mTransform.forward;
-			bool hole = G.levelManager.trackList.SelectMany(t => t.GetComponentsInChildren<Obstacle>(false)).Any(o => Vector3.Dot(o.transform.position - at, ahead) is > 4 and < 12);
+			Obstacle[] obstacles = G.levelManager.trackList.SelectMany(t => t.GetComponentsInChildren<Obstacle>(false)).ToArray();
+			bool hole = obstacles.Any(o => o.type != Obstacle.obstacleType.CROUCH_OBSTACLE && Vector3.Dot(o.transform.position - at, ahead) is > 4 and < 12);
+			bool banner = obstacles.Any(o => o.type == Obstacle.obstacleType.CROUCH_OBSTACLE && Vector3.Dot(o.transform.position - at, ahead) is > 0 and < 8);
 			bool turn = G.minigame02Manager.allowedDirections.Count > 0 && bike.currentTurnDirection == PlayerController.turn.NONE;
-			s += p.Run(turn ? "swipe left" : hole && !bike.isJumping ? "swipe up" : "wait 0.1");
+			s += p.Run(turn ? "swipe left" : banner && !bike.isCrouching ? "swipe down" : hole && !bike.isJumping ? "swipe up" : "wait 0.1");
 		}
 		Assert.Equal(GameManager.minigameType.MINIGAME04, G.currentMinigameType);
 		Assert.Equal(180f, bike.mTransform.eulerAngles.y, 1);
