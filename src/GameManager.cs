@@ -811,8 +811,9 @@ public class GameManager : MonoBehaviour {
 
 		yield return new WaitForSeconds(seconds);
 
-		// A revive is left while diamond or video revives are, or a heart is both allowed and in stock.
-		if (skipRevive || (currentDiamondRevivesLeft <= 0 && (currentRevivesLeft <= 0 || ShopManager.instance.ReviveCount <= 0))){
+		// A revive is left while diamond or video revives are, or a heart is both allowed and in stock;
+		// a bomb in stock carries the run on too.
+		if (skipRevive || (currentDiamondRevivesLeft <= 0 && (currentRevivesLeft <= 0 || ShopManager.instance.ReviveCount <= 0) && ShopManager.instance.BombCount <= 0)){
 			EndGame();
 			yield break;
 		}
@@ -1504,13 +1505,15 @@ public class GameManager : MonoBehaviour {
 	/// A near miss counts when the player is still alive after the delay.
 	/// </summary>
 	public IEnumerator CloseCallCount(PlayerController player, Obstacle obstacle, float delay){
+		// Whether the players could be hit when the obstacle came near: not while they blink.
+		bool blinking = Invincibility;
 		if (delay > 0)
 			yield return new WaitForSeconds(delay);
 		else
 			yield return null;
 
-		// A hit that a shield took, or that passed through the blinking, is no near miss.
-		if (player && player.isAlive && playersToDie.Count == 0 && currentGameState == gameState.PLAYING && obstacle != deathObstacle && !Invincibility){
+		// A hit that a shield took (the blinking has begun since), or an obstacle met while blinking, is no near miss.
+		if (player && player.isAlive && playersToDie.Count == 0 && currentGameState == gameState.PLAYING && obstacle != deathObstacle && !blinking && !Invincibility){
 			collectableManager.AddValue(CollectableManager.statType.CLOSE_CALLS, 1);
 			UIManager.ShowFeedback(UIManager.PositiveFeedbackType.closeCall);
 		}

@@ -68,9 +68,10 @@ internal static partial class Scene
 		States(ui.missionAccomplishedGroup, "MissionAccomplishedIdle:1", "Show:3");
 		States(ui.missionsMultiplier, "Idle:1", "Increment:1");
 		Parts(ui, cv.transform, n => UIParent(n, holders, cv.transform));
-		// The menu's counts sit on their badge and button, and hide with them.
+		// The menu's counts and the revive's price sit on their badge and button, and hide with them.
 		ui.mainTextShopInventory.transform.SetParent(ui.mainImageShopInventory.transform, false);
 		ui.mainTextVideoDiamonds.transform.SetParent(ui.mainButtonVideoDiamonds.transform, false);
+		ui.deadTextReviveCost.transform.SetParent(ui.deadButtonReviveDiamond.transform, false);
 		Add<Button>(ui.shopBackgroundCoins.gameObject);
 		Add<Button>(ui.shopBackgroundDiamonds.gameObject);
 		// The debug group's invincibility toggle calls its handler on each click.

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -78,6 +79,24 @@ public class Issue11RunEndTests
 		s = p.Run("press UIManager.Play", "wait 2", "swipe left", "wait 7", "show");
 		Assert.Contains("screen: inGame", s);
 		Assert.Contains("Sooooo close", s);
+	}
+
+	[Fact]
+	public void AnObstacleMetWhileTheRunnersBlinkIsNoCloseCall()
+	{
+		// A shield hit while the first obstacle is 2.8 s ahead: it comes near in the last of the 3 s blinking.
+		Play p = Player(5, "activeMissionIDs s 14$0$1$");
+		PlayerController runner = GM.minigame01Manager.players[1];
+		p.Run("press UIManager.Play");
+		Obstacle first = Object.FindAll<Obstacle>().Where(o => o.gameObject.activeInHierarchy).OrderBy(o => o.transform.position.z).First();
+		for (int i = 0; i < 400 && first.transform.position.z - runner.transform.position.z > 3.5f + GM.CurGameSpeed * 2.8f; i++) {
+			p.Run("wait 0.05");
+		}
+		GM.IsTemporaryShieldActive = true;
+		string s = p.Run("press PlayerController.Kill WALL", "wait 4", "show");
+		Assert.True(runner.isAlive);
+		Assert.DoesNotContain("Sooooo close", s);
+		Assert.Equal(0f, GM.collectableManager.activeMissionList[0].curValue);
 	}
 
 	[Fact]

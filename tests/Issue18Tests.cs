@@ -71,15 +71,23 @@ public class Issue18Tests
 		Assert.False(UIManager.instance.deadButtonReviveDiamond.gameObject.activeSelf);
 		Assert.False(UIManager.instance.deadButtonReviveVideo.gameObject.activeSelf);
 		Assert.Contains("inventoryText: 1", s);
+		Assert.DoesNotContain("deadTextReviveCost", s);
 		Assert.Equal(0, GM.currentDiamondRevivesLeft);
-		// Without a heart in stock the run ends.
-		p = Start("totalDiamonds i 50");
-		p.Run("press UIManager.Play");
-		for (int i = 0; i < 3; i++) {
-			Die(p);
-			p.Run("press UIManager.Revive");
+		// Without a heart in stock the run ends; a bomb in stock keeps the dead screen, and carries the run on.
+		foreach (string bombs in new[] { "0", "1" }) {
+			p = Start("totalDiamonds i 50", "bombCount i " + bombs);
+			p.Run("press UIManager.Play");
+			for (int i = 0; i < 3; i++) {
+				Die(p);
+				p.Run("press UIManager.Revive");
+			}
+			s = Die(p) + p.Run("show");
+			Assert.Contains(bombs == "0" ? "screen: endLevel" : "screen: dead", s);
 		}
-		Assert.Contains("screen: endLevel", Die(p) + p.Run("show"));
+		Assert.Contains("inventoryText: 1", s);
+		Assert.Equal(Powerup.singleUseType.BOMB, UIManager.instance.inGameSingleUseItems[0].singleUseType);
+		Assert.Contains("screen: inGame", p.Run("press SingleUseItem.Use", "wait 1", "show"));
+		Assert.Equal(0, ShopManager.instance.BombCount);
 	}
 
 	[Fact]
