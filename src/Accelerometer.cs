@@ -164,7 +164,7 @@ public class Accelerometer : MonoBehaviour {
                 }
             }
         }
-        else
+        else if (holder != null)
         {
             holder.localEulerAngles = initRot;
         }

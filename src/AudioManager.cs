@@ -380,11 +380,14 @@ public class AudioManager:MonoBehaviour
 		for (int i=0; i<audiosources.Length; i++) {
 			if(audiosources[i].isPlaying && audiosources[i].clip == clip)
 			{
+					// A clip that plays once has its channel given back by FreeAudioSource.
+					bool freedByClipEnd = !audiosources[i].loop;
 					audiosources[i].Stop();
 					audiosources[i].clip = null;
 					audiosources[i].loop = false;
 										
 					//Lo devuelve a la lista de libres
+					if (!freedByClipEnd)
 					switch (type) 
 					{
 
@@ -420,7 +423,7 @@ public class AudioManager:MonoBehaviour
 	{
 		AudioSource src = GetSource(clip, type);
 		if(src)
-			StartCoroutine(ModifyPitch(src, finalPitch, fadeTime, true));
+			StartCoroutine(ModifyPitch(src, finalPitch, fadeTime));
 	}
 
 	public void PlayMainMusicQueued()

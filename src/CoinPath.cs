@@ -397,10 +397,11 @@ public class CoinPath : MonoBehaviour
         }
 
         // If branching happened, CreateBifurcation sets the end marker and isCreated instead.
-        // Otherwise, this reads the last coin and so expects at least one coin in path.
+        // Otherwise, the end marker goes on the last coin; with no coin it stays at the origin.
         if (!isBifurcationCoin)
         {
-            ends[0].transform.localPosition = path[path.Count - 1].transform.localPosition;
+            if (path.Count > 0)
+                ends[0].transform.localPosition = path[path.Count - 1].transform.localPosition;
             isCreated = true;
         }
     }
@@ -595,6 +596,8 @@ public class CoinPath : MonoBehaviour
                 // Turned 90 degrees so the coins face along the sideways branch.
                 newCoin.mTransform.localEulerAngles = new Vector3(0,90,0);
                 path.Add(newCoin);
+                if(GameManager.SharedInstance().IsCoinsx2PowerupActive)
+                    newCoin.coinMesh.mesh = GameManager.SharedInstance().levelManager.coinDoubleMesh;
                 totBifurCoins++;
                 switch (tempLane)
                 {

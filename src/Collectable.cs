@@ -85,7 +85,7 @@ public class  Collectable
 			isDone = true;
 			
 			if (type == CollectableManager.collectableType.MISSION){ // Send an analytics event
-				GoogleAnalytics.Client.SendEventHit ( "Missions", "Accomplished ", Util.PadWithZeros(ID, Util.PadSizeMission), -1 );
+				GoogleAnalytics.Client.SendEventHit ( "Missions", "Accomplished", Util.PadWithZeros(ID, Util.PadSizeMission), -1 );
 				UIManager.ShowMissionAccomplished(category, GetName());
 			}
 		}

@@ -448,10 +448,13 @@ public class FacebookManager : MonoBehaviour
 			// Facebook IDs in the lookup table.
 			fakeLeaderboardEntries [i].id = (-i - 1).ToString ();
 			fakeLeaderboardEntries [i].fake = true;
+			// Collections shared with FacebookInitManager keep the entries of an earlier start.
+			if (Instance.tableLeaderboardUsers.ContainsKey (fakeLeaderboardEntries [i].id)) {
+				continue;
+			}
 			leaderboardUsers.Add (fakeLeaderboardEntries [i]);
 			// The table maps an ID to its index in leaderboardUsers, so entries must be added to
-			// the list first and the index taken as Count - 1. Adding an ID already present
-			// throws.
+			// the list first and the index taken as Count - 1.
 			Instance.tableLeaderboardUsers.Add (fakeLeaderboardEntries [i].id, Instance.leaderboardUsers.Count - 1);
 		}
 	}
@@ -827,6 +830,7 @@ public class FacebookManager : MonoBehaviour
 		tex.Apply();
 
 		byte[] screenshot = tex.EncodeToPNG();
+		Destroy(tex);
 		UploadScreenshot(message, screenshot);
 	}
 

@@ -11,12 +11,12 @@ public class GameSocialManager : MonoBehaviour
 		if (!Util.IsInternetAvalaible())
 			return;
 
-		// Set back to true in both login callbacks, so it stays false only while the sign-in
-		// attempt is pending.
-		GoogleAnalytics.shouldGoBackground = false;
-
 		if (!PlayGameServices.isSignedIn())
 		{
+			// Set back to true in both login callbacks, so it stays false only while the sign-in
+			// attempt is pending.
+			GoogleAnalytics.shouldGoBackground = false;
+
 			// Removing before adding keeps one handler of each kind registered, so repeated calls
 			// while sign-in is pending don't fire the callbacks twice.
 			GPGManager.authenticationSucceededEvent -= Instance.LoginSucceededEvent;

@@ -43,8 +43,10 @@ public class Hook : MonoBehaviour
             HookManager.SharedInstance().isTutorialActive = false;
         }
 
-        // Only colliders on layer 18 count as prizes, within 15 units straight below the claw.
+        // Only colliders on layer 18 count as prizes, within 15 units straight below the claw. A
+        // miss leaves the claw empty, whatever it held before.
         LayerMask mask = 1 << 18;
+        hitPrize = null;
         Physics.Raycast(mTransform.position, Vector3.down, out hit, 15f, mask);
 
         if (hit.transform != null)

@@ -1444,7 +1444,8 @@ public class LevelManager : MonoBehaviour
 				}
 
 				// Check if we need to add a new track
-				List<Track> tempList = openEnds;
+				// A copy: AddNewTrack replaces each end it extends in openEnds.
+				List<Track> tempList = new List<Track>(openEnds);
 					for (int i = 0; i < tempList.Count; i++) 
 					{
 						if (trackList.Count < maxNumTracks) 

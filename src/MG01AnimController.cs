@@ -295,13 +295,13 @@ public class MG01AnimController : MonoBehaviour
         if (player.currentLane != PlayerController.lane.MIDDLE)
         {
             // The count starts at the number of players in the middle lane and loses one for each
-            // live one, so it ends as the number of dead players there. The player moves to the
+            // dead one, so it ends as the number of live players there. The player moves to the
             // center only when that number is 0, including when the middle lane is empty.
             int playersNotCenter = GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(PlayerController.lane.MIDDLE).Count;
 
             for (int i = 0; i < GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(PlayerController.lane.MIDDLE).Count; i++)
             {
-                if (GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(PlayerController.lane.MIDDLE)[i].isAlive)
+                if (!GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(PlayerController.lane.MIDDLE)[i].isAlive)
                 {
                     playersNotCenter -= 1;
                 }

@@ -541,7 +541,7 @@ public class MG02AnimController : MonoBehaviour
 
 	void ActivateShadow()
 	{
-		GameManager.SharedInstance().minigame01Manager.players[0].mTransform.position = new Vector3(GameManager.SharedInstance().minigame01Manager.players[0].mTransform.position.x, 0.1f, GameManager.SharedInstance().minigame01Manager.players[0].mTransform.position.z);
+		GameManager.SharedInstance().minigame02Manager.players[0].mTransform.position = new Vector3(GameManager.SharedInstance().minigame02Manager.players[0].mTransform.position.x, 0.1f, GameManager.SharedInstance().minigame02Manager.players[0].mTransform.position.z);
 
 		// The shadow reference is optional and is only re-enabled when assigned.
 		if (GameManager.SharedInstance().minigame02Manager.players[0].shadow != null)

@@ -275,8 +275,8 @@ public class MG04AnimController : MonoBehaviour
 
 	private void ActivateShadow()
 	{
-		// Pins the minigame 01 player to Y = -4.5, the height RampUp ends at.
-		GameManager.SharedInstance().minigame01Manager.players[0].mTransform.position = new Vector3(GameManager.SharedInstance().minigame01Manager.players[0].mTransform.position.x, -4.5f, GameManager.SharedInstance().minigame01Manager.players[0].mTransform.position.z);
+		// Pins the diver to Y = -4.5, the height RampUp ends at.
+		GameManager.SharedInstance().minigame04Manager.players[0].mTransform.position = new Vector3(GameManager.SharedInstance().minigame04Manager.players[0].mTransform.position.x, -4.5f, GameManager.SharedInstance().minigame04Manager.players[0].mTransform.position.z);
 		if (GameManager.SharedInstance().minigame04Manager.players[0].shadow)
 		{
 			GameManager.SharedInstance().minigame04Manager.players[0].shadow.gameObject.SetActive(true);

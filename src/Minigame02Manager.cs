@@ -180,6 +180,7 @@ public class Minigame02Manager : MinigameManager
         diedAgainstT = false;
 
         //Reset variables
+        curTime = 0;
         turnWhenGrounded = PlayerController.turn.NONE;
         players[0].currentTurnDirection = PlayerController.turn.NONE;
         allowedDirections.Clear();
@@ -231,8 +232,9 @@ public class Minigame02Manager : MinigameManager
         base.ReviveGame();
 
         // A stopped pull toward the T pivot ensures a revive does not keep drawing the rider
-        // toward an old junction.
+        // toward an old junction, and a turn stored mid-jump is dropped.
         curTime = 0;
+        turnWhenGrounded = PlayerController.turn.NONE;
 
         //Remove any T track pivots
         GameManager.SharedInstance().coinPath.SetPivot(null);

@@ -450,6 +450,8 @@ public class Plane : MonoBehaviour {
 		}
 		
 		mGameObject.SetActive(true);
+		// Activate(false) cleared isSpawned through Reset; the reappearance spawns the prop again.
+		isSpawned = true;
 		
 		if(currentStart == start.FIRST_OR_LAST_ONLY)
 			RetrySpawning();
@@ -521,6 +523,12 @@ public class Plane : MonoBehaviour {
                 }
                 break;
             case repeatType.PING_PONG:
+                // At either end the prop turns back, whichever way it came there (a LAST start
+                // arrives at the last index first).
+                if (currentWaypointIndex == waypoints.Length - 1)
+                    sign = -1;
+                else if (currentWaypointIndex == 0)
+                    sign = 1;
                 currentWaypointIndex += sign;
                 // Turns around at the last index; reaching 0 either hides the prop or turns it
                 // around again.

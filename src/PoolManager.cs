@@ -497,6 +497,8 @@ public class PoolManager : MonoBehaviour
 		{
 			return track;
 		}
+		// The first pick is on the course: only a free track from the walk is handed out.
+		track = null;
 		do
 		{
 			i++;
@@ -550,6 +552,8 @@ public class PoolManager : MonoBehaviour
             }
             return track;
 		}
+		// The first pick is on the course: only a free track from the walk is handed out.
+		track = null;
 		do
 		{
 			i++;
@@ -560,7 +564,6 @@ public class PoolManager : MonoBehaviour
 			}
 			if (!GameManager.SharedInstance().levelManager.trackList.Contains(TTracks[i]))
 			{
-				GameManager.SharedInstance().levelManager.TTracksSpawned++;
 				track = TTracks[i];
 				break;
 			}
@@ -1264,7 +1267,7 @@ public class PoolManager : MonoBehaviour
                 }
                 i++;
                 count++;
-            } while (o.GetComponent<Decoration>().isUsed && count <= decos.Count);
+            } while ((!o || o.GetComponent<Decoration>().isUsed) && count <= decos.Count);
 
             // The loop can also stop on the count limit, so isUsed is tested again before the
             // piece is handed out.

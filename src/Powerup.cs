@@ -279,8 +279,9 @@ public class Powerup : MonoBehaviour {
 			return;
 		}
 		if(col.CompareTag("Player")){
-			// The itemGlow reference is used here without a null check.
-			itemGlow.enableEmission = false;
+			if (itemGlow) {
+				itemGlow.enableEmission = false;
+			}
 			if(currentPowerupType != powerupType.MAGNET){
 				if(currentPowerupType == powerupType.COINSX2){
 					// COINSX2 sends -10 and other non-magnet pickups send -1 to the player's

@@ -90,9 +90,12 @@ public class Shape : MonoBehaviour {
 	
 	/// <summary>
 	/// Puts the shape back at the origin with its stored rotation and a solid collider, then hides
-	/// it for reuse from the pool.
+	/// it for reuse from the pool. Like SetColliderTrigger, it can run before Start.
 	/// </summary>
 	public void Reset(){
+		if(!mTransform){
+			Start();
+		}
 		mTransform.position = Vector3.zero;
 		mTransform.localEulerAngles = initRot;
 		isReverse = false;

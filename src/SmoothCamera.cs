@@ -538,10 +538,10 @@ public class SmoothCamera : MonoBehaviour {
 	/// </summary>
 	private IEnumerator SwitchBack(bool isMinigameChange = false)
 	{
-		// Wait shrinks as the game speeds up, e.g. BaseGameSpeed 17, CurGameSpeed 34 and
-		// switchingTime 1 give 17 / 34 = 0.5 s; only time spent in PLAYING counts, so pausing
-		// extends it.
-		float wait = GameManager.SharedInstance().BaseGameSpeed / (switchingTime * GameManager.SharedInstance().CurGameSpeed);
+		// Wait shrinks as the game speeds up and grows with switchingTime, e.g. BaseGameSpeed 17,
+		// CurGameSpeed 34 and switchingTime 1 give 17 / 34 = 0.5 s; only time spent in PLAYING
+		// counts, so pausing extends it.
+		float wait = switchingTime * GameManager.SharedInstance().BaseGameSpeed / GameManager.SharedInstance().CurGameSpeed;
 		float curWait = 0f;
 
 		while (curWait < wait)

@@ -106,10 +106,11 @@ public class Swipe : MonoBehaviour {
         
         if (Input.GetMouseButtonUp(0) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended))
         {
-            // Release tests once more if nothing fired, then re-arms.
+            // Release ends the tap, tests once more if nothing fired, then re-arms.
             if (swipeStarted)
             {
                 swipeStarted = false;
+                OnTapEnd();
                 if (!swipeDone)
                 {
                     TapFinish(true);
@@ -119,17 +120,17 @@ public class Swipe : MonoBehaviour {
         }
     }
 
+    // Input.mousePosition follows the first touch on mobile, and the mouse on desktop.
     void TapBegin()
     {
-        mouseDownPos = new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, 125);
+        mouseDownPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 125);
         mouseUpPos = Vector3.zero;
         OnTapStart();
     }
     
     void TapFinish(bool checkThreshold)
     {
-        OnTapEnd();
-        mouseUpPos = new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, 125);
+        mouseUpPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 125);
         // The tutorial needs five times the distance, e.g. 50 becomes 250 pixels.
         float thre = swipeThreshold * (GameManager.SharedInstance().isTutorialActive ? 5 : 1);
         if (!checkThreshold)
@@ -153,7 +154,7 @@ public class Swipe : MonoBehaviour {
             case GameManager.minigameType.MINIGAME04:
                 tan = swipeAngleTanMG4;
                 break;
-            // Other minigames raise no swipe, though OnTapEnd has already been raised.
+            // Other minigames raise no swipe.
             default:
                 return;
             }

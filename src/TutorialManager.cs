@@ -321,15 +321,15 @@ public class TutorialManager : MonoBehaviour {
 			switch(GameManager.SharedInstance().currentMinigameType)
 			{
 			case GameManager.minigameType.MINIGAME01:
-				// The modulo keeps the animation speed in the 0 to 1 range while the game speed
-				// falls, e.g. 14.3 gives 0.3.
-				MG01AnimController.SetAnimSpeed (GameManager.SharedInstance().CurGameSpeed % 1);
+				// The animations slow down with the game speed, from 1 at tutorialGameSpeed, e.g.
+				// 7.5 of 15 gives 0.5.
+				MG01AnimController.SetAnimSpeed (GameManager.SharedInstance().CurGameSpeed / tutorialGameSpeed);
 				break;
 			case GameManager.minigameType.MINIGAME02:
-				MG02AnimController.SetAnimSpeed (GameManager.SharedInstance().CurGameSpeed % 1);
+				MG02AnimController.SetAnimSpeed (GameManager.SharedInstance().CurGameSpeed / tutorialGameSpeed);
 				break;
 		    case GameManager.minigameType.MINIGAME04:
-				MG04AnimController.SetAnimSpeed (GameManager.SharedInstance().CurGameSpeed % 1);
+				MG04AnimController.SetAnimSpeed (GameManager.SharedInstance().CurGameSpeed / tutorialGameSpeed);
 				break;
 			}
 

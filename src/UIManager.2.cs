@@ -35,6 +35,7 @@ public partial class UIManager : MonoBehaviour {
         if (!flu.fake) {
             instance.lastFriendIsFake = false;
             flu.SetPhoto(instance.fbspotImageFriend);
+            instance.fbspotImageTrumpet.enabled = false;
         }
         else {
             instance.lastFriendIsFake = true;
