@@ -7,7 +7,7 @@ public class Issue13Tests
 	static GameManager GM { get { return GameManager.SharedInstance(); } }
 
 	// A save whose last daily gift was picked `hours` ago, with the next gift to give.
-	static string DailySave(double hours, int next, params string[] more)
+	internal static string DailySave(double hours, int next, params string[] more)
 	{
 		string[] lines = { "tutorial b False", "lastGiftLoginTime l " + DateTime.Now.AddHours(-hours).Ticks, "nextDailyGift i " + next };
 		string[] all = new string[lines.Length + more.Length];

@@ -43,7 +43,7 @@ public class Issue29Tests
 	[Fact]
 	public void AClawClosedWhileCarryingAPrizeComesBackEmpty()
 	{
-		Play p = new Play(Play.SaveWith("tutorial b False", "lastGiftLoginTime l " + DateTime.Now.AddHours(-30).Ticks, "nextDailyGift i 4", "hookPrizeCount i 1", "totalCoins i 50000"));
+		Play p = new Play(Issue13Tests.DailySave(30, 4, "hookPrizeCount i 1", "totalCoins i 50000"));
 		HookManager hm = GM.hookManager;
 		Transform claw = hm.controller.hook.transform;
 		string s = p.Run("press UIManager.PickDailyGift", "wait 1.5", "tap right") + Until(p, () => claw.position.y >= 2.05f);
