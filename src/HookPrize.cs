@@ -108,11 +108,11 @@ public class HookPrize : MonoBehaviour {
 		if(type == prizeType.COIN)
 		{
 			//Make the amount multiple of 100
-			float num = (float)calculatedAmount/100;
+			float hundreds = (float)calculatedAmount/100;
 			// Mathf.RoundToInt rounds halves to even, so 340 becomes 300, 360 becomes 400, and 250
 			// becomes 200.
-			num = Mathf.RoundToInt(num);
-			calculatedAmount = (int)(num*100);
+			hundreds = Mathf.RoundToInt(hundreds);
+			calculatedAmount = (int)(hundreds*100);
 		}
 
 		amount = calculatedAmount;

@@ -119,7 +119,7 @@ public class MG02AnimController : MonoBehaviour
 			Instance.smartAnimator.Animator.Play("TURN_LEFT", 0, 0f);
 			// The cast assumes SmoothCamera.mode and GameManager.minigameType keep matching
 			// numeric order, so reordering either enum changes which camera mode is picked here.
-			GameManager.SharedInstance().SmoothCamera.SetMode((SmoothCamera.mode) ((int) GameManager.SharedInstance().currentMinigameType));
+			GameManager.SharedInstance().SmoothCamera.SetMode((SmoothCamera.mode)GameManager.SharedInstance().currentMinigameType);
 		}
 		else
 		{
@@ -167,7 +167,7 @@ public class MG02AnimController : MonoBehaviour
 			Instance.piernasAnimator.Animator.Play("TURN_RIGHT", 0, 0f);
 			Instance.rosaAnimator.Animator.Play("TURN_RIGHT", 0, 0f);
 			Instance.smartAnimator.Animator.Play("TURN_RIGHT", 0, 0f);
-			GameManager.SharedInstance().SmoothCamera.SetMode((SmoothCamera.mode) ((int) GameManager.SharedInstance().currentMinigameType));
+			GameManager.SharedInstance().SmoothCamera.SetMode((SmoothCamera.mode)GameManager.SharedInstance().currentMinigameType);
 		}
 		else
 		{

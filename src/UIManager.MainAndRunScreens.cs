@@ -639,7 +639,7 @@ public partial class UIManager : MonoBehaviour {
         // Positions the friend list so the player's own row is in view; a list of 1 or 2 entries
         // gives a zero or negative divisor here. Example: 10 friends with self at index 5 gives 1
         // - (1/8.44)*4 ≈ 0.53.
-        instance.endLevelFriendsScrollbar.value = 1 - ((1f / ((float)friends.Count - (3f - 1.44f))) * ((float)myself - 1));
+        instance.endLevelFriendsScrollbar.value = 1 - ((1f / (friends.Count - (3f - 1.44f))) * (myself - 1));
 	}
 
     public void InviteFriends() {
@@ -647,7 +647,7 @@ public partial class UIManager : MonoBehaviour {
     }
 
     public void FacebookShare() {
-        FacebookManager.Instance.FeedShareImage(GameManager.SharedInstance().currentMinigameType, (float)GameManager.SharedInstance().singleScore);
+        FacebookManager.Instance.FeedShareImage(GameManager.SharedInstance().currentMinigameType, GameManager.SharedInstance().singleScore);
     }
 
     public void ShowMain() {

@@ -75,7 +75,7 @@ public partial class UIManager : MonoBehaviour {
         do
         {
             GameManager.SharedInstance().currentMinigameSequenceIndex++;
-            if (GameManager.SharedInstance().currentMinigameSequenceIndex >= (int)GameManager.SharedInstance().minigameSequence.Count)
+            if (GameManager.SharedInstance().currentMinigameSequenceIndex >= GameManager.SharedInstance().minigameSequence.Count)
             {
                 GameManager.SharedInstance().currentMinigameSequenceIndex = 0;
             }
@@ -96,7 +96,7 @@ public partial class UIManager : MonoBehaviour {
         do
         {
             GameManager.SharedInstance().currentMinigameSequenceIndex++;
-            if (GameManager.SharedInstance().currentMinigameSequenceIndex >= (int)GameManager.SharedInstance().minigameSequence.Count)
+            if (GameManager.SharedInstance().currentMinigameSequenceIndex >= GameManager.SharedInstance().minigameSequence.Count)
             {
                 GameManager.SharedInstance().currentMinigameSequenceIndex = 0;
             }
@@ -117,7 +117,7 @@ public partial class UIManager : MonoBehaviour {
         do
         {
             GameManager.SharedInstance().currentMinigameSequenceIndex++;
-            if (GameManager.SharedInstance().currentMinigameSequenceIndex >= (int)GameManager.SharedInstance().minigameSequence.Count)
+            if (GameManager.SharedInstance().currentMinigameSequenceIndex >= GameManager.SharedInstance().minigameSequence.Count)
             {
                 GameManager.SharedInstance().currentMinigameSequenceIndex = 0;
             }
@@ -138,7 +138,7 @@ public partial class UIManager : MonoBehaviour {
         do
         {
             GameManager.SharedInstance().currentMinigameSequenceIndex++;
-            if (GameManager.SharedInstance().currentMinigameSequenceIndex >= (int)GameManager.SharedInstance().minigameSequence.Count)
+            if (GameManager.SharedInstance().currentMinigameSequenceIndex >= GameManager.SharedInstance().minigameSequence.Count)
             {
                 GameManager.SharedInstance().currentMinigameSequenceIndex = 0;
             }
