@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The bike's course: a Restart while the switch is queued beside a T, and the banners to pass below.
-public class Issue24Tests
+public class BikeCourseTests
 {
 	static GameManager GM { get { return GameManager.SharedInstance(); } }
 

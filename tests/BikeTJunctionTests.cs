@@ -4,7 +4,7 @@ using Xunit;
 
 // The bike's T junctions: they come while no boost lies on the course, the bike stands while it
 // turns, and tilt steers with the player's own sensitivity after the turn.
-public class Issue21BikeTTests
+public class BikeTJunctionTests
 {
 	static GameManager GM { get { return GameManager.SharedInstance(); } }
 

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class Issue13Tests
+public class ClawGiftMissionAndWorldTests
 {
 	static GameManager GM { get { return GameManager.SharedInstance(); } }
 

@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 29: boosts, the claw, the bike's turns, flying props, the finger, the tutorial's slowdown and sound channels.</summary>
-public class Issue29Tests
+/// <summary>Edge cases of boosts, the claw, the bike's turns, flying props, the finger, the tutorial's slowdown and sound channels.</summary>
+public class EdgeCaseTests
 {
 	static GameManager GM { get { return GameManager.SharedInstance(); } }
 
@@ -43,7 +43,7 @@ public class Issue29Tests
 	[Fact]
 	public void AClawClosedWhileCarryingAPrizeComesBackEmpty()
 	{
-		Play p = new Play(Issue13Tests.DailySave(30, 4, "hookPrizeCount i 1", "totalCoins i 50000"));
+		Play p = new Play(ClawGiftMissionAndWorldTests.DailySave(30, 4, "hookPrizeCount i 1", "totalCoins i 50000"));
 		HookManager hm = GM.hookManager;
 		Transform claw = hm.controller.hook.transform;
 		string s = p.Run("press UIManager.PickDailyGift", "wait 1.5", "tap right") + Until(p, () => claw.position.y >= 2.05f);
@@ -108,7 +108,7 @@ public class Issue29Tests
 		string s = p.Run("press UIManager.Play");
 		Plane plane = GM.levelManager.trackList[0].plane;
 		s += p.Run("wait 2", "tap middle", "swipe left");
-		// Seeded as in Issue 8: from waypoint 0 to 1 and on to 2.
+		// Seeded as in MenuAndRunTests: from waypoint 0 to 1 and on to 2.
 		UnityEngine.Random.Seed(11);
 		Assert.Equal("012", Passes(p, plane, 40, ref s));
 		Assert.False(plane.isActive);

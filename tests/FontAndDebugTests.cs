@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class Issue20Tests
+public class FontAndDebugTests
 {
 	[Fact]
 	public void TheLanguageGivesTheTextsItsFont()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Issue8Tests
+public class MenuAndRunTests
 {
 	static string Saved(Play p, string key)
 	{

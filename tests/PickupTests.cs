@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 10: coins and diamonds, the magnet, the powerups and the single-use items.</summary>
-public class Issue10Tests
+/// <summary>Coins and diamonds, the magnet, the powerups and the single-use items.</summary>
+public class PickupTests
 {
 	// A player past the tutorial; spawn chances by hand so that only the powerup under test shows.
 	static Play Start(params string[] save)

@@ -3,8 +3,8 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 18: the revive screen, the end of a run, and powerups on the course.</summary>
-public class Issue18Tests
+/// <summary>The revive screen, the end of a run, and powerups on the course.</summary>
+public class ReviveAndPowerupTests
 {
 	static GameManager GM { get { return GameManager.SharedInstance(); } }
 

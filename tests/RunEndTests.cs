@@ -6,7 +6,7 @@ using Xunit;
 
 // Death, revive, end of run, pause and the Back key. A run starts on respawn tracks; the first
 // obstacle, in the middle lane, is met after about 8 seconds.
-public class Issue11RunEndTests
+public class RunEndTests
 {
 	static GameManager GM { get { return GameManager.SharedInstance(); } }
 

@@ -2,7 +2,7 @@ using System.IO;
 using Xunit;
 
 /// <summary>The shop, tried as a player would: each section, buys with coins, diamonds and the store stand-in.</summary>
-public class Issue12ShopTests
+public class ShopTests
 {
 	static GameManager gm { get { return GameManager.SharedInstance(); } }
 	static UIManager ui { get { return UIManager.instance; } }

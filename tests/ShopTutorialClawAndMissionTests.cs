@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // The shop tutorial, the claw machine, missions and prizes.
-public class Issue19Tests
+public class ShopTutorialClawAndMissionTests
 {
 	static GameManager GM { get { return GameManager.SharedInstance(); } }
 
@@ -42,7 +42,7 @@ public class Issue19Tests
 	[Fact]
 	public void AClawGameAfterATurnStartsFromTheFront()
 	{
-		Play p = new Play(Issue13Tests.DailySave(30, 4, "hookPrizeCount i 1", "totalCoins i 50000"));
+		Play p = new Play(ClawGiftMissionAndWorldTests.DailySave(30, 4, "hookPrizeCount i 1", "totalCoins i 50000"));
 		HookManager hm = GM.hookManager;
 		Transform claw = hm.controller.hook.transform;
 		string s = p.Run("press UIManager.PickDailyGift", "wait 1.5", "press UIManager.HookRotateRight", "wait 11", "tap right", "wait 6", "press UIManager.HideHook");

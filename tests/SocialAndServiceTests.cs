@@ -2,7 +2,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-public class Issue15SocialTests
+public class SocialTests
 {
 	static string Me { get { return FB.IdOf(FB.playerName); } }
 
@@ -79,7 +79,7 @@ public class Issue15SocialTests
 	}
 }
 
-public class Issue15DebugToolTests
+public class DebugToolTests
 {
 	[Fact]
 	public void TestTrackInvincibilityAndMinigameSwitches()
@@ -110,7 +110,7 @@ public class Issue15DebugToolTests
 	}
 }
 
-public class Issue15ServiceTests
+public class ServiceTests
 {
 	[Fact]
 	public void GooglePlaySignsInAtFirstStartOutAndInAgainAndShowsAchievements()

@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Steering in run, bike and swim, and the switch between them mid-run (issue 9).</summary>
-public class Issue9SteeringTests
+/// <summary>Steering in run, bike and swim, and the switch between them mid-run.</summary>
+public class SteeringTests
 {
 	static GameManager G { get { return GameManager.SharedInstance(); } }
 

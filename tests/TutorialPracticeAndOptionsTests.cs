@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Issue14Tests
+public class TutorialPracticeAndOptionsTests
 {
 	static GameManager GM { get { return GameManager.SharedInstance(); } }
 	static TutorialManager Tutorial { get { return GameManager.SharedInstance().tutorialManager; } }
