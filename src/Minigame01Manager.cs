@@ -1128,42 +1128,42 @@ public class Minigame01Manager : MinigameManager
             return;
         }
 
-        List<PlayerController> tempList = new List<PlayerController>();
+        List<PlayerController> pileHeads = new List<PlayerController>();
 
         for (int i = 0; i < laneList.Count; i++)
         {
             if (laneList[i].isHeadOfPile)
-                tempList.Add(laneList[i]);
+                pileHeads.Add(laneList[i]);
         }
 
         // Ties in height among three pile heads match no branch and leave the previous selection
         // unchanged.
-        if (tempList.Count == 1)
+        if (pileHeads.Count == 1)
         {
-            selectedPlayer = tempList[0];
+            selectedPlayer = pileHeads[0];
         }
-        else if (tempList.Count == 2)
+        else if (pileHeads.Count == 2)
         {
-            if (tempList[0].mTransform.localPosition.y > tempList[1].mTransform.localPosition.y)
-                selectedPlayer = tempList[0];
+            if (pileHeads[0].mTransform.localPosition.y > pileHeads[1].mTransform.localPosition.y)
+                selectedPlayer = pileHeads[0];
             else
-                selectedPlayer = tempList[1];
+                selectedPlayer = pileHeads[1];
         }
-        else if (tempList.Count == 3)
+        else if (pileHeads.Count == 3)
         {
-            if (tempList[0].mTransform.localPosition.y > tempList[1].mTransform.localPosition.y && tempList[0].mTransform.localPosition.y > tempList[2].mTransform.localPosition.y)
+            if (pileHeads[0].mTransform.localPosition.y > pileHeads[1].mTransform.localPosition.y && pileHeads[0].mTransform.localPosition.y > pileHeads[2].mTransform.localPosition.y)
             {
-                selectedPlayer = tempList[0];
+                selectedPlayer = pileHeads[0];
 
             }
-            else if (tempList[1].mTransform.localPosition.y > tempList[0].mTransform.localPosition.y && tempList[1].mTransform.localPosition.y > tempList[2].mTransform.localPosition.y)
+            else if (pileHeads[1].mTransform.localPosition.y > pileHeads[0].mTransform.localPosition.y && pileHeads[1].mTransform.localPosition.y > pileHeads[2].mTransform.localPosition.y)
             {
-                selectedPlayer = tempList[1];
+                selectedPlayer = pileHeads[1];
 
             }
-            else if (tempList[2].mTransform.localPosition.y > tempList[0].mTransform.localPosition.y && tempList[2].mTransform.localPosition.y > tempList[1].mTransform.localPosition.y)
+            else if (pileHeads[2].mTransform.localPosition.y > pileHeads[0].mTransform.localPosition.y && pileHeads[2].mTransform.localPosition.y > pileHeads[1].mTransform.localPosition.y)
             {
-                selectedPlayer = tempList[2];
+                selectedPlayer = pileHeads[2];
             }
         }
 	}

@@ -213,9 +213,9 @@ public class Minigame02Manager : MinigameManager
         {
             // The skybox's own yaw is saved and restored after the ambient is zeroed, so clearing
             // the parent does not move the sky the player last saw.
-            float old = (AmbientManager.Instance.currentSkybox.localEulerAngles.y);
+            float skyboxYaw = AmbientManager.Instance.currentSkybox.localEulerAngles.y;
             GameManager.SharedInstance().ambient.localEulerAngles = Vector3.zero;
-            AmbientManager.Instance.currentSkybox.localEulerAngles = new Vector3(0, old, 0);
+            AmbientManager.Instance.currentSkybox.localEulerAngles = new Vector3(0, skyboxYaw, 0);
 
         }
 
@@ -418,15 +418,15 @@ public class Minigame02Manager : MinigameManager
             {
                 isRotating = true;
 
-                float newValue;
+                float turnSign;
 
                 // The sign picks the shorter-looking direction by comparing raw Euler values. It
                 // is taken before rotationAngle is wrapped into 0..360, so a target of -90 from a
                 // heading of 0 gives -1 and the rider turns left.
                 if (rotationAngle < players[0].mTransform.localEulerAngles.y)
-                    newValue = -1.0f;
+                    turnSign = -1.0f;
                 else
-                    newValue = 1.0f;
+                    turnSign = 1.0f;
 
                 /// If the rotation angle is smaller than zero,
                 /// increment by 360 so the if-statement below doesn't fail.
@@ -442,15 +442,15 @@ public class Minigame02Manager : MinigameManager
                     // trackRotationFactor times deltaTime. For example, at speed 40 (clamped to
                     // 30), a factor of 3 and a 0.02 s frame, each step is 1.8 degrees. A speed of
                     // 0 stalls the turn.
-                    players[0].mTransform.Rotate(players[0].mTransform.up, newValue * Mathf.Clamp(GameManager.SharedInstance().CurGameSpeed, 0, 30) * GameManager.SharedInstance().trackRotationFactor * Time.deltaTime, Space.Self);
+                    players[0].mTransform.Rotate(players[0].mTransform.up, turnSign * Mathf.Clamp(GameManager.SharedInstance().CurGameSpeed, 0, 30) * GameManager.SharedInstance().trackRotationFactor * Time.deltaTime, Space.Self);
 
                     // The ambient turns by the same amount as the rider so the scenery stays
                     // aligned with the new heading.
-                    GameManager.SharedInstance().ambient.Rotate(Vector3.up, newValue * Mathf.Clamp(GameManager.SharedInstance().CurGameSpeed, 0, 30) * GameManager.SharedInstance().trackRotationFactor * Time.deltaTime, Space.Self);
+                    GameManager.SharedInstance().ambient.Rotate(Vector3.up, turnSign * Mathf.Clamp(GameManager.SharedInstance().CurGameSpeed, 0, 30) * GameManager.SharedInstance().trackRotationFactor * Time.deltaTime, Space.Self);
                     // The skybox turns the opposite way from the ambient. Since it sits under the
                     // ambient, the two cancel and the sky looks fixed while the world turns. Keep
                     // both sign changes together.
-                    AmbientManager.Instance.currentSkybox.Rotate(Vector3.up, -newValue * Mathf.Clamp(GameManager.SharedInstance().CurGameSpeed, 0, 30) * GameManager.SharedInstance().trackRotationFactor * Time.deltaTime, Space.Self);
+                    AmbientManager.Instance.currentSkybox.Rotate(Vector3.up, -turnSign * Mathf.Clamp(GameManager.SharedInstance().CurGameSpeed, 0, 30) * GameManager.SharedInstance().trackRotationFactor * Time.deltaTime, Space.Self);
 
                     MG02AnimController.StraightBicycle();
                 }
@@ -517,7 +517,7 @@ public class Minigame02Manager : MinigameManager
                     {
                         for (int i = 0; i < GameManager.SharedInstance().levelManager.openEnds.Count; i++)
                         {
-                            GameManager.SharedInstance().levelManager.AddNewTrack(GameManager.SharedInstance().levelManager.openEnds[i], (Track.trackDifficulty)(UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? 1 : 0));
+                            GameManager.SharedInstance().levelManager.AddNewTrack(GameManager.SharedInstance().levelManager.openEnds[i], UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? Track.trackDifficulty.HARD : Track.trackDifficulty.EASY);
                         }
                     }         
                 }

@@ -193,16 +193,16 @@ public class Minigame04Manager : MinigameManager {
 						// A player who is no longer in the involved list only gets a correct-lane
 						// hint and does not move.
 						if (GameManager.SharedInstance().tutorialManager.involvedPlayer.Contains(players[0])) {
-							bool rightAction = false;
+							bool isExpectedAction = false;
 							if (GameManager.SharedInstance().tutorialManager.currentAction == TutorialManager.action.CHANGE_LANE_LEFT &&
 								movementDirection == Swipe.movementDirection.LEFT) {
-								rightAction = true;
+								isExpectedAction = true;
 							}
 							if (GameManager.SharedInstance().tutorialManager.currentAction == TutorialManager.action.CHANGE_LANE_RIGHT &&
 								movementDirection == Swipe.movementDirection.RIGHT) {
-								rightAction = true;
+								isExpectedAction = true;
 							}
-							if (rightAction) {
+							if (isExpectedAction) {
 								MG04AnimController.Instance.buzoAnimator.Animator.speed = 1f;
 
 								GameManager.SharedInstance().tutorialManager.involvedPlayer.Remove(players[0]);

@@ -87,7 +87,7 @@ public class PlayerController : MonoBehaviour
     public GameObject currentPassengerLegs;
     public GameObject currentPassengerPink;
     public Transform closeCallTrigger;
-    private bool NoMore;
+    private bool apexHoldDone;
     private float top = -100;
     /// <summary>
     /// -1 means no jump is pending; Raise consumes values above -1.
@@ -148,7 +148,7 @@ public class PlayerController : MonoBehaviour
                 pickupEffect.Play(true);
             }
 
-            if (coinType == 3)
+            if (coinType == (int)ParticleEffects.color.DIAMOND)
             {
                 GameManager.SharedInstance().TotalDiamonds++;
                 GameManager.SharedInstance().collectableManager.AddValue(CollectableManager.statType.DIAMONDS_PICKED, 1);
@@ -541,14 +541,14 @@ public class PlayerController : MonoBehaviour
                 // yet.
                 if (GameManager.SharedInstance().tutorialManager.involvedPlayer.Contains(this) || GameManager.SharedInstance().tutorialManager.involvedPlayer.Count == 0)
                 {
-                    bool stopWarmup = false;
+                    bool isExpectedAction = false;
 
                     if (GameManager.SharedInstance().tutorialManager.currentAction == TutorialManager.action.DIVE || GameManager.SharedInstance().tutorialManager.currentTutorialPhase == TutorialManager.phase.MG4_FREE_RIDE)
                     {
-                        stopWarmup = true;
+                        isExpectedAction = true;
                     }
 
-                    if (stopWarmup)
+                    if (isExpectedAction)
                     {
                         GameManager.SharedInstance().tutorialManager.involvedPlayer.Remove(this);
                         GameManager.SharedInstance().tutorialManager.IncreaseSpeed();
@@ -1324,13 +1324,13 @@ public class PlayerController : MonoBehaviour
 
         currentCosmetic = cosmeticToLoad.type;
         float animTime = 0;
-        int animName = 0;
+        int animStateHash = 0;
         if (currentCosmeticPrefab != null)
         {
             // The current animator state is saved before the destroy, so the new cosmetic resumes
             // the same clip and time. With no previous cosmetic, it starts from state 0 at time 0.
             animTime = currentCosmeticPrefab.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime;
-            animName = currentCosmeticPrefab.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash;
+            animStateHash = currentCosmeticPrefab.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash;
 
             unloadAssets = true;
 
@@ -1377,7 +1377,7 @@ public class PlayerController : MonoBehaviour
 				break;
         }
         // Restores the saved pose after the controller for this character has been assigned.
-        currentCosmeticPrefab.GetComponent<Animator>().Play(animName, 0, animTime);
+        currentCosmeticPrefab.GetComponent<Animator>().Play(animStateHash, 0, animTime);
 		GetComponent<IntermittentEffect>().SMRenderers = newCosmetic.GetComponent<CharacterAccessoriesReference>().GetSMRenderers();
 		GetComponent<IntermittentEffect>().MRenderers = newCosmetic.GetComponent<CharacterAccessoriesReference>().GetMRenderers();
 
@@ -1400,7 +1400,7 @@ public class PlayerController : MonoBehaviour
         newCosmetic.transform.parent = cosmeticParent;
 
         float animTime = 0;
-        int animName = 0;
+        int animStateHash = 0;
 
         // Only PIERNAS, ROSA and SMART passengers are replaced. For any other character the new
         // object is still created, but no reference to it is stored.
@@ -1409,7 +1409,7 @@ public class PlayerController : MonoBehaviour
             case PlayerController.character.PIERNAS:
                 if (currentPassengerLegs != null)  {
                     animTime = currentPassengerLegs.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime;
-                    animName = currentPassengerLegs.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash;
+                    animStateHash = currentPassengerLegs.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash;
 
                     unloadAssets = true;
                     Destroy(currentPassengerLegs);
@@ -1425,7 +1425,7 @@ public class PlayerController : MonoBehaviour
             case PlayerController.character.ROSA:
                 if (currentPassengerPink != null)  {
                     animTime = currentPassengerPink.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime;
-                    animName = currentPassengerPink.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash;
+                    animStateHash = currentPassengerPink.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash;
 
                     unloadAssets = true;
                     Destroy(currentPassengerPink);
@@ -1441,7 +1441,7 @@ public class PlayerController : MonoBehaviour
             case PlayerController.character.SMART:
                 if (currentPassengerSmart != null)  {
                     animTime = currentPassengerSmart.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime;
-                    animName = currentPassengerSmart.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash;
+                    animStateHash = currentPassengerSmart.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash;
 
                     unloadAssets = true;
                     Destroy(currentPassengerSmart);
@@ -1461,7 +1461,7 @@ public class PlayerController : MonoBehaviour
 
         newCosmetic.transform.localPosition = Vector3.zero;
         newCosmetic.GetComponent<AnimatorController>().InitPlayerController(this);
-        newCosmetic.GetComponent<Animator>().Play(animName, 0, animTime);
+        newCosmetic.GetComponent<Animator>().Play(animStateHash, 0, animTime);
         SetupMagnet(false);
         SetupShield(false);
 
@@ -1544,7 +1544,7 @@ public class PlayerController : MonoBehaviour
         // coroutine is stopped.
         if(GameManager.SharedInstance().IsBoostActive){ return; }
         GameManager.SharedInstance().IsGravityActive = true;
-        NoMore = true;
+        apexHoldDone = true;
         top = -100;
     }
     #endregion
@@ -1567,11 +1567,11 @@ public class PlayerController : MonoBehaviour
 
                 // Apex hold on the bicycle. Above 1 unit, top follows the rising height. On the
                 // first frame the height stops rising, the player is pinned at the peak, gravity
-                // is switched off and KeepInAir switches it back on later. NoMore limits this to
+                // is switched off and KeepInAir switches it back on later. apexHoldDone limits this to
                 // once per airtime and is cleared again on landing.
                 if (mTransform.position.y > 1f)
                 {
-                    if (!NoMore)
+                    if (!apexHoldDone)
                     {
                         if (!GameManager.SharedInstance().IsBoostActive)
                         {
@@ -1586,7 +1586,7 @@ public class PlayerController : MonoBehaviour
                                 GameManager.SharedInstance().IsGravityActive = false;
                                 StartCoroutine("KeepInAir");
 
-                                NoMore = true;
+                                apexHoldDone = true;
                             }
                         }
                     }
@@ -1600,7 +1600,7 @@ public class PlayerController : MonoBehaviour
                 // IsBoostActive here, unlike the bicycle branch.
                 if (mTransform.position.y > -2.0f)
                 {
-                    if (!NoMore)
+                    if (!apexHoldDone)
                     {
                         if (top < mTransform.position.y)
                         {
@@ -1613,7 +1613,7 @@ public class PlayerController : MonoBehaviour
                             GameManager.SharedInstance().IsGravityActive = false;
                             StartCoroutine("KeepInAir");
 
-                            NoMore = true;
+                            apexHoldDone = true;
                         }
                     }
                 }
@@ -1688,7 +1688,7 @@ public class PlayerController : MonoBehaviour
                             {
                                 if (isAlive)
                                 {
-                                    NoMore = false;
+                                    apexHoldDone = false;
 
                                     // Splashdown counts only while falling and within 0.5 above
                                     // the tide-adjusted surface. The diver is then snapped to the
@@ -1758,7 +1758,7 @@ public class PlayerController : MonoBehaviour
 
         if (isGrounded)
         {
-            NoMore = false;
+            apexHoldDone = false;
 
             //NOTE: If the player wasn't choosing lane before jumping() he must not have
             //set minigame01Manager.PlayerChangingLane to true and therefore he cannot set it to false.
@@ -1804,10 +1804,10 @@ public class PlayerController : MonoBehaviour
                             downCharacter = downPlayer;
 
                             bool playerAbove = false;
-                            RaycastHit hit2;
+                            RaycastHit hitAbove;
 
-                            if (Physics.Raycast(mTransform.position + mTransform.up, Vector3.up, out hit2) &&
-                                hit2.transform.CompareTag("Player"))
+                            if (Physics.Raycast(mTransform.position + mTransform.up, Vector3.up, out hitAbove) &&
+                                hitAbove.transform.CompareTag("Player"))
                             {
                                 playerAbove = true;
                             }
@@ -1968,24 +1968,24 @@ public class PlayerController : MonoBehaviour
 
             if (GameManager.SharedInstance().tutorialManager.involvedPlayer.Contains(this) || GameManager.SharedInstance().tutorialManager.involvedPlayer.Count == 0)
             {
-                bool stopWarmup = false;
+                bool isExpectedAction = false;
 
                 if (GameManager.SharedInstance().currentMinigameType == GameManager.minigameType.MINIGAME02 && GameManager.SharedInstance().tutorialManager.currentTutorialPhase == TutorialManager.phase.MG2_FREE_RIDE)
                 {
-                    stopWarmup = true;
+                    isExpectedAction = true;
                 }
                 
                 if (GameManager.SharedInstance().currentMinigameType == GameManager.minigameType.MINIGAME04 && GameManager.SharedInstance().tutorialManager.currentTutorialPhase == TutorialManager.phase.MG4_FREE_RIDE)
                 {
-                    stopWarmup = true;
+                    isExpectedAction = true;
                 }
 
                 if (GameManager.SharedInstance().tutorialManager.currentAction == TutorialManager.action.JUMP)
                 {
-                    stopWarmup = true;
+                    isExpectedAction = true;
                 }
 
-                if (stopWarmup)
+                if (isExpectedAction)
                 {
                     GameManager.SharedInstance().tutorialManager.involvedPlayer.Remove(this);
                     if (GameManager.SharedInstance().tutorialManager.involvedPlayer.Count == 0)
@@ -2037,14 +2037,14 @@ public class PlayerController : MonoBehaviour
 
             if (GameManager.SharedInstance().tutorialManager.involvedPlayer.Contains(this) || GameManager.SharedInstance().tutorialManager.involvedPlayer.Count == 0)
             {
-                bool stopWarmup = false;
+                bool isExpectedAction = false;
 
                 if (GameManager.SharedInstance().tutorialManager.currentAction == TutorialManager.action.CROUCH || GameManager.SharedInstance().tutorialManager.currentTutorialPhase == TutorialManager.phase.MG2_FREE_RIDE)
                 {
-                    stopWarmup = true;
+                    isExpectedAction = true;
                 }
 
-                if (stopWarmup)
+                if (isExpectedAction)
                 {
                     GameManager.SharedInstance().tutorialManager.involvedPlayer.Remove(this);
                     GameManager.SharedInstance().tutorialManager.IncreaseSpeed();
@@ -2080,13 +2080,13 @@ public class PlayerController : MonoBehaviour
 
     void CheckAnimation()
     {
-        // toApply is how many lane players are above this one, so Count - toApply below is this
+        // playersAbove is how many lane players are above this one, so Count - playersAbove below is this
         // player's level counted from the bottom.
-        int toApply = 0; // 0 == -2, 1 == -1, 2 == 0
+        int playersAbove = 0; // 0 == -2, 1 == -1, 2 == 0
         if (GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(currentLane).Count == 1)
         {
 			downCharacter = null;
-            toApply = 0;
+            playersAbove = 0;
         }
         else if (GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(currentLane).Count == 2)
         {
@@ -2101,12 +2101,12 @@ public class PlayerController : MonoBehaviour
             if (otherPlayer.mTransform.localPosition.y < mTransform.localPosition.y)
             {
                 downCharacter = otherPlayer;
-                toApply = 0;
+                playersAbove = 0;
             }
             else
             {
 				downCharacter = null;
-                toApply = 1;
+                playersAbove = 1;
             }
         }
         else
@@ -2149,25 +2149,25 @@ public class PlayerController : MonoBehaviour
                     downCharacter = player2;
                 }
 
-				toApply = 0;
+				playersAbove = 0;
             }
             else if (mTransform.localPosition.y < player1.mTransform.localPosition.y &&
                 mTransform.localPosition.y < player2.mTransform.localPosition.y)
             {
 				downCharacter = null;
-				toApply = 2;
+				playersAbove = 2;
             }
             else if (player2.mTransform.localPosition.y < mTransform.localPosition.y &&
                 mTransform.localPosition.y < player1.mTransform.localPosition.y)
             {
                 downCharacter = player2;
-                toApply = 1;
+                playersAbove = 1;
             }
             else if (player1.mTransform.localPosition.y < mTransform.localPosition.y &&
                 mTransform.localPosition.y < player2.mTransform.localPosition.y)
             {
                 downCharacter = player1;
-                toApply = 1;
+                playersAbove = 1;
             }
         }
 
@@ -2180,14 +2180,14 @@ public class PlayerController : MonoBehaviour
 
         // Examples: 3 players with this one on top give 3 - 0 = 3, a tower of 3. In the middle, 3
         // - 1 = 2. At the bottom, 3 - 2 = 1, so no tower and the shadow is shown.
-        if (GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(currentLane).Count - toApply == 2)
+        if (GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(currentLane).Count - playersAbove == 2)
         {
             shadow.gameObject.SetActive(false);
             GameManager.SharedInstance().minigame01Manager.SynchronizeTowerOf2Animation(this, downCharacter);
 
 			audioPlayer.CancelRun ();
         }
-        else if (GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(currentLane).Count - toApply == 3)
+        else if (GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(currentLane).Count - playersAbove == 3)
         {
             shadow.gameObject.SetActive(false);
             GameManager.SharedInstance().minigame01Manager.SynchronizeTowerOf3Animation(downCharacter, this);
