@@ -10,11 +10,10 @@ public class CloseCallTrigger : MonoBehaviour
 	{
 		if(col.CompareTag("Obstacle"))
 		{
-			Obstacle script = null;
-			script = col.transform.GetComponent<Obstacle>();
-			if(script)
+			Obstacle obstacle = col.transform.GetComponent<Obstacle>();
+			if(obstacle)
 			{
-				this.StartCoroutine(GameManager.SharedInstance().CloseCallCount(transform.parent.GetComponent<PlayerController>(),script, 0.5f));
+				this.StartCoroutine(GameManager.SharedInstance().CloseCallCount(transform.parent.GetComponent<PlayerController>(),obstacle, 0.5f));
 			}
 		}
 	}

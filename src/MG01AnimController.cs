@@ -297,17 +297,17 @@ public class MG01AnimController : MonoBehaviour
             // The count starts at the number of players in the middle lane and loses one for each
             // dead one, so it ends as the number of live players there. The player moves to the
             // center only when that number is 0, including when the middle lane is empty.
-            int playersNotCenter = GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(PlayerController.lane.MIDDLE).Count;
+            int livePlayersInCenter = GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(PlayerController.lane.MIDDLE).Count;
 
             for (int i = 0; i < GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(PlayerController.lane.MIDDLE).Count; i++)
             {
                 if (!GameManager.SharedInstance().minigame01Manager.GetPlayersInLane(PlayerController.lane.MIDDLE)[i].isAlive)
                 {
-                    playersNotCenter -= 1;
+                    livePlayersInCenter -= 1;
                 }
             }
 
-            if (playersNotCenter == 0)
+            if (livePlayersInCenter == 0)
             {
                 Instance.StartCoroutine(player.SimpleMoveXAxis(player.mTransform.localPosition.x, 0f, 0.2f));
             }
@@ -363,27 +363,27 @@ public class MG01AnimController : MonoBehaviour
     {
         // The ramp time falls as game speed rises. At speed 14.76 it lasts 1 s, and at 29.52 it
         // lasts 0.5 s.
-        float c = (14.76f / GameManager.SharedInstance().CurGameSpeed);
+        float time = (14.76f / GameManager.SharedInstance().CurGameSpeed);
         // Gravity is turned off before the characters are lowered 6.5 units below their current
         // world height.
         GameManager.SharedInstance().IsGravityActive = false;
 
-        Instance.StartCoroutine(Instance.piernasAnimator.Player.Raise(Instance.piernasAnimator.Player.mTransform.position.y, Instance.piernasAnimator.Player.mTransform.position.y - 6.5f, c, false));
-        Instance.StartCoroutine(Instance.rosaAnimator.Player.Raise(Instance.rosaAnimator.Player.mTransform.position.y, Instance.rosaAnimator.Player.mTransform.position.y - 6.5f, c, false));
-        Instance.StartCoroutine(Instance.smartAnimator.Player.Raise(Instance.smartAnimator.Player.mTransform.position.y, Instance.smartAnimator.Player.mTransform.position.y - 6.5f, c, false));
+        Instance.StartCoroutine(Instance.piernasAnimator.Player.Raise(Instance.piernasAnimator.Player.mTransform.position.y, Instance.piernasAnimator.Player.mTransform.position.y - 6.5f, time, false));
+        Instance.StartCoroutine(Instance.rosaAnimator.Player.Raise(Instance.rosaAnimator.Player.mTransform.position.y, Instance.rosaAnimator.Player.mTransform.position.y - 6.5f, time, false));
+        Instance.StartCoroutine(Instance.smartAnimator.Player.Raise(Instance.smartAnimator.Player.mTransform.position.y, Instance.smartAnimator.Player.mTransform.position.y - 6.5f, time, false));
     }
 
     public static void RampUp()
     {
-        float c = (14.76f / GameManager.SharedInstance().CurGameSpeed);
+        float time = (14.76f / GameManager.SharedInstance().CurGameSpeed);
 
-        Instance.StartCoroutine(Instance.piernasAnimator.Player.Raise(Instance.piernasAnimator.Player.mTransform.position.y, 0.1f, c, false, true, false));
-        Instance.StartCoroutine(Instance.rosaAnimator.Player.Raise(Instance.rosaAnimator.Player.mTransform.position.y, 0.1f, c, false, true, false));
-        Instance.StartCoroutine(Instance.smartAnimator.Player.Raise(Instance.smartAnimator.Player.mTransform.position.y, 0.1f, c, false, true, false));
+        Instance.StartCoroutine(Instance.piernasAnimator.Player.Raise(Instance.piernasAnimator.Player.mTransform.position.y, 0.1f, time, false, true, false));
+        Instance.StartCoroutine(Instance.rosaAnimator.Player.Raise(Instance.rosaAnimator.Player.mTransform.position.y, 0.1f, time, false, true, false));
+        Instance.StartCoroutine(Instance.smartAnimator.Player.Raise(Instance.smartAnimator.Player.mTransform.position.y, 0.1f, time, false, true, false));
 
         // This is called by name after the same delay as the raise, so it runs as the characters
         // reach y 0.1. Renaming ActivateShadow stops it silently.
-        Instance.Invoke("ActivateShadow", c);
+        Instance.Invoke("ActivateShadow", time);
     }
 
     void ActivateShadow()

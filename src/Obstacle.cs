@@ -269,9 +269,9 @@ public class Obstacle : MonoBehaviour {
 			return;
 		}
 		
-		Material[] d;
+		Material[] newMaterials;
 		if (renderer != null) {
-			d = new Material[renderer.sharedMaterials.Length];
+			newMaterials = new Material[renderer.sharedMaterials.Length];
 			for (int i = 0; i < renderer.sharedMaterials.Length; i++) {
 				// Each shared material is swapped for its alpha counterpart from MaterialManager;
 				// when none exists the original stays, so a partly softened object keeps opaque
@@ -281,47 +281,47 @@ public class Obstacle : MonoBehaviour {
 				
 				if (softened != null) {
 					softened.SetVector("_QOffset", renderer.sharedMaterials[i].GetVector("_QOffset"));
-					d[i] = softened;	
+					newMaterials[i] = softened;
 				}
 				else {
-					d[i] = renderer.sharedMaterials[i];
+					newMaterials[i] = renderer.sharedMaterials[i];
 				}
 			}
-			renderer.sharedMaterials = d;
+			renderer.sharedMaterials = newMaterials;
 		}
 		
 		for (int j = 0; j < mTransform.childCount; j++)	{
 			if (mTransform.GetChild(j).renderer != null) {
-				d = new Material[mTransform.GetChild(j).renderer.sharedMaterials.Length];
+				newMaterials = new Material[mTransform.GetChild(j).renderer.sharedMaterials.Length];
 				for (int i = 0; i < mTransform.GetChild(j).renderer.sharedMaterials.Length; i++) {
 					Material softened = MaterialManager.Instance.GetAlphaMaterial(mTransform.GetChild(j).renderer.sharedMaterials[i]);
 					
 					if (softened != null) {
 						softened.SetVector("_QOffset", mTransform.GetChild(j).renderer.sharedMaterials[i].GetVector("_QOffset"));
-						d[i] = softened;	
+						newMaterials[i] = softened;
 					}
 					else {
-						d[i] = mTransform.GetChild(j).renderer.sharedMaterials[i];
+						newMaterials[i] = mTransform.GetChild(j).renderer.sharedMaterials[i];
 					}
 				}
-				mTransform.GetChild(j).renderer.sharedMaterials = d;
+				mTransform.GetChild(j).renderer.sharedMaterials = newMaterials;
 			}
 
 			for (int k = 0; k < mTransform.GetChild(j).childCount; k++)	{
 				if (mTransform.GetChild(j).GetChild(k).renderer != null) {
-					d = new Material[mTransform.GetChild(j).GetChild(k).renderer.sharedMaterials.Length];
+					newMaterials = new Material[mTransform.GetChild(j).GetChild(k).renderer.sharedMaterials.Length];
 					for (int i = 0; i < mTransform.GetChild(j).GetChild(k).renderer.sharedMaterials.Length; i++) {
 						Material softened = MaterialManager.Instance.GetAlphaMaterial(mTransform.GetChild(j).GetChild(k).renderer.sharedMaterials[i]);
 						
 						if (softened != null) {
 							softened.SetVector("_QOffset", mTransform.GetChild(j).GetChild(k).renderer.sharedMaterials[i].GetVector("_QOffset"));
-							d[i] = softened;	
+							newMaterials[i] = softened;
 						}
 						else {
-							d[i] = mTransform.GetChild(j).GetChild(k).renderer.sharedMaterials[i];
+							newMaterials[i] = mTransform.GetChild(j).GetChild(k).renderer.sharedMaterials[i];
 						}
 					}
-					mTransform.GetChild(j).GetChild(k).renderer.sharedMaterials = d;
+					mTransform.GetChild(j).GetChild(k).renderer.sharedMaterials = newMaterials;
 				}
 			}
 		}

@@ -570,7 +570,7 @@ public class Plane : MonoBehaviour {
 		// A single roll picks the animation. The two-entry case reads rareAnimProc[1] as the lower
 		// limit and [0] as the upper, e.g. [0.3, 0.1]: below 0.1 plays name[1], 0.1 to 0.3 plays
 		// name[0], anything else plays animName.
-		float proc = Random.value;
+		float roll = Random.value;
 			
 		// Guards an index past the end of waypoints.
 		if(currentWaypointIndex >= waypoints.Length)
@@ -583,12 +583,12 @@ public class Plane : MonoBehaviour {
 		
 		if(waypoints[currentWaypointIndex].rareAnimProc.Length == 2)
 		{
-			if(proc < waypoints[currentWaypointIndex].rareAnimProc[1])
+			if(roll < waypoints[currentWaypointIndex].rareAnimProc[1])
 			{
 				if(anim)
 					anim.Play(waypoints[currentWaypointIndex].rareAnimName[1]);
 			}
-			else if(proc > waypoints[currentWaypointIndex].rareAnimProc[1] && proc < waypoints[currentWaypointIndex].rareAnimProc[0])
+			else if(roll > waypoints[currentWaypointIndex].rareAnimProc[1] && roll < waypoints[currentWaypointIndex].rareAnimProc[0])
 			{
 				if(anim)
 					anim.Play(waypoints[currentWaypointIndex].rareAnimName[0]);
@@ -600,7 +600,7 @@ public class Plane : MonoBehaviour {
 			}
 			
 		} else if(waypoints[currentWaypointIndex].rareAnimProc.Length == 1) {	
-			if(proc < waypoints[currentWaypointIndex].rareAnimProc[0])
+			if(roll < waypoints[currentWaypointIndex].rareAnimProc[0])
 			{
 				if(anim)
 					anim.Play(waypoints[currentWaypointIndex].rareAnimName[0]);

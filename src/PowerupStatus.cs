@@ -22,8 +22,8 @@ public class PowerupStatus : MonoBehaviour {
 	/// A duration of 0 or less keeps the bar full until Deactivate, for a powerup that ends on
 	/// its own (a shield used up by a hit). Activating it again restarts the time.
 	/// </summary>
-	public void Activate(Powerup.powerupType t, Sprite sprite, float seconds){
-		type = t;
+	public void Activate(Powerup.powerupType newType, Sprite sprite, float seconds){
+		type = newType;
 		duration = seconds;
 		timeLeft = seconds;
 		isActive = true;
