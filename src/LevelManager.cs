@@ -381,10 +381,9 @@ public class LevelManager : MonoBehaviour
 			// Fill up the track list
 			do
 			{
-				// The cast picks difficulty enum value 1 with probability hardTrackProc (0.2 by
-				// default) and value 0 otherwise. The loop keeps adding until the list holds
-				// maxNumTracks entries.
-				AddNewTrack(trackList[trackList.Count - 1], (Track.trackDifficulty)(UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? 1 : 0));
+				// HARD is picked with probability hardTrackProc (0.2 by default) and EASY otherwise.
+				// The loop keeps adding until the list holds maxNumTracks entries.
+				AddNewTrack(trackList[trackList.Count - 1], UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? Track.trackDifficulty.HARD : Track.trackDifficulty.EASY);
 			}
 			while (trackList.Count < maxNumTracks);
 
@@ -763,7 +762,7 @@ public class LevelManager : MonoBehaviour
 						if (pType != Powerup.powerupType.NONE) 
 						{
 							// Get and place powerup
-							Powerup p = GameManager.SharedInstance().poolManagerItems.GetPowerup(pType);
+							Powerup powerup = GameManager.SharedInstance().poolManagerItems.GetPowerup(pType);
 
 							#region MG2 Boost spawning controller
 							if (pType == Powerup.powerupType.BOOSTMG2) 
@@ -771,40 +770,40 @@ public class LevelManager : MonoBehaviour
 								// boostsSpawned counts MG2 boosts on the course, and while it is
 								// above 0, T tracks are not offered.
 								GameManager.SharedInstance().boostsSpawned++;
-								if (p.alaDeltaHolder) 
+								if (powerup.alaDeltaHolder)
 								{
-									p.alaDeltaHolder.SetTrigger("BOUNCE");
+									powerup.alaDeltaHolder.SetTrigger("BOUNCE");
 								}
 							}
 							#endregion
 
-							if (!p.mTransform) 
+							if (!powerup.mTransform)
 							{
-								p.mTransform = p.transform;
+								powerup.mTransform = powerup.transform;
 							}
-							p.mTransform.parent = trackList [i].powerupHolder.GetChild (j).transform;
-							p.mTransform.localPosition = Vector3.zero;
-							p.mTransform.localEulerAngles = Vector3.zero;
-							trackList [i].PowerupList.Add (p);
+							powerup.mTransform.parent = trackList [i].powerupHolder.GetChild (j).transform;
+							powerup.mTransform.localPosition = Vector3.zero;
+							powerup.mTransform.localEulerAngles = Vector3.zero;
+							trackList [i].PowerupList.Add (powerup);
 
-							p.gameObject.SetActive(true);
+							powerup.gameObject.SetActive(true);
 
 							// Manage glow
-							p.itemGlow.gameObject.SetActive(true);
+							powerup.itemGlow.gameObject.SetActive(true);
 
 							if (pType == Powerup.powerupType.BOOSTMG1 || pType == Powerup.powerupType.BOOSTMG4) 
 							{
 								// Lanes are inferred from the spot's local x, with a dead zone of
 								// ±0.05. For example, x = -1 gives LEFT, x = 0.02 gives MIDDLE and
 								// x = 0.3 gives RIGHT.
-								p.currentLane = PlayerController.lane.MIDDLE;
-								if (p.mTransform.parent.localPosition.x < -0.05f) 
+								powerup.currentLane = PlayerController.lane.MIDDLE;
+								if (powerup.mTransform.parent.localPosition.x < -0.05f)
 								{
-									p.currentLane = PlayerController.lane.LEFT;
+									powerup.currentLane = PlayerController.lane.LEFT;
 								} 
-								else if (p.mTransform.parent.localPosition.x > 0.05f) 
+								else if (powerup.mTransform.parent.localPosition.x > 0.05f)
 								{
-									p.currentLane = PlayerController.lane.RIGHT;
+									powerup.currentLane = PlayerController.lane.RIGHT;
 								}
 							}
 
@@ -903,15 +902,15 @@ public class LevelManager : MonoBehaviour
 		private void AlignTrackToStraightTrack(Track trackToAlign, Transform openEnd)
 		{
 			// Track align to straight tracks
-			Vector3 tempTSetup = Vector3.zero;
+			Vector3 tTrackOffset = Vector3.zero;
 			if (trackToAlign.special == Track.trackSpecial.T)
 			{
 				// A T track is placed 107 units further along the end's forward direction than a
 				// straight track would be.
-				tempTSetup = 107.0F * openEnd.forward;
+				tTrackOffset = 107.0F * openEnd.forward;
 			}
 
-			trackToAlign.mTransform.position = new Vector3(openEnd.position.x, openEnd.position.y, openEnd.position.z) + tempTSetup;
+			trackToAlign.mTransform.position = openEnd.position + tTrackOffset;
 			// Copies the rotation of the end's parent track, so the new track continues in the
 			// same direction.
 			trackToAlign.mTransform.localEulerAngles = openEnd.parent.localEulerAngles;
@@ -1075,16 +1074,16 @@ public class LevelManager : MonoBehaviour
 			else if (openEnd.special == Track.trackSpecial.T) 
 			{
 				// Check if track t.. Get hole track
-				Track trackToAdd2 = GameManager.SharedInstance().poolManager.GetRandomHoleTrack(diff);
+				Track holeTrack = GameManager.SharedInstance().poolManager.GetRandomHoleTrack(diff);
 
-				trackToAdd2.Show();
-				trackToAdd2.previousTrack = openEnd;
-				openEnd.Children.Add (trackToAdd2);
-				this.trackList.Add(trackToAdd2);
-				trackToAdd2.gameObject.SetActive(true);
+				holeTrack.Show();
+				holeTrack.previousTrack = openEnd;
+				openEnd.Children.Add (holeTrack);
+				this.trackList.Add(holeTrack);
+				holeTrack.gameObject.SetActive(true);
 
 				// Align both tracks
-				AlignTrackToTTrack(new Track[] {trackToAdd, trackToAdd2}, openEnd);
+				AlignTrackToTTrack(new Track[] {trackToAdd, holeTrack}, openEnd);
 
 				SetCurrentTTrackProbability(0f);
 				TTracksSpawned = 1;
@@ -1136,106 +1135,106 @@ public class LevelManager : MonoBehaviour
 					// The single branch after an L track comes from the hole pool, a saved or
 					// forced entry, or the current tutorial phase. The tutorial phase is read at
 					// tutorialPhaseSpawning - 1.
-					Track trackTemp = null;
+					Track branchTrack = null;
 					if (testing) {
-						trackTemp = TestTrack.GetTestTrack();
+						branchTrack = TestTrack.GetTestTrack();
 					} else if (!GameManager.SharedInstance().isTutorialActive || (GameManager.SharedInstance().isTutorialActive && !GameManager.SharedInstance().tutorialManager.tutorialTracksSpawning)) 
 					{
-						trackTemp = GameManager.SharedInstance().poolManager.GetRandomHoleTrack(diff);
+						branchTrack = GameManager.SharedInstance().poolManager.GetRandomHoleTrack(diff);
 					} 
 					else if (savedTrackList.Count > 0) 
 					{
 						if (!string.IsNullOrEmpty(forcedTrackName)) 
 						{
-							trackTemp = GameManager.SharedInstance().poolManager.GetTrack(forcedTrackName, forcedTrackSpecial, forcedTrackDifficulty, forcedTrackContent);
+							branchTrack = GameManager.SharedInstance().poolManager.GetTrack(forcedTrackName, forcedTrackSpecial, forcedTrackDifficulty, forcedTrackContent);
 							SetTrack(savedTrackList[0].name.Split(new char[]{'('})[0], savedTrackList[0].special, savedTrackList[0].difficulty, savedTrackList[0].content);
 							savedTrackList.RemoveAt(0);
 						} 
 						else 
 						{
-							trackTemp = GameManager.SharedInstance().poolManager.GetTrack(savedTrackList[0].name.Split(new char[]{'('})[0], savedTrackList[0].special, savedTrackList[0].difficulty, savedTrackList[0].content);
+							branchTrack = GameManager.SharedInstance().poolManager.GetTrack(savedTrackList[0].name.Split(new char[]{'('})[0], savedTrackList[0].special, savedTrackList[0].difficulty, savedTrackList[0].content);
 							savedTrackList.RemoveAt(0);
 
 						}
 					}
 					else 
 					{
-						trackTemp = GameManager.SharedInstance().poolManager.GetTrack(GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].name.Split(new char[]{'('})[0], GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].special, GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].difficulty, GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].content);
+						branchTrack = GameManager.SharedInstance().poolManager.GetTrack(GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].name.Split(new char[]{'('})[0], GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].special, GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].difficulty, GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].content);
 						GameManager.SharedInstance().tutorialManager.GetTutorialPhase();
 					}
 
 					// Track is open ended
-					trackTemp.Show();
-					trackTemp.previousTrack = trackToAdd;
-					trackToAdd.Children.Add (trackTemp);
-					this.trackList.Add (trackTemp);
-					trackTemp.gameObject.SetActive(true);
+					branchTrack.Show();
+					branchTrack.previousTrack = trackToAdd;
+					trackToAdd.Children.Add (branchTrack);
+					this.trackList.Add (branchTrack);
+					branchTrack.gameObject.SetActive(true);
 
 					// Align the track
-					AlignTrackToTTrack(new Track[] {trackTemp}, trackToAdd);
+					AlignTrackToTTrack(new Track[] {branchTrack}, trackToAdd);
 
-					openEnds.Add(trackTemp);
+					openEnds.Add(branchTrack);
 
 				} 
 				// This is the normal T track
 				else 
 				{
 					// Get the two tracks
-					Track trackTemp = null;
+					Track firstBranchTrack = null;
 
 					if (testing) {
-						trackTemp = TestTrack.GetTestTrack();
+						firstBranchTrack = TestTrack.GetTestTrack();
 					} else if (!GameManager.SharedInstance().isTutorialActive || (GameManager.SharedInstance().isTutorialActive && !GameManager.SharedInstance().tutorialManager.tutorialTracksSpawning)) 
 					{
-						trackTemp = GameManager.SharedInstance().poolManager.GetRandomHoleTrack(diff);
+						firstBranchTrack = GameManager.SharedInstance().poolManager.GetRandomHoleTrack(diff);
 					} 
 					else if (savedTrackList.Count > 0) 
 					{
 						if (!string.IsNullOrEmpty(forcedTrackName)) 
 						{
-							trackTemp = GameManager.SharedInstance().poolManager.GetTrack(forcedTrackName, forcedTrackSpecial, forcedTrackDifficulty, forcedTrackContent);
+							firstBranchTrack = GameManager.SharedInstance().poolManager.GetTrack(forcedTrackName, forcedTrackSpecial, forcedTrackDifficulty, forcedTrackContent);
 							SetTrack(savedTrackList[0].name.Split(new char[]{'('})[0], savedTrackList[0].special, savedTrackList[0].difficulty, savedTrackList[0].content);
 							savedTrackList.RemoveAt(0);
 						} 
 						else 
 						{
-							trackTemp = GameManager.SharedInstance().poolManager.GetTrack(savedTrackList[0].name.Split(new char[]{'('})[0], savedTrackList[0].special, savedTrackList[0].difficulty, savedTrackList[0].content);
+							firstBranchTrack = GameManager.SharedInstance().poolManager.GetTrack(savedTrackList[0].name.Split(new char[]{'('})[0], savedTrackList[0].special, savedTrackList[0].difficulty, savedTrackList[0].content);
 							savedTrackList.RemoveAt(0);
 						}
 					}
 					else 
 					{
-						trackTemp = GameManager.SharedInstance().poolManager.GetTrack(GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].name.Split(new char[]{'('})[0], GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].special, GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].difficulty, GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].content);
+						firstBranchTrack = GameManager.SharedInstance().poolManager.GetTrack(GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].name.Split(new char[]{'('})[0], GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].special, GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].difficulty, GameManager.SharedInstance().poolManager.tutorialTracks[GameManager.SharedInstance().tutorialManager.tutorialPhaseSpawning - 1].content);
 						GameManager.SharedInstance().tutorialManager.GetTutorialPhase();
 					}
-					trackTemp.Show();
-					trackTemp.previousTrack = trackToAdd;
-					trackToAdd.Children.Add (trackTemp);
-					trackList.Add (trackTemp);
-					trackTemp.gameObject.SetActive(true);
+					firstBranchTrack.Show();
+					firstBranchTrack.previousTrack = trackToAdd;
+					trackToAdd.Children.Add (firstBranchTrack);
+					trackList.Add (firstBranchTrack);
+					firstBranchTrack.gameObject.SetActive(true);
 
 					// The second branch of a plain T track is always a random hole track, or a
 					// test track when testing.
-					Track trackTemp2 = null;
+					Track secondBranchTrack = null;
 					if (testing) 
 					{
-						trackTemp2 = TestTrack.GetTestTrack();
+						secondBranchTrack = TestTrack.GetTestTrack();
 					} 
 					else 
 					{
-						trackTemp2 = GameManager.SharedInstance().poolManager.GetRandomHoleTrack(diff);
+						secondBranchTrack = GameManager.SharedInstance().poolManager.GetRandomHoleTrack(diff);
 					}
-					trackTemp2.Show();
-					trackTemp2.previousTrack = trackToAdd;
-					trackToAdd.Children.Add (trackTemp2);
-					trackList.Add (trackTemp2);
-					trackTemp2.gameObject.SetActive(true);
+					secondBranchTrack.Show();
+					secondBranchTrack.previousTrack = trackToAdd;
+					trackToAdd.Children.Add (secondBranchTrack);
+					trackList.Add (secondBranchTrack);
+					secondBranchTrack.gameObject.SetActive(true);
 
 					// Align both tracks
-					AlignTrackToTTrack(new Track[] {trackTemp, trackTemp2}, trackToAdd);
+					AlignTrackToTTrack(new Track[] {firstBranchTrack, secondBranchTrack}, trackToAdd);
 
-					openEnds.Add (trackTemp);
-					openEnds.Add (trackTemp2);
+					openEnds.Add (firstBranchTrack);
+					openEnds.Add (secondBranchTrack);
 				}
 			} 
 			else 
@@ -1257,7 +1256,7 @@ public class LevelManager : MonoBehaviour
 			// Check if we need to add a new track
 			if (trackList.Count < maxNumTracks && trackList.Count > 0) 
 			{
-				AddNewTrack(trackList[trackList.Count - 1], (Track.trackDifficulty)(UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? 1 : 0));
+				AddNewTrack(trackList[trackList.Count - 1], UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? Track.trackDifficulty.HARD : Track.trackDifficulty.EASY);
 			}
 
 
@@ -1450,7 +1449,7 @@ public class LevelManager : MonoBehaviour
 					{
 						if (trackList.Count < maxNumTracks) 
 						{
-							AddNewTrack(tempList[i], (Track.trackDifficulty)(UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? 1 : 0));
+							AddNewTrack(tempList[i], UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? Track.trackDifficulty.HARD : Track.trackDifficulty.EASY);
 						}
 					}
 
@@ -1520,7 +1519,7 @@ public class LevelManager : MonoBehaviour
 								}
 								else 
 								{
-									AddNewTrack(openEnds[i], (Track.trackDifficulty)(UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? 1 : 0));
+									AddNewTrack(openEnds[i], UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? Track.trackDifficulty.HARD : Track.trackDifficulty.EASY);
 								}
 							}
 						}
@@ -1531,7 +1530,7 @@ public class LevelManager : MonoBehaviour
 						{
 							for (int i = 0; i < openEnds.Count; i++) 
 							{
-								AddNewTrack(openEnds[i], (Track.trackDifficulty)(UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? 1 : 0));
+								AddNewTrack(openEnds[i], UnityEngine.Random.value < GameManager.SharedInstance().levelManager.hardTrackProc ? Track.trackDifficulty.HARD : Track.trackDifficulty.EASY);
 							}
 						}
 					}

@@ -154,21 +154,20 @@ public class MinigameSwitch : MonoBehaviour {
 					case type.MINIGAME_CHANGER:
 							if (changedMinigame) return;
 							changedMinigame = true;
-							Track t = null;
-								t = gameObject.GetComponentInParent<Track>();
+							Track track = gameObject.GetComponentInParent<Track>();
 								
 								if (GameManager.SharedInstance().isBombBoostActive || GameManager.SharedInstance().IsBoostActive || GameManager.SharedInstance().isInitialBoostActive)
                                 {
-									if (t != null)
+									if (track != null)
 									{
-										GameManager.SharedInstance().ChangeMinigameSpecial(t.switchTo);
+										GameManager.SharedInstance().ChangeMinigameSpecial(track.switchTo);
 									}
 							
 								
 							} else {
-								if(t != null)
+								if(track != null)
 								{
-									GameManager.SharedInstance().MinigameSwitch(t.switchTo);
+									GameManager.SharedInstance().MinigameSwitch(track.switchTo);
 								}
 							}
 								GameManager.SharedInstance().levelManager.MinigameSwitchTrigger = null;

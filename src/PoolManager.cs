@@ -1246,7 +1246,7 @@ public class PoolManager : MonoBehaviour
                 return null;
         }
 
-        GameObject o = null;
+        GameObject candidate = null;
         int count = 0;
 
         if (decos != null && decos.Count > 0)
@@ -1254,7 +1254,7 @@ public class PoolManager : MonoBehaviour
             int i = UnityEngine.Random.Range(0,decos.Count);
 
             // Wraps from a random start and checks up to Count + 1 entries. Null entries keep the
-            // previous candidate in o.
+            // previous candidate.
             do
             {
                 if (i >= decos.Count)
@@ -1263,18 +1263,18 @@ public class PoolManager : MonoBehaviour
                 }
                 if (decos[i])
                 {
-                    o = decos[i];
+                    candidate = decos[i];
                 }
                 i++;
                 count++;
-            } while ((!o || o.GetComponent<Decoration>().isUsed) && count <= decos.Count);
+            } while ((!candidate || candidate.GetComponent<Decoration>().isUsed) && count <= decos.Count);
 
             // The loop can also stop on the count limit, so isUsed is tested again before the
             // piece is handed out.
-            if (count <= decos.Count && o && !o.GetComponent<Decoration>().isUsed)
+            if (count <= decos.Count && candidate && !candidate.GetComponent<Decoration>().isUsed)
             {
-                o.GetComponent<Decoration>().isUsed = true;
-                return o;
+                candidate.GetComponent<Decoration>().isUsed = true;
+                return candidate;
             }
         }
         return null;
@@ -1457,14 +1457,14 @@ public class PoolManager : MonoBehaviour
 
 	/// <summary>
 	/// Concatenates the per-minigame tutorial lists in the order of minigameSequence.
-	/// resetTrackIndex[a] records where each block starts. For example, with the sequence
+	/// resetTrackIndex[blockIndex] records where each block starts. For example, with the sequence
 	/// MINIGAME02, MINIGAME01 and lists of 3 and 4 tracks, the starts are 0 and 3 and the total is
 	/// 7. Entries of other types are skipped and take no slot in resetTrackIndex.
 	/// </summary>
 	public void SortTutorialTracks()
     {
-		int t = 0;
-		int a = 0;
+		int trackCount = 0;
+		int blockIndex = 0;
         tutorialTracks.Clear();
         
 		for (int i = 0; i < GameManager.SharedInstance().minigameSequence.Count; i++)
@@ -1472,30 +1472,30 @@ public class PoolManager : MonoBehaviour
 			switch (GameManager.SharedInstance().minigameSequence[i])
 			{
 				case GameManager.minigameType.MINIGAME01:
-					GameManager.SharedInstance().tutorialManager.resetTrackIndex[a] = t;
-					a++;
+					GameManager.SharedInstance().tutorialManager.resetTrackIndex[blockIndex] = trackCount;
+					blockIndex++;
 					for (int j=0; j<tutorialTracksM01.Count; j++)
 					{
 						tutorialTracks.Add(tutorialTracksM01[j]);
-						t++;
+						trackCount++;
 					}
 					break;
 				case GameManager.minigameType.MINIGAME02:
-					GameManager.SharedInstance().tutorialManager.resetTrackIndex[a] = t;
-					a++;
+					GameManager.SharedInstance().tutorialManager.resetTrackIndex[blockIndex] = trackCount;
+					blockIndex++;
 					for (int j=0; j<tutorialTracksM02.Count; j++)
 					{
 						tutorialTracks.Add(tutorialTracksM02[j]);
-						t++;
+						trackCount++;
 					}
 					break;
 				case GameManager.minigameType.MINIGAME04:
-					GameManager.SharedInstance().tutorialManager.resetTrackIndex[a] = t;
-					a++;
+					GameManager.SharedInstance().tutorialManager.resetTrackIndex[blockIndex] = trackCount;
+					blockIndex++;
 					for (int j=0; j<tutorialTracksM04.Count; j++)
 					{
 						tutorialTracks.Add(tutorialTracksM04[j]);
-						t++;
+						trackCount++;
 					}
 					break;
 			}

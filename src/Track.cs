@@ -227,13 +227,13 @@ public class Track : MonoBehaviour
 	/// </summary>
 	float GetDistanceToTPivot (Vector3 forward) {
 		
-		if(forward == new Vector3(0.0f, 0.0f, 1.0f))
+		if(forward == Vector3.forward)
 			return mTransform.position.z - GameManager.SharedInstance().minigame02Manager.mTransform.position.z;
-		if(forward == new Vector3(0.0f, 0.0f, -1.0f))
+		if(forward == Vector3.back)
 			return -mTransform.position.z + GameManager.SharedInstance().minigame02Manager.mTransform.position.z;
-		if(forward == new Vector3(1.0f, 0.0f, 0.0f))
+		if(forward == Vector3.right)
 			return mTransform.position.x - GameManager.SharedInstance().minigame02Manager.mTransform.position.x;
-		if(forward == new Vector3(-1.0f, 0.0f, 0.0f))
+		if(forward == Vector3.left)
 			return -mTransform.position.x + GameManager.SharedInstance().minigame02Manager.mTransform.position.x;
 		return Int32.MaxValue;
 	}
@@ -377,13 +377,13 @@ public class Track : MonoBehaviour
 					}
 				}
 
-				bool check = GetRequirement();
+				bool requirementMet = GetRequirement();
 
 				// The turn fires only inside the rotation distance, under 10 units, and once
 				// GetRequirement passes.
 				if(distanceTrackA <= GameManager.SharedInstance().levelManager.rotationDistance 
 					&& distanceTrackA < 10
-					&& check)
+					&& requirementMet)
 				{
 					// inside the swipe area
 					GameManager.SharedInstance().minigame02Manager.TtrackPivot = this;
@@ -456,11 +456,11 @@ public class Track : MonoBehaviour
 									// offset along the current axis; an offset of zero or more
 									// turns right (+90).
 									float correction = GameManager.SharedInstance().minigame02Manager.players[0].mTransform.localPosition.x;
-									if(GameManager.SharedInstance().minigame02Manager.players[0].mTransform.forward == new Vector3(0, 0, -1))
+									if(GameManager.SharedInstance().minigame02Manager.players[0].mTransform.forward == Vector3.back)
 										correction = -correction;
-									else if(GameManager.SharedInstance().minigame02Manager.players[0].mTransform.forward == new Vector3(1, 0, 0))
+									else if(GameManager.SharedInstance().minigame02Manager.players[0].mTransform.forward == Vector3.right)
 										correction = -GameManager.SharedInstance().minigame02Manager.players[0].mTransform.localPosition.z;
-									else if(GameManager.SharedInstance().minigame02Manager.players[0].mTransform.forward == new Vector3(-1, 0, 0))
+									else if(GameManager.SharedInstance().minigame02Manager.players[0].mTransform.forward == Vector3.left)
 										correction = GameManager.SharedInstance().minigame02Manager.players[0].mTransform.localPosition.z;
 									
 									GameManager.SharedInstance().minigame02Manager.Rotate (correction >= 0 ? 90 : -90);
@@ -664,35 +664,35 @@ public class Track : MonoBehaviour
 					Powerup.powerupType type = GameManager.SharedInstance().GetRandomPowerupType();
 					if(type != Powerup.powerupType.NONE)
 					{
-						Powerup pTemp = GameManager.SharedInstance().poolManagerItems.GetPowerup(type);
+						Powerup powerup = GameManager.SharedInstance().poolManagerItems.GetPowerup(type);
 						if(type == Powerup.powerupType.BOOSTMG2)
 						{
 							GameManager.SharedInstance().boostsSpawned++;
 							//trigger ala delta animations
-							if(pTemp.alaDeltaHolder)
-								pTemp.alaDeltaHolder.SetTrigger("BOUNCE");
+							if(powerup.alaDeltaHolder)
+								powerup.alaDeltaHolder.SetTrigger("BOUNCE");
 						}
-						if(!pTemp.mTransform)
-							pTemp.mTransform = pTemp.transform;
+						if(!powerup.mTransform)
+							powerup.mTransform = powerup.transform;
 						
-						pTemp.mTransform.parent = powerupHolder.GetChild(i).transform;
-						pTemp.mTransform.localPosition = Vector3.zero;
-						pTemp.mTransform.localEulerAngles = Vector3.zero;
-						powerupList.Add(pTemp);
+						powerup.mTransform.parent = powerupHolder.GetChild(i).transform;
+						powerup.mTransform.localPosition = Vector3.zero;
+						powerup.mTransform.localEulerAngles = Vector3.zero;
+						powerupList.Add(powerup);
 										
-						pTemp.gameObject.SetActive(true);
-						pTemp.itemGlow.gameObject.SetActive(true);
+						powerup.gameObject.SetActive(true);
+						powerup.itemGlow.gameObject.SetActive(true);
 
 						// Boost pickups in minigames 1 and 4 get a lane from the spot's x offset;
 						// within 0.05 of the center counts as the middle lane.
 						if(type == Powerup.powerupType.BOOSTMG1 || type == Powerup.powerupType.BOOSTMG4)
 						{
 							// lane assignment
-							pTemp.currentLane = PlayerController.lane.MIDDLE;
-							if(pTemp.mTransform.parent.localPosition.x < -0.05f)
-								pTemp.currentLane = PlayerController.lane.LEFT;
-							else if(pTemp.mTransform.parent.localPosition.x > 0.05f)
-								pTemp.currentLane = PlayerController.lane.RIGHT;
+							powerup.currentLane = PlayerController.lane.MIDDLE;
+							if(powerup.mTransform.parent.localPosition.x < -0.05f)
+								powerup.currentLane = PlayerController.lane.LEFT;
+							else if(powerup.mTransform.parent.localPosition.x > 0.05f)
+								powerup.currentLane = PlayerController.lane.RIGHT;
 						}
 
 						hasPowerups = true;
@@ -737,19 +737,19 @@ public class Track : MonoBehaviour
 				
 					if(putDiamond)
 					{
-						Coin dTemp = GameManager.SharedInstance().poolManagerItems.GetDiamond();
+						Coin diamond = GameManager.SharedInstance().poolManagerItems.GetDiamond();
 					
-						if(!dTemp.mTransform)
-							dTemp.mTransform = dTemp.transform;
+						if(!diamond.mTransform)
+							diamond.mTransform = diamond.transform;
 						
-						dTemp.mTransform.parent = diamondHolder.GetChild(i).transform;
-						dTemp.mTransform.localPosition = Vector3.zero;
-						diamondList.Add(dTemp);
+						diamond.mTransform.parent = diamondHolder.GetChild(i).transform;
+						diamond.mTransform.localPosition = Vector3.zero;
+						diamondList.Add(diamond);
 					
-						if(dTemp.coinRenderer)
-							dTemp.coinRenderer.enabled = true;
-						if(dTemp.glow)
-							dTemp.glow.gameObject.SetActive(true);
+						if(diamond.coinRenderer)
+							diamond.coinRenderer.enabled = true;
+						if(diamond.glow)
+							diamond.glow.gameObject.SetActive(true);
 					}
 				
 					putDiamond = false;
@@ -778,7 +778,7 @@ public class Track : MonoBehaviour
 		if(!powerupHolder)
 			powerupHolder = mTransform.Find("PowerupSpots");
 		
-		mTransform.localScale = new Vector3(1, 1, 1);
+		mTransform.localScale = Vector3.one;
 
 		hasRotated = false;
 		for (int i = 0; i < tideObjects.Count; i++) {

@@ -22,11 +22,10 @@ public class TrackDisabler : MonoBehaviour
 		{
 			if(hit.transform.CompareTag("Track"))
 			{
-				Track script = null ;
-				script = hit.transform.GetComponent<Track>();
-				if(script != null)
+				Track track = hit.transform.GetComponent<Track>();
+				if(track != null)
 				{
-					GameManager.SharedInstance().levelManager.DisableTrack(script);
+					GameManager.SharedInstance().levelManager.DisableTrack(track);
 				}
 			}
 		}
