@@ -590,10 +590,10 @@ public partial class UIManager : MonoBehaviour {
         for (int i = 0; i < instance.endLevelScrollFB.transform.childCount; i++)
             Destroy(instance.endLevelScrollFB.transform.GetChild(i).gameObject);
 
-        GameObject friendGroup = (GameObject)Instantiate(instance.endLevelWrapperConnecting);
-        friendGroup.GetComponent<RectTransform>().SetParent(instance.endLevelScrollFB.transform);
-        friendGroup.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
-        friendGroup.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
+        GameObject connectingRow = (GameObject)Instantiate(instance.endLevelWrapperConnecting);
+        connectingRow.GetComponent<RectTransform>().SetParent(instance.endLevelScrollFB.transform);
+        connectingRow.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
+        connectingRow.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
 	}
 
     /// <summary>
@@ -603,7 +603,7 @@ public partial class UIManager : MonoBehaviour {
         for (int i = 0; i < instance.endLevelScrollFB.transform.childCount; i++)
             Destroy(instance.endLevelScrollFB.transform.GetChild(i).gameObject);
 
-        int myself = 0;
+        int myPosition = 0;
 
         for (int i = 0; i < friends.Count; i++) {
             FacebookLeaderboardUser user = FacebookManager.GetLeaderboardUser(friends[i]);
@@ -624,7 +624,7 @@ public partial class UIManager : MonoBehaviour {
             user.SetPhoto(friendGroup.GetComponent<FacebookFriendUI>().friendImage);
 
             if (user.myself)
-                myself = i;
+                myPosition = i;
         }
 
         GameObject inviteGroup = (GameObject)Instantiate(instance.endLevelWrapperInviteFriends);
@@ -639,7 +639,7 @@ public partial class UIManager : MonoBehaviour {
         // Positions the friend list so the player's own row is in view; a list of 1 or 2 entries
         // gives a zero or negative divisor here. Example: 10 friends with self at index 5 gives 1
         // - (1/8.44)*4 ≈ 0.53.
-        instance.endLevelFriendsScrollbar.value = 1 - ((1f / (friends.Count - (3f - 1.44f))) * (myself - 1));
+        instance.endLevelFriendsScrollbar.value = 1 - ((1f / (friends.Count - (3f - 1.44f))) * (myPosition - 1));
 	}
 
     public void InviteFriends() {

@@ -596,16 +596,16 @@ public partial class UIManager : MonoBehaviour
 			// The tick difference is converted to hours. A gap of 24 to 48 hours opens the next
 			// gift, for example 30 h. Over 48 h resets the cycle to gift 1. Under 24 h does
 			// nothing, and the countdown is left untouched.
-			double delay = new TimeSpan (now - lastGiftLoginTime).TotalHours;
+			double hoursSinceLastGift = new TimeSpan (now - lastGiftLoginTime).TotalHours;
 
-			if (delay >= 24 && delay <= 48) 
+			if (hoursSinceLastGift >= 24 && hoursSinceLastGift <= 48)
 			{
 				// Recogido a tiempo, abrir el regalo
 				ShowDailyGift (nextDailyGift);
 			}
 			else 
 			{
-				if (delay > 48) 
+				if (hoursSinceLastGift > 48)
 				{
 					// Recogido tarde, reiniciar la rueda
 					nextDailyGift = 1;
@@ -664,9 +664,7 @@ public partial class UIManager : MonoBehaviour
 
 	public void AppRaterMarket()
 	{
-		string app_url = string.Empty;
-
-		app_url = "https://play.google.com/store/apps/details?id=com.example.RidiculousTriathlon";
+		string app_url = "https://play.google.com/store/apps/details?id=com.example.RidiculousTriathlon";
 				
 		Application.OpenURL (app_url);
 
@@ -816,7 +814,7 @@ public partial class UIManager : MonoBehaviour
 
 		instance.groupTutorial.SetActive (true);
 		instance.tutorialShopTransforms [0].gameObject.SetActive (true);
-		instance.tutorialShopTransforms [0].GetComponent<RectTransform>().position = new Vector2(mainCanvasPos.x, mainCanvasPos.y);
+		instance.tutorialShopTransforms [0].GetComponent<RectTransform>().position = mainCanvasPos;
 	}
 
 	public static void HideTutorialHook()

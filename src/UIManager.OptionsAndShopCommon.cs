@@ -160,12 +160,12 @@ public partial class UIManager : MonoBehaviour {
 		instance.debugToggleInvincibility.gameObject.SetActive (value);
 	}
 
-	public static void SetCurrentTrack(string trackName1, string trackName2)
+	public static void SetCurrentTrack(string lastTrackName, string currentTrackName)
 	{
 		// The "(Clone)" suffix that Unity appends to instantiated objects is removed, so the track
 		// labels show the prefab name.
-		instance.textLastTrack.text = trackName1.Replace ("(Clone)", string.Empty);
-		instance.textCurrentTrack.text = trackName2.Replace ("(Clone)", string.Empty);
+		instance.textLastTrack.text = lastTrackName.Replace ("(Clone)", string.Empty);
+		instance.textCurrentTrack.text = currentTrackName.Replace ("(Clone)", string.Empty);
 	}
 
 

@@ -154,7 +154,7 @@ public partial class UIManager : MonoBehaviour {
 
 	public static void UpdateCoinsInventory()
 	{
-		string coins = Util.FormatLocalizedNumber(GameManager.SharedInstance().TotalCoins).ToString();
+		string coins = Util.FormatLocalizedNumber(GameManager.SharedInstance().TotalCoins);
 		instance.shopTextCoins.text = coins;
 		instance.missionsTextCoinsInventory.text = coins;
 		// Resize image
@@ -163,7 +163,7 @@ public partial class UIManager : MonoBehaviour {
 
 	public static void UpdateDiamondsInventory()
 	{
-		string diamonds = Util.FormatLocalizedNumber(GameManager.SharedInstance().TotalDiamonds).ToString();
+		string diamonds = Util.FormatLocalizedNumber(GameManager.SharedInstance().TotalDiamonds);
 		instance.shopTextDiamonds.text = diamonds;
 		instance.shopBackgroundDiamonds.sizeDelta = new Vector2( 130 + (diamonds.Length - 1) * 22, instance.shopBackgroundDiamonds.sizeDelta.y );
 	}
@@ -379,7 +379,7 @@ public partial class UIManager : MonoBehaviour {
 		float startTime = Time.time;
 		while ( Time.time < startTime + seconds )
 		{
-			rt.anchoredPosition = (Vector2)Vector3.Lerp( origin, target, (Time.time - startTime) / seconds );
+			rt.anchoredPosition = Vector3.Lerp( origin, target, (Time.time - startTime) / seconds );
 			yield return null;
 		}
 		rt.anchoredPosition = target;

@@ -289,20 +289,20 @@ public partial class UIManager : MonoBehaviour
 		// minigame 2 it makes a BICYCLE player's passenger
 		// take the cosmetic too. BICYCLE and DIVESUIT leave
 		// it false.
-		bool isLegsOrPink = false;
+		bool isBikePassenger = false;
 
 		switch (shopHatsCurrentCharacter)
 		{
 			case PlayerController.character.PIERNAS:
-				isLegsOrPink = true;
+				isBikePassenger = true;
 				ShopManager.instance.currentCosmeticLegs = cosmeticToLoad.type;
 				break;
 			case PlayerController.character.ROSA:
-				isLegsOrPink = true;
+				isBikePassenger = true;
 				ShopManager.instance.currentCosmeticPink = cosmeticToLoad.type;
 				break;
 			case PlayerController.character.SMART:
-				isLegsOrPink = true;
+				isBikePassenger = true;
 				ShopManager.instance.currentCosmeticSmart = cosmeticToLoad.type;
 				break;
 			case PlayerController.character.BICYCLE:
@@ -332,7 +332,7 @@ public partial class UIManager : MonoBehaviour
 				players[i].ChangeCosmetic(cosmeticToLoad);
 			}
 
-			if (players[i].currentCharacter == PlayerController.character.BICYCLE && isLegsOrPink)
+			if (players[i].currentCharacter == PlayerController.character.BICYCLE && isBikePassenger)
 			{
 				players[i].ChangeCosmeticPassenger(cosmeticToLoad);
 			}
@@ -964,8 +964,8 @@ public partial class UIManager : MonoBehaviour
 		Vector3 mid = new Vector3(1.2f, 1.2f, 1.2f);
 		Vector3 target = new Vector3(1f, 1f, 1f);
 
-		float time1 = 0.3f;
-		float time2 = 0.1f;
+		float growSeconds = 0.3f;
+		float settleSeconds = 0.1f;
 
 		hookGroupReward.SetActive(true);
 		// The game material is the default. Only a cosmetic
@@ -1012,17 +1012,17 @@ public partial class UIManager : MonoBehaviour
 
 		// slow phase
 		float startTime = Time.time;
-		while (Time.time < startTime + time1)
+		while (Time.time < startTime + growSeconds)
 		{
-			hookGroupReward.transform.localScale = Vector3.Lerp(origin, mid, (Time.time - startTime) / time1);
+			hookGroupReward.transform.localScale = Vector3.Lerp(origin, mid, (Time.time - startTime) / growSeconds);
 			yield return null;
 		}
 
 		startTime = Time.time;
 		// fast phase
-		while (Time.time < startTime + time2)
+		while (Time.time < startTime + settleSeconds)
 		{
-			hookGroupReward.transform.localScale = Vector3.Lerp(mid, target, (Time.time - startTime) / time2);
+			hookGroupReward.transform.localScale = Vector3.Lerp(mid, target, (Time.time - startTime) / settleSeconds);
 			yield return null;
 		}
 

@@ -82,7 +82,7 @@ public partial class UIManager : MonoBehaviour {
 	private float shopPanelMovingTime = 0.4f;
 
 	/// <summary>
-	/// Not set anywhere in this file.
+	/// Set by ShowShopWithAnimation; ExitShop and RotateCamera read it.
 	/// </summary>
 	private bool fromMain;
 	#endregion
@@ -735,20 +735,20 @@ public partial class UIManager : MonoBehaviour {
 
 
 		//ALWAYS
-		float aux = 0.75f + 0.25f * ((currentRatio - ratioTV) / (ratioWideScreen - ratioTV));
+		float bubbleScale = 0.75f + 0.25f * ((currentRatio - ratioTV) / (ratioWideScreen - ratioTV));
 
 		//4:3: 75%
 		//16:9: 100%
-		mainBubble.transform.localScale = new Vector3(aux, aux, aux);
+		mainBubble.transform.localScale = new Vector3(bubbleScale, bubbleScale, bubbleScale);
 
 		// The bubble's y moves from -8 at 4:3 up to 124 at 16:9. Its x and z keep what the scene
 		// set.
-		float auxY = -8f + 132f * ((currentRatio - ratioTV) / (ratioWideScreen - ratioTV));
-		mainBubble.transform.localPosition = new Vector3(mainBubble.transform.localPosition.x, auxY, mainBubble.transform.localPosition.z);
+		float bubbleY = -8f + 132f * ((currentRatio - ratioTV) / (ratioWideScreen - ratioTV));
+		mainBubble.transform.localPosition = new Vector3(mainBubble.transform.localPosition.x, bubbleY, mainBubble.transform.localPosition.z);
 
 		// The cosmetics render character scales from 1 at 4:3 up to 1.3 at 16:9.
-		float auxChar = (currentRatio - ratioTV) * 0.3f / (ratioWideScreen - ratioTV) + 1f;
-		shopHatsRenderCharacter.localScale = new Vector3(auxChar, auxChar, auxChar);
+		float characterScale = (currentRatio - ratioTV) * 0.3f / (ratioWideScreen - ratioTV) + 1f;
+		shopHatsRenderCharacter.localScale = new Vector3(characterScale, characterScale, characterScale);
 
 		// The best-score wrapper shrinks from 1 at 16:9 down to 0.8 at 4:3.
 		float fbspotWrapperScale = 1f - (((ratioWideScreen - currentRatio) / (ratioWideScreen - ratioTV)) * 0.2f);
@@ -1074,18 +1074,18 @@ public partial class UIManager : MonoBehaviour {
 				return;
 		}
 
-		PowerupStatus free = null;
+		PowerupStatus slot = null;
 		for (int i = 0; i < instance.inGamePowerupStatuses.Length; i++) {
 			PowerupStatus status = instance.inGamePowerupStatuses[i];
 			if (status.isActive && status.type == type) {
-				free = status;
+				slot = status;
 				break;
 			}
-			if (!status.isActive && free == null)
-				free = status;
+			if (!status.isActive && slot == null)
+				slot = status;
 		}
-		if (free != null)
-			free.Activate(type, sprite, duration);
+		if (slot != null)
+			slot.Activate(type, sprite, duration);
 	}
 
 	/// <summary>
