@@ -40,13 +40,11 @@ public class Cosmetic
         {
             // The path is relative to a Resources folder; Load returns a plain Object, which is
             // cast to GameObject here.
-            GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load(resourceName));
-            return obj;
+            return (GameObject)GameObject.Instantiate(Resources.Load(resourceName));
         }
         else
         {
-            GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load("Characters/NotAvalaible"));
-            return obj;
+            return (GameObject)GameObject.Instantiate(Resources.Load("Characters/NotAvalaible"));
         }
 	}
 }

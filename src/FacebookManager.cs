@@ -115,9 +115,7 @@ public class FacebookManager : MonoBehaviour
 			return;
 		}
 
-		string fe = FeedLink;
-
-		FB.Feed(string.Empty, fe, FeedLinkName, FeedLinkCaption, FeedLinkDescription, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, null, Callback);        
+		FB.Feed(string.Empty, FeedLink, FeedLinkName, FeedLinkCaption, FeedLinkDescription, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, null, Callback);
 		// The share stat is counted when the dialog opens, not when the post completes.
 		GameManager.SharedInstance ().collectableManager.AddValue (CollectableManager.statType.SHARE_FB_TW, 1);
 	}
@@ -129,8 +127,7 @@ public class FacebookManager : MonoBehaviour
 		}
 
 		for (int i = 0; i < FeedToId.Length; i++) {
-			FacebookDelegate cb = Callback;
-			FB.Feed(FeedToId[i], FeedLink, FeedLinkName, FeedLinkCaption, FeedLinkDescription, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, null, cb);
+			FB.Feed(FeedToId[i], FeedLink, FeedLinkName, FeedLinkCaption, FeedLinkDescription, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, null, Callback);
 		}
 	}
 
@@ -792,9 +789,8 @@ public class FacebookManager : MonoBehaviour
 	private bool shouldHaveWebView() { 
 		// if blacklist device - then true
 		string model = SystemInfo.deviceModel.ToUpper();
-		foreach(string s in blacklistDevices ) {
-			string _s = s.ToUpper();
-			if(model.Contains(_s)) {
+		foreach(string device in blacklistDevices ) {
+			if(model.Contains(device.ToUpper())) {
 				return true;
 			}
 		}

@@ -72,7 +72,7 @@ public class HookController : MonoBehaviour
                         case HookButton.buttonType.BUTTON:
                             // Allowed when the tutorial is off, or during the tutorial only if
                             // isButtonActive.
-                            if (HookManager.SharedInstance().isTutorialActive && HookManager.SharedInstance().isTutorialActive && isButtonActive || !HookManager.SharedInstance().isTutorialActive)
+                            if (HookManager.SharedInstance().isTutorialActive && isButtonActive || !HookManager.SharedInstance().isTutorialActive)
                             {
                                 activeButton.SetTrigger("PRESS");
                                 HookManager.SharedInstance().controller.hook.Catch();
@@ -88,7 +88,7 @@ public class HookController : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.Space))
         {
-            if (HookManager.SharedInstance().isTutorialActive && HookManager.SharedInstance().isTutorialActive && isButtonActive || !HookManager.SharedInstance().isTutorialActive)
+            if (HookManager.SharedInstance().isTutorialActive && isButtonActive || !HookManager.SharedInstance().isTutorialActive)
             {
                 activeButton.SetTrigger("PRESS");
                 HookManager.SharedInstance().controller.hook.Catch();

@@ -94,7 +94,7 @@ public class HookManager : MonoBehaviour
 				show = false;
 			if (show) 
 			{
-				bool empty = false;
+				bool placed = false;
 
 				do {
 					// Needs at least as many spawn points as visible prizes, plus spares when
@@ -109,9 +109,9 @@ public class HookManager : MonoBehaviour
 						// the list keeps only free points.
 						freeSpawnPointIndex.Remove (freeSpawnPointIndex [index]);
 
-						empty = true;
+						placed = true;
 					} 
-				} while(!empty);
+				} while(!placed);
 			}
 
 		}
@@ -121,7 +121,7 @@ public class HookManager : MonoBehaviour
 		{
 			for (int i = 0; i < sparePrizes.Count; i++) 
 			{
-				bool empty = false;
+				bool placed = false;
 				do {
 					int index = UnityEngine.Random.Range (0, freeSpawnPointIndex.Count);
 					if (!prizeSpawnPoints [freeSpawnPointIndex [index]].isFull) 
@@ -130,9 +130,9 @@ public class HookManager : MonoBehaviour
 						prizeSpawnPoints [freeSpawnPointIndex [index]].isFull = true;
 						freeSpawnPointIndex.Remove (freeSpawnPointIndex [index]);
 
-						empty = true;
+						placed = true;
 					} 
-				} while(!empty);
+				} while(!placed);
 			}
 		}
 

@@ -155,8 +155,7 @@ public class ParticleEffects : MonoBehaviour
 	/// </summary>
 	public ParticleSystem[] GetParticleSystemArray(effect effectType)
 	{
-		effect effect = effectType;
-		if (effect != effect.DRIFT)
+		if (effectType != effect.DRIFT)
 		{
 			return null;
 		}

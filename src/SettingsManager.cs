@@ -370,9 +370,7 @@ public class SettingsManager : MonoBehaviour {
 		if (!instance.enableIO)
 			return;
 
-		// The new Hashtable is replaced at once by the clone.
-		System.Collections.Hashtable ht = new System.Collections.Hashtable();
-		ht = CustomPlayerPrefs.PlayerPrefsHashtable.Clone() as System.Collections.Hashtable;
+		System.Collections.Hashtable ht = CustomPlayerPrefs.PlayerPrefsHashtable.Clone() as System.Collections.Hashtable;
 		foreach(System.Collections.DictionaryEntry item in ht){
 			if (item.Key.ToString().Contains("Mission_"))
 				CustomPlayerPrefs.DeleteKey(item.Key.ToString());
@@ -405,8 +403,7 @@ public class SettingsManager : MonoBehaviour {
 		if (!instance.enableIO)
 			return;
 
-		System.Collections.Hashtable ht = new System.Collections.Hashtable();
-		ht = CustomPlayerPrefs.PlayerPrefsHashtable.Clone() as System.Collections.Hashtable;
+		System.Collections.Hashtable ht = CustomPlayerPrefs.PlayerPrefsHashtable.Clone() as System.Collections.Hashtable;
 		foreach(System.Collections.DictionaryEntry item in ht){
 			if (item.Key.ToString().Contains("Achievement_"))
 				CustomPlayerPrefs.DeleteKey(item.Key.ToString());
